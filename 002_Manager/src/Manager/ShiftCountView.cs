@@ -1,0 +1,14 @@
+namespace Manager.Views {
+	using System.ComponentModel.Composition;
+	using System.Windows.Controls;
+	using SharedLib.Views;
+	using System.Windows;
+	using SharedLib;
+
+	[Export]
+	public partial class ShiftCountView : UserControl, IView {
+		public ShiftCountView() {
+			InitializeComponent();
+		}
+	}
+}

@@ -1,0 +1,12 @@
+namespace Manager.Views {
+	using System.ComponentModel.Composition;
+	using System.Windows.Controls;
+	using SharedLib.Views;
+
+	[Export]
+	public partial class ShiftManagerView : UserControl, IView {
+		public ShiftManagerView() {
+			InitializeComponent();
+		}
+	}
+}

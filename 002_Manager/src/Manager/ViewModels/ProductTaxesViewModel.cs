@@ -1,0 +1,18 @@
+using System.ComponentModel.Composition;
+using Welvinex;
+using Welvinex.DAL.Entities;
+using Manager.Client;
+using SharedLib;
+using SharedLib.ViewModels;
+
+namespace Manager.ViewModels
+{
+	[Export]
+	public class ProductTaxesViewModel : ItemsListViewModelBase<ProductTaxViewModel, NullView>
+	{
+		public ProductTaxesViewModel()
+		{
+			IsUpdatingItemOrder = true;
+		}
+	}
+}

@@ -1,0 +1,24 @@
+using Welvinex.Shared;
+using IntegrationLib;
+using MahApps.Metro.Controls;
+using MahApps.Metro.Controls.Dialogs;
+using ServerService;
+using System.ComponentModel.Composition;
+using System.Windows;
+using System.Windows.Controls;
+using Manager.Services;
+using System.Runtime.InteropServices.WindowsRuntime;
+using Manager.Controls.Printing;
+using Manager.Controls.Calendar;
+using DataInterfaces;
+using SkinInterfaces;
+using Manager.Views;
+using Manager.ViewModels;
+using Manager.Views.Shared;
+
+namespace Manager.Modules
+{
+    public partial class ConfigurationModule : ModuleBase
+    {
+    }
+}

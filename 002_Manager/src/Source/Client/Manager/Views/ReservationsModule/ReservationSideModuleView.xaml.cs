@@ -1,0 +1,15 @@
+using SharedLib.Views;
+using System.ComponentModel.Composition;
+using System.Windows.Controls;
+
+namespace Manager.Views
+{
+    [Export]
+    public partial class ReservationSideModuleView : UserControl, IView
+    {
+        public ReservationSideModuleView()
+        {
+            InitializeComponent();
+        }
+    }
+}

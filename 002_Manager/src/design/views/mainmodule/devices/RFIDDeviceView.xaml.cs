@@ -1,0 +1,17 @@
+namespace Manager.Views
+{
+    using Manager.ViewModels;
+    using System.ComponentModel.Composition;
+    using System.Windows;
+    using System.Windows.Controls;
+    using SharedLib.Views;
+
+    [Export]
+    public partial class RFIDDeviceView : UserControl, IView
+    {
+        public RFIDDeviceView()
+        {
+            this.InitializeComponent();
+        }
+    }
+}

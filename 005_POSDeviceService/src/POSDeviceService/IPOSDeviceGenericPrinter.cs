@@ -1,0 +1,7 @@
+namespace POSDeviceService
+{
+    public interface IPOSDeviceGenericPrinter : IPOSDevice
+    {
+        void Print(string data);
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace POSDeviceService
+{
+    public interface IPOSDeviceScanner : IPOSDevice
+    {
+        event EventHandler<ScannerDataEventArgs> ScanDataEvent;
+    }
+}

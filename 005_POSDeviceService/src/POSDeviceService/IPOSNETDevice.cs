@@ -1,0 +1,7 @@
+namespace POSDeviceService
+{
+    public interface IPOSNETDevice : IPOSDevice
+    {
+        object Device { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace POSDeviceService
+{
+    public interface IPOSNETDevicePrinter : IPOSDeviceGenericPrinter, IPOSDevice
+    {
+        void PrintNormal(string line);
+    }
+}

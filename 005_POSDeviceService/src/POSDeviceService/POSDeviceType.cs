@@ -1,0 +1,16 @@
+namespace POSDeviceService
+{
+    public enum POSDeviceType
+    {
+        PosPrinter = 0,
+        Scanner = 1,
+        CashDrawer = 2,
+        Msr = 3,
+        KeyLock = 4,
+        CheckScanner = 5,
+        LineDisplay = 6,
+        PinPad = 7,
+        PosKeyboard = 8,
+        FiscalPrinter = 14
+    }
+}
