@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
@@ -7,6 +8,7 @@ namespace SharedLib
     /// <summary>
     /// Base class of objects that notify their property changes.
     /// </summary>
+    [Serializable]
     public abstract class PropertyChangedBase : INotifyPropertyChanged
     {
         #region Events
@@ -14,6 +16,7 @@ namespace SharedLib
         /// <summary>
         /// Occurs when a property value changes.
         /// </summary>
+        [field: NonSerialized]
         public event PropertyChangedEventHandler PropertyChanged;
 
         #endregion
