@@ -109,7 +109,7 @@ namespace NetLib
 
                             var dataSize = BitConverter.ToInt32(buffer, 0);
 
-                            ControlBytesReceived += CONTROL_MESSAGE_SIZE;
+                            ControlBytesReceived += (ulong)CONTROL_MESSAGE_SIZE;
 
                             RaiseDataReceivingEvent(Socket.RemoteEndPoint, buffer, 0, ConnectionBase.CONTROL_MESSAGE_SIZE, ConnectionBase.CONTROL_MESSAGE_SIZE, 0, DataFlags.Control);
                             RaiseDataReceivedEvent(Socket.RemoteEndPoint, buffer, 0, ConnectionBase.CONTROL_MESSAGE_SIZE, DataFlags.Control);
