@@ -21,7 +21,7 @@ namespace POSDeviceService
     /// </list>
     /// </para>
     /// </remarks>
-    public interface IPOSDevicePrinter : IPOSDeviceGenericPrinter
+    public interface IPOSDevicePrinter : IPOSDeviceGenericPrinter, IPOSDevice
     {
         /// <summary>
         /// Системный принтер.

@@ -3,7 +3,9 @@ namespace POSDeviceService
     public enum POSDeviceType
     {
         PosPrinter = 0,
+        Printer = PosPrinter,
         Scanner = 1,
+        BarcodeScanner = Scanner,
         CashDrawer = 2,
         Msr = 3,
         KeyLock = 4,

@@ -1,0 +1,6 @@
+namespace POSDeviceService
+{
+    public interface IPOSNETDeviceInfo : IPOSDeviceInfo
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace POSDeviceService
+{
+    public interface IPOSNETDeviceScanner : IPOSDeviceScanner
+    {
+    }
+}
