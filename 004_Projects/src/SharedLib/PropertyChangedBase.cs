@@ -42,7 +42,15 @@ namespace SharedLib
         /// </summary>
         public virtual void RaisePropertyChanged([CallerMemberName] string propertyName = null)
         {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+            RaisePropertyChanged(new PropertyChangedEventArgs(propertyName));
+        }
+
+        /// <summary>
+        /// Raises <see cref="PropertyChanged"/> with the given arguments.
+        /// </summary>
+        public virtual void RaisePropertyChanged(PropertyChangedEventArgs e)
+        {
+            PropertyChanged?.Invoke(this, e);
         }
 
         #endregion

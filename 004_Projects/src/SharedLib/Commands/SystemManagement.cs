@@ -1,0 +1,10 @@
+namespace SharedLib.Commands
+{
+    /// <summary>
+    /// System operations run on a host.
+    /// </summary>
+    public enum SystemManagement
+    {
+        RegistryImport,
+    }
+}

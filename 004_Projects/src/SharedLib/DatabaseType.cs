@@ -1,0 +1,9 @@
+namespace SharedLib
+{
+    /// <summary>
+    /// The kind of database the server uses.
+    /// </summary>
+    public enum DatabaseType
+    {
+    }
+}

@@ -1,0 +1,13 @@
+namespace SharedLib
+{
+    /// <summary>
+    /// The kind of application module.
+    /// </summary>
+    public enum ModuleEnum
+    {
+        Unknown,
+        Client,
+        Manager,
+        Service,
+    }
+}

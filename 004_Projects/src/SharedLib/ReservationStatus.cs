@@ -1,0 +1,10 @@
+namespace SharedLib
+{
+    /// <summary>
+    /// State of a reservation.
+    /// </summary>
+    public enum ReservationStatus
+    {
+        Completed,
+    }
+}

@@ -1,0 +1,12 @@
+namespace SharedLib
+{
+    /// <summary>
+    /// Security of the connection to an SMTP server.
+    /// </summary>
+    public enum SMTPSecurity
+    {
+        None,
+        SSL,
+        STARTTLS,
+    }
+}
