@@ -1,0 +1,33 @@
+namespace Welvinex.DAL.Entities
+{
+    /// <summary>
+    /// State of a deployment on one host.
+    /// </summary>
+    public enum HostDeployState
+    {
+        Inactive,
+        Active,
+        Failed,
+        Ommited,
+    }
+
+    /// <summary>
+    /// How deployments reach the hosts.
+    /// </summary>
+    public enum TransportMode
+    {
+        Unicast,
+        Multicast,
+    }
+
+    /// <summary>
+    /// How a property live shape binder changes the checked items.
+    /// </summary>
+    public enum PropertyLiveShapeBinderOption
+    {
+        CheckOnly,
+        CheckAll,
+        UncheckAll,
+        InvertCheckAll,
+    }
+}
