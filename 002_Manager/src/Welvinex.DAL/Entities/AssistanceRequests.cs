@@ -9,7 +9,7 @@ namespace Welvinex.DAL.Entities
     public class AssistanceRequest : EntityBase
     {
         public int AssistanceRequestTypeId { get; set; }
-        public int? HostId { get; set; }
+        public int HostId { get; set; }
         public int? UserId { get; set; }
         public string Note { get; set; }
         public DateTime CreatedTime { get; set; }
