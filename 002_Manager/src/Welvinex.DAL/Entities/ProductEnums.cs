@@ -1,5 +1,4 @@
 using System;
-using Welvinex;
 
 namespace Welvinex.DAL.Entities
 {
