@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+
+namespace IntegrationLib
+{
+    /// <summary>
+    /// Base of claim discovery providers.
+    /// </summary>
+    public abstract class ClaimTypeInfoDiscoveryProviderBase : IClaimTypeInfoDiscoveryProvider
+    {
+        /// <inheritdoc />
+        public abstract IEnumerable<IClaimTypeInfo> Get();
+    }
+}

@@ -1,0 +1,9 @@
+namespace IntegrationLib
+{
+    /// <summary>
+    /// Metadata view of plugin exports.
+    /// </summary>
+    public interface IPluginMetadata
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace IntegrationLib
+{
+    /// <summary>
+    /// Settings of a plugin.
+    /// </summary>
+    public interface IPluginSettings
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace SharedLib.Services
+{
+    /// <summary>
+    /// Service that shows messages to the user.
+    /// </summary>
+    public interface IMessageService
+    {
+    }
+}
