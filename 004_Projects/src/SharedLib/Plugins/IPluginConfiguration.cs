@@ -5,9 +5,5 @@ namespace SharedLib.Plugins
     /// </summary>
     public interface IPluginConfiguration
     {
-        /// <summary>
-        /// Gets the file name of the plugin library.
-        /// </summary>
-        string FileName { get; }
     }
 }

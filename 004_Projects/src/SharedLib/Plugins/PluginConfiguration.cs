@@ -8,7 +8,9 @@ namespace SharedLib.Plugins
     [Serializable]
     public class PluginConfiguration : IPluginConfiguration
     {
-        /// <inheritdoc />
+        /// <summary>
+        /// Gets or sets the file name of the plugin library.
+        /// </summary>
         public string FileName { get; set; }
     }
 }

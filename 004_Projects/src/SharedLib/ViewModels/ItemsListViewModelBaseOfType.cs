@@ -70,7 +70,7 @@ namespace SharedLib.ViewModels
         }
 
         /// <summary>
-        /// Gets or sets the types of items that can be added, with their display names.
+        /// Gets the types of items that can be added, with their display names.
         /// </summary>
         [IgnorePropertyModification]
         public Dictionary<Enum, string> ItemTypes
@@ -81,7 +81,7 @@ namespace SharedLib.ViewModels
                     GetTypes();
                 return itemTypes;
             }
-            set { SetProperty(ref itemTypes, value); }
+            protected set { SetProperty(ref itemTypes, value); }
         }
 
         #endregion

@@ -22,8 +22,7 @@ namespace SharedLib.ViewModels
         /// </summary>
         public string GetPropertyName<TProperty>(Expression<Func<T, TProperty>> property)
         {
-            var body = property.Body is UnaryExpression unary ? unary.Operand : property.Body;
-            return ((MemberExpression)body).Member.Name;
+            return ViewModel.GetMemberName(property);
         }
     }
 }

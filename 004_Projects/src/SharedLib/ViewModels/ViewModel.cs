@@ -129,7 +129,15 @@ namespace SharedLib.ViewModels
         /// </summary>
         protected static string GetPropertyName<T>(Expression<Func<T>> property)
         {
-            var body = property.Body is UnaryExpression unary ? unary.Operand : property.Body;
+            return GetMemberName(property);
+        }
+
+        /// <summary>
+        /// Returns the name of the member the lambda reads.
+        /// </summary>
+        internal static string GetMemberName(LambdaExpression member)
+        {
+            var body = member.Body is UnaryExpression unary ? unary.Operand : member.Body;
             return ((MemberExpression)body).Member.Name;
         }
 
