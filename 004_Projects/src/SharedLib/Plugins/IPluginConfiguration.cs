@@ -1,0 +1,9 @@
+namespace SharedLib.Plugins
+{
+    /// <summary>
+    /// Configuration of a plugin library.
+    /// </summary>
+    public interface IPluginConfiguration
+    {
+    }
+}
