@@ -1,0 +1,4 @@
+namespace CyClone.Core
+{
+    // The CyClone core namespace, imported by the shared settings classes.
+}
