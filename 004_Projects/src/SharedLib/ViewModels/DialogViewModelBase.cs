@@ -57,7 +57,7 @@ namespace SharedLib.ViewModels
             set => SetProperty(ref cancelCommand, value);
         }
 
-        private Dispatcher ViewDispatcher => (ViewCore as DispatcherObject)?.Dispatcher ?? Dispatcher.CurrentDispatcher;
+        private System.Windows.Threading.Dispatcher ViewDispatcher => (ViewCore as DispatcherObject)?.Dispatcher ?? System.Windows.Threading.Dispatcher.CurrentDispatcher;
 
         #endregion
 

@@ -27,7 +27,7 @@ namespace SharedLib.ViewModels
         /// <summary>
         /// Dispatcher of the thread that created the view model, null when that thread has none.
         /// </summary>
-        private readonly Dispatcher dispatcher = Dispatcher.FromThread(Thread.CurrentThread);
+        private readonly System.Windows.Threading.Dispatcher dispatcher = System.Windows.Threading.Dispatcher.FromThread(Thread.CurrentThread);
 
         private CancellationTokenSource deferredRefresh;
 
