@@ -24,7 +24,7 @@ namespace SharedLib
         #region Functions
 
         /// <summary>
-        /// Sets the field to the value and raises <see cref="PropertyChanged"/> when the value differs.
+        /// Sets the field to the value and raises <see cref="PropertyChanged"/>, with the new and old values, when the value differs.
         /// </summary>
         /// <returns>True when the value changed.</returns>
         protected virtual bool SetProperty<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
@@ -32,8 +32,9 @@ namespace SharedLib
             if (EqualityComparer<T>.Default.Equals(field, value))
                 return false;
 
+            T oldValue = field;
             field = value;
-            RaisePropertyChanged(propertyName);
+            RaisePropertyChanged(new PropertyChangedEventArgsEx(propertyName, value, oldValue));
             return true;
         }
 
@@ -42,7 +43,7 @@ namespace SharedLib
         /// </summary>
         public virtual void RaisePropertyChanged([CallerMemberName] string propertyName = null)
         {
-            RaisePropertyChanged(new PropertyChangedEventArgs(propertyName));
+            RaisePropertyChanged(new PropertyChangedEventArgsEx(propertyName, null, null));
         }
 
         /// <summary>
