@@ -351,5 +351,145 @@ namespace Manager.Properties
         internal static string IN_USE => ResourceManager.GetString("IN_USE", resourceCulture);
 
         internal static string INACTIVE => ResourceManager.GetString("INACTIVE", resourceCulture);
+
+        internal static string ITEM_NEW_APP => ResourceManager.GetString("ITEM_NEW_APP", resourceCulture);
+
+        internal static string ITEM_NEW_APP_EXE => ResourceManager.GetString("ITEM_NEW_APP_EXE", resourceCulture);
+
+        internal static string ITEM_NEW_CATEGORY => ResourceManager.GetString("ITEM_NEW_CATEGORY", resourceCulture);
+
+        internal static string ITEM_NEW_DEPLOYMENT => ResourceManager.GetString("ITEM_NEW_DEPLOYMENT", resourceCulture);
+
+        internal static string ITEM_NEW_LICENSE => ResourceManager.GetString("ITEM_NEW_LICENSE", resourceCulture);
+
+        internal static string ITEM_NEW_PERSONAL_FILE => ResourceManager.GetString("ITEM_NEW_PERSONAL_FILE", resourceCulture);
+
+        internal static string LEVEL_HIGH => ResourceManager.GetString("LEVEL_HIGH", resourceCulture);
+
+        internal static string LEVEL_LOW => ResourceManager.GetString("LEVEL_LOW", resourceCulture);
+
+        internal static string LEVEL_MEDIUM => ResourceManager.GetString("LEVEL_MEDIUM", resourceCulture);
+
+        internal static string LEVEL_ULTRA => ResourceManager.GetString("LEVEL_ULTRA", resourceCulture);
+
+        internal static string LIMITED_CREDIT => ResourceManager.GetString("LIMITED_CREDIT", resourceCulture);
+
+        internal static string LOCALHOST => ResourceManager.GetString("LOCALHOST", resourceCulture);
+
+        internal static string LOCK => ResourceManager.GetString("LOCK", resourceCulture);
+
+        internal static string LOGIN => ResourceManager.GetString("LOGIN", resourceCulture);
+
+        internal static string LOGIN_RESULT_HOST_IN_USE => ResourceManager.GetString("LOGIN_RESULT_HOST_IN_USE", resourceCulture);
+
+        internal static string LOGIN_RESULT_RESERVED_GUEST => ResourceManager.GetString("LOGIN_RESULT_RESERVED_GUEST", resourceCulture);
+
+        internal static string LOGOUT => ResourceManager.GetString("LOGOUT", resourceCulture);
+
+        internal static string MAINTENANCE => ResourceManager.GetString("MAINTENANCE", resourceCulture);
+
+        internal static string MANDATORY => ResourceManager.GetString("MANDATORY", resourceCulture);
+
+        internal static string MENU_HEADER_WAITING_LINES => ResourceManager.GetString("MENU_HEADER_WAITING_LINES", resourceCulture);
+
+        internal static string MESSAGE_CLIENT_TERMINATE_ALERT => ResourceManager.GetString("MESSAGE_CLIENT_TERMINATE_ALERT", resourceCulture);
+
+        internal static string MESSAGE_CONFIRM_MULTIPLE_USERS_LOGOUT => ResourceManager.GetString("MESSAGE_CONFIRM_MULTIPLE_USERS_LOGOUT", resourceCulture);
+
+        internal static string MESSAGE_CONFIRM_USER_LOGOUT => ResourceManager.GetString("MESSAGE_CONFIRM_USER_LOGOUT", resourceCulture);
+
+        internal static string MESSAGE_CONFIRM_WAITING_LINE_REMOVE => ResourceManager.GetString("MESSAGE_CONFIRM_WAITING_LINE_REMOVE", resourceCulture);
+
+        internal static string MESSAGE_GETTING_CONFIGURATION => ResourceManager.GetString("MESSAGE_GETTING_CONFIGURATION", resourceCulture);
+
+        internal static string MESSAGE_GUEST_RSERVATION_FAILED_WITH_RESULT => ResourceManager.GetString("MESSAGE_GUEST_RSERVATION_FAILED_WITH_RESULT", resourceCulture);
+
+        internal static string MESSAGE_MODIFICATIONS_DETECTED => ResourceManager.GetString("MESSAGE_MODIFICATIONS_DETECTED", resourceCulture);
+
+        internal static string MESSAGE_PLEASE_WAIT => ResourceManager.GetString("MESSAGE_PLEASE_WAIT", resourceCulture);
+
+        internal static string MESSAGE_SAVE_MODIFICATIONS => ResourceManager.GetString("MESSAGE_SAVE_MODIFICATIONS", resourceCulture);
+
+        internal static string MESSAGE_SETTING_CONFIGURATION => ResourceManager.GetString("MESSAGE_SETTING_CONFIGURATION", resourceCulture);
+
+        internal static string MESSAGE_USERS_LOGGED_IN => ResourceManager.GetString("MESSAGE_USERS_LOGGED_IN", resourceCulture);
+
+        internal static string MESSAGE_USER_CHECKED_OUT_ASSETS_IN_WARNING => ResourceManager.GetString("MESSAGE_USER_CHECKED_OUT_ASSETS_IN_WARNING", resourceCulture);
+
+        internal static string MESSAGE_USER_LOGGED_IN => ResourceManager.GetString("MESSAGE_USER_LOGGED_IN", resourceCulture);
+
+        internal static string MESSAGE_USER_LOGGED_IN_WARNING => ResourceManager.GetString("MESSAGE_USER_LOGGED_IN_WARNING", resourceCulture);
+
+        internal static string MESSAGE_USER_LOGIN_FAILED_WITH_RESULT => ResourceManager.GetString("MESSAGE_USER_LOGIN_FAILED_WITH_RESULT", resourceCulture);
+
+        internal static string MESSAGE_USER_LOGOUT_FAILED_WITH_RESULT => ResourceManager.GetString("MESSAGE_USER_LOGOUT_FAILED_WITH_RESULT", resourceCulture);
+
+        internal static string MESSAGE_WORKING => ResourceManager.GetString("MESSAGE_WORKING", resourceCulture);
+
+        internal static string MH_LOCK_LAYOUT => ResourceManager.GetString("MH_LOCK_LAYOUT", resourceCulture);
+
+        internal static string MH_RESET_BCKGROUND => ResourceManager.GetString("MH_RESET_BCKGROUND", resourceCulture);
+
+        internal static string MH_RESET_LAYOUT => ResourceManager.GetString("MH_RESET_LAYOUT", resourceCulture);
+
+        internal static string MH_SET_BACKGROUND => ResourceManager.GetString("MH_SET_BACKGROUND", resourceCulture);
+
+        internal static string MH_SNAP_TO_GRID => ResourceManager.GetString("MH_SNAP_TO_GRID", resourceCulture);
+
+        internal static string MINUTE_PLURAL => ResourceManager.GetString("MINUTE_PLURAL", resourceCulture);
+
+        internal static string MODULE => ResourceManager.GetString("MODULE", resourceCulture);
+
+        internal static string MODULE_CLIENT => ResourceManager.GetString("MODULE_CLIENT", resourceCulture);
+
+        internal static string MODULE_GLOBAL => ResourceManager.GetString("MODULE_GLOBAL", resourceCulture);
+
+        internal static string MODULE_MANAGER => ResourceManager.GetString("MODULE_MANAGER", resourceCulture);
+
+        internal static string MODULE_NEWS_HEADER => ResourceManager.GetString("MODULE_NEWS_HEADER", resourceCulture);
+
+        internal static string MODULE_REPORTS_SALES_LABEL_DELETED_TIME => ResourceManager.GetString("MODULE_REPORTS_SALES_LABEL_DELETED_TIME", resourceCulture);
+
+        internal static string MODULE_REPORTS_SALES_LABEL_FIXED_TIME => ResourceManager.GetString("MODULE_REPORTS_SALES_LABEL_FIXED_TIME", resourceCulture);
+
+        internal static string MODULE_REPORTS_SALES_LABEL_PRODUCTS => ResourceManager.GetString("MODULE_REPORTS_SALES_LABEL_PRODUCTS", resourceCulture);
+
+        internal static string MODULE_REPORTS_SALES_LABEL_SESSION_TIME => ResourceManager.GetString("MODULE_REPORTS_SALES_LABEL_SESSION_TIME", resourceCulture);
+
+        internal static string MODULE_SERVER => ResourceManager.GetString("MODULE_SERVER", resourceCulture);
+
+        internal static string MOVE => ResourceManager.GetString("MOVE", resourceCulture);
+
+        internal static string MOVE_DOWN => ResourceManager.GetString("MOVE_DOWN", resourceCulture);
+
+        internal static string MOVE_UP => ResourceManager.GetString("MOVE_UP", resourceCulture);
+
+        internal static string NEW => ResourceManager.GetString("NEW", resourceCulture);
+
+        internal static string NONE => ResourceManager.GetString("NONE", resourceCulture);
+
+        internal static string NOTES => ResourceManager.GetString("NOTES", resourceCulture);
+
+        internal static string NO_CREDIT => ResourceManager.GetString("NO_CREDIT", resourceCulture);
+
+        internal static string NUMERIC => ResourceManager.GetString("NUMERIC", resourceCulture);
+
+        internal static string NUMPAD_CLEAR => ResourceManager.GetString("NUMPAD_CLEAR", resourceCulture);
+
+        internal static string NUMPAD_ENTER => ResourceManager.GetString("NUMPAD_ENTER", resourceCulture);
+
+        internal static string OPTIONAL => ResourceManager.GetString("OPTIONAL", resourceCulture);
+
+        internal static string OUT_OF_ORDER => ResourceManager.GetString("OUT_OF_ORDER", resourceCulture);
+
+        internal static string PASSWORD_RECOVERY_METHOD_EMAIL => ResourceManager.GetString("PASSWORD_RECOVERY_METHOD_EMAIL", resourceCulture);
+
+        internal static string PASSWORD_RECOVERY_METHOD_MOBILE_PHONE => ResourceManager.GetString("PASSWORD_RECOVERY_METHOD_MOBILE_PHONE", resourceCulture);
+
+        internal static string PASSWORD_RECOVERY_METHOD_NONE => ResourceManager.GetString("PASSWORD_RECOVERY_METHOD_NONE", resourceCulture);
+
+        internal static string PAY => ResourceManager.GetString("PAY", resourceCulture);
+
+        internal static string PAY_IN_OUT => ResourceManager.GetString("PAY_IN_OUT", resourceCulture);
     }
 }
