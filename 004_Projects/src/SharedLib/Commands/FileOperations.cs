@@ -24,5 +24,7 @@ namespace SharedLib.Commands
         Structure,
         CreateStructure,
         DestinationAdd,
+        CreateDirectory,
+        DeleteDirectory,
     }
 }
