@@ -81,7 +81,7 @@ namespace CyClone.Streams
         /// </summary>
         /// <exception cref="ArgumentNullException"></exception>
         /// <exception cref="NotSupportedException"></exception>
-        public static SortedList<long, byte[]> GetHashTable(this Stream stream, int hashBlockSize, HashType hashType, CancellationToken cToken)
+        public static SortedList<long, byte[]> GetHashTable(this Stream stream, int hashBlockSize, HashType hashType, CancellationToken cToken = default)
         {
             if (stream == null)
             {

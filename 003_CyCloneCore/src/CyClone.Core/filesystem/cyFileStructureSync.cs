@@ -141,7 +141,7 @@ namespace CyClone.Core
 
                 // syncronize files
                 // copying of 0 byte first in order to keep the RemoveWritten method simple
-                IOrderedEnumerable<IcyFileSystemInfo> files = _structure.GetFiles().OrderBy(x => x.Length);
+                IOrderedEnumerable<IcyFileInfo> files = _structure.GetFiles().OrderBy(x => x.Length);
 
                 foreach (IcyFileInfo entry in files)
                 {

@@ -1,8 +1,8 @@
 using System;
 using System.IO;
 using System.Threading;
-using CyClone.SharedLib;
-using CyClone.CoreLib.Logging;
+using SharedLib;
+using CoreLib.Logging;
 
 namespace CyClone.Core
 {

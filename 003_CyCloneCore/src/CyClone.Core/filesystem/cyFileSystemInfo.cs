@@ -1,9 +1,9 @@
 using CyClone.Files;
 using CyClone.Security.AccessControl;
 using CyClone.Security.Principal;
-using CyClone.SharedLib;
-using CyClone.SharedLib.Dispatcher;
-using CyClone.SharedLib.Dispatcher.Core;
+using SharedLib;
+using SharedLib.Dispatcher;
+using SharedLib.Dispatcher.Core;
 using Microsoft.Win32.SafeHandles;
 using System;
 using System.ComponentModel;

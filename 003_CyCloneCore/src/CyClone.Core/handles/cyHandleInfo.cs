@@ -1,4 +1,4 @@
-using CyClone.SharedLib.Dispatcher;
+using SharedLib.Dispatcher;
 using Microsoft.Win32.SafeHandles;
 using System;
 using System.IO;

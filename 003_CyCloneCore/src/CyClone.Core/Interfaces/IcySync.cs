@@ -1,0 +1,9 @@
+namespace CyClone.Core
+{
+    /// <summary>
+    /// A file synchronization context.
+    /// </summary>
+    public interface IcySync
+    {
+    }
+}
