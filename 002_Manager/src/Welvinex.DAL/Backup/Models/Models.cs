@@ -1,0 +1,4 @@
+namespace Welvinex.DAL.Backup.Models
+{
+    // The backup models namespace, imported by the Manager's service client.
+}

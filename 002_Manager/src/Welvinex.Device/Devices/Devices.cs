@@ -1,0 +1,4 @@
+namespace Welvinex.Device.Devices
+{
+    // The devices namespace, imported by the Manager's service client.
+}

@@ -1,0 +1,4 @@
+namespace Welvinex.Service.ServicePipeProtocol
+{
+    // The service pipe protocol namespace, imported by the Manager's service client.
+}

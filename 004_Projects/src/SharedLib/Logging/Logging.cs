@@ -1,0 +1,4 @@
+namespace SharedLib.Logging
+{
+    // The shared logging namespace, imported by the Manager's service client.
+}

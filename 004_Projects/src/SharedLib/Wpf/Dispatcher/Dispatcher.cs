@@ -1,0 +1,4 @@
+namespace SharedLib.Wpf.Dispatcher
+{
+    // The shared WPF dispatcher namespace, imported by the Manager's service client.
+}
