@@ -245,6 +245,11 @@ namespace ServerService
     [Serializable]
     public class AssetTransactionInfoExtended
     {
+        public int AssetId { get; set; }
+        public int AssetTypeId { get; set; }
+        public int Number { get; set; }
+        public string Tag { get; set; }
+        public bool IsEnabled { get; set; }
         public int UsedById { get; set; }
     }
 
@@ -278,6 +283,12 @@ namespace ServerService
     [Serializable]
     public class UserSessionInfo
     {
+        public int UserId { get; set; }
+        public int HostId { get; set; }
+        public int Slot { get; set; }
+        public SessionState State { get; set; }
+        public double Span { get; set; }
+        public double? LastActivation { get; set; }
     }
 
     /// <summary>
@@ -286,6 +297,7 @@ namespace ServerService
     [Serializable]
     public class UsageSessionInfo
     {
+        public int UserId { get; set; }
         public UsageType CurrentUsageType { get; set; }
         public string TimePorduct { get; set; }
     }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Welvinex.DAL.Entities;
 
 namespace ServerService
 {
@@ -117,5 +118,23 @@ namespace ServerService
     public class PaymentSummary
     {
         public decimal Amount { get; set; }
+    }
+
+    /// <summary>
+    /// A shift with its money: the counts of an ended shift, the summary of an active one.
+    /// </summary>
+    [Serializable]
+    public class ShiftReport : ShiftSummaryReport
+    {
+        public int ShiftId { get; set; }
+        public bool IsActive { get; set; }
+        public bool IsEnding { get; set; }
+        public DateTime ShiftStart { get; set; }
+        public DateTime? ShiftEnd { get; set; }
+        public string Operator { get; set; }
+        public string EndedBy { get; set; }
+        public int RegisterNumber { get; set; }
+        public string RegisterName { get; set; }
+        public IDictionary<int, ShiftCount> Counts { get; set; } = new Dictionary<int, ShiftCount>();
     }
 }

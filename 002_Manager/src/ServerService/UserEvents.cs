@@ -219,5 +219,7 @@ namespace ServerService
     {
         public UserReserveResult Result { get; set; }
         public int? UserId { get; set; }
+        public bool IsNewGuest { get; set; }
+        public UserBase Entity { get; set; }
     }
 }

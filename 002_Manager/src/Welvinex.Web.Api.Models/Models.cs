@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace Welvinex.Web.Api.Models
 {
@@ -118,5 +119,40 @@ namespace Welvinex.Web.Api.Models
     {
         public Guid Guid { get; set; }
         public string OptionsType { get; set; }
+    }
+
+    /// <summary>
+    /// A device as the web API gives it.
+    /// </summary>
+    [Serializable]
+    public class DeviceModel
+    {
+        public int Id { get; set; }
+        public string Name { get; set; }
+        public DeviceModelHdmi HdmiDevice { get; set; }
+    }
+
+    /// <summary>
+    /// A user agreement as the web API gives it.
+    /// </summary>
+    [Serializable]
+    public class UserAgreementModel
+    {
+        public int Id { get; set; }
+        public string Name { get; set; }
+        public string Agreement { get; set; }
+        public int DisplayOrder { get; set; }
+        public bool IsEnabled { get; set; }
+        public bool IsRejectable { get; set; }
+        public bool IgnoreState { get; set; }
+    }
+
+    /// <summary>
+    /// A page of the items a web API query found.
+    /// </summary>
+    [Serializable]
+    public class PagedList<T>
+    {
+        public IEnumerable<T> Data { get; set; } = new List<T>();
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using SharedLib;
 
 namespace Welvinex.DAL.Entities
 {
@@ -46,6 +47,7 @@ namespace Welvinex.DAL.Entities
         public string Name { get; set; }
         public string Value { get; set; }
         public int UseOrder { get; set; }
+        public ModuleScopes Scope { get; set; }
     }
 
     /// <summary>

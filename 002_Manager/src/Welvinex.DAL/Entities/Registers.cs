@@ -34,6 +34,7 @@ namespace Welvinex.DAL.Entities
     public class ShiftCount : EntityBase
     {
         public int PaymentMethodId { get; set; }
+        public string PaymentMethodName { get; set; }
         public decimal StartCash { get; set; }
         public decimal Sales { get; set; }
         public decimal Deposits { get; set; }
