@@ -97,7 +97,7 @@ namespace Welvinex.Tests.Service
             operation.WaitCompleteEx();
 
             Assert.Same(changed.Task, await Task.WhenAny(changed.Task, Task.Delay(WAIT)));
-            var pushed = changed.Task.Result;
+            var pushed = await changed.Task;
             Assert.Equal(host.Id, pushed.HostId);
             Assert.Equal(true, ((IDictionary<HostPropertyType, object>)pushed.ParametersArray[1])[HostPropertyType.IsLocked]);
             Assert.True((bool)_service.HostGetProperties(host.Id)[HostPropertyType.IsLocked]);
