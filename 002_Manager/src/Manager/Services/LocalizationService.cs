@@ -1,4 +1,5 @@
 using Welvinex;
+using Welvinex.DAL.Entities;
 using SharedLib;
 using SharedLib.ViewModels;
 using System;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using SharedLib;
 
 namespace Welvinex.DAL.Entities
 {
@@ -127,16 +128,6 @@ namespace Welvinex.DAL.Entities
         public EventTypes MessageType { get; set; }
         public LogCategories Category { get; set; }
         public string Message { get; set; }
-    }
-
-    /// <summary>
-    /// Kind of log message.
-    /// </summary>
-    public enum EventTypes
-    {
-        Information,
-        Warning,
-        Error,
     }
 
     /// <summary>

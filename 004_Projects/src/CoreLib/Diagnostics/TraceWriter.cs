@@ -15,5 +15,13 @@ namespace CoreLib.Diagnostics
         {
             Trace.WriteLine(exception == null ? message : message + Environment.NewLine + exception);
         }
+
+        /// <summary>
+        /// Writes the exception.
+        /// </summary>
+        public static void TraceException(Exception exception)
+        {
+            Trace.WriteLine(exception);
+        }
     }
 }

@@ -1,0 +1,40 @@
+using CoreLib.Tools;
+using SharedLib.Configuration;
+using Welvinex.DAL.Entities;
+
+namespace Manager.ViewModels
+{
+    /// <summary>
+    /// View model of a host with the state the server reports for it.
+    /// </summary>
+    public interface IManagerHostViewModel : IHostViewModel
+    {
+        int? DispatcherId { get; set; }
+
+        string GroupName { get; set; }
+
+        string HostName { get; set; }
+
+        string IPAddress { get; set; }
+
+        string MacAddress { get; set; }
+
+        int Port { get; set; }
+
+        bool IsConnected { get; set; }
+
+        bool IsLocked { get; set; }
+
+        bool IsSecurityEnabled { get; set; }
+
+        bool IsMaintenanceMode { get; set; }
+
+        HostState State { get; set; }
+
+        ApplicationModule Module { get; set; }
+
+        OperatingSystemInfo OsInfo { get; set; }
+
+        int? IconId { get; set; }
+    }
+}

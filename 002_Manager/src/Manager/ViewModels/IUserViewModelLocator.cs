@@ -1,0 +1,9 @@
+namespace Manager.ViewModels
+{
+    /// <summary>
+    /// Locates the view models of the users.
+    /// </summary>
+    public interface IUserViewModelLocator
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using SharedLib.Views;
+
+namespace Manager.Views
+{
+    /// <summary>
+    /// The shell window.
+    /// </summary>
+    public interface IShellView : IView
+    {
+    }
+}

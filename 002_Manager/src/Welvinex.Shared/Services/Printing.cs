@@ -1,0 +1,3 @@
+namespace Welvinex.Shared.Services.Printing
+{
+}

@@ -1,0 +1,12 @@
+namespace SharedLib
+{
+    /// <summary>
+    /// Kind of log message.
+    /// </summary>
+    public enum EventTypes
+    {
+        Information,
+        Warning,
+        Error,
+    }
+}

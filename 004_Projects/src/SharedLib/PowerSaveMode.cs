@@ -1,0 +1,13 @@
+namespace SharedLib
+{
+    /// <summary>
+    /// What a host does about power saving.
+    /// </summary>
+    public enum PowerSaveMode
+    {
+        NoAction,
+        NoSleep,
+        Sleep,
+        ShutDown,
+    }
+}
