@@ -13,6 +13,7 @@ using SharedLib.Extensions;
 
 namespace Manager.Services
 {
+	using App = Welvinex.DAL.Entities.App;
 	public partial class WelvinexService : PropertyChangedBase, IRemoteWelvinexService , IHostServiceAsync, IConfigurableServiceAsync , IUserServiceAsync  , IReservationService
 	{
 		public void AppUpdate(App entity)

@@ -14,6 +14,7 @@ using Server = Welvinex.Server;
 using SharedLib;
 using SharedLib.Configuration;
 using SharedLib.Dispatcher.Exceptions;
+using DispatcherStateEventArgs = SharedLib.Dispatcher.DispatcherStateEventArgs;
 using SharedLib.ViewModels;
 using SkinInterfaces;
 using System;
