@@ -132,16 +132,6 @@ namespace Welvinex.DAL.Entities
     }
 
     /// <summary>
-    /// Kind of log message.
-    /// </summary>
-    public enum EventTypes
-    {
-        Information,
-        Warning,
-        Error,
-    }
-
-    /// <summary>
     /// Category of a log message.
     /// </summary>
     public enum LogCategories
