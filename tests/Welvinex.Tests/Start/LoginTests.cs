@@ -32,11 +32,15 @@ namespace Welvinex.Tests.Start
                 var manager = new ServicesManagerService(configuration);
                 var service = manager.Services.Single();
 
+                IRemoteWelvinexService currentWhenAuthenticated = null;
+                service.Authenticated += (sender, e) => currentWhenAuthenticated = manager.Current;
+
                 await Assert.ThrowsAsync<AccessDeniedException>(() => manager.LoginAsync(service, "admin", "wrong"));
                 Assert.Null(manager.Current);
 
                 var principal = await manager.LoginAsync(service, "admin", "secret");
                 Assert.Same(service, manager.Current);
+                Assert.Same(service, currentWhenAuthenticated);
                 Assert.Equal(stored.Id, principal.UserIdentity.UserId);
                 Assert.Equal("admin", principal.Identity.Name);
                 Assert.True(principal.HasClaim("Shift", "Start"));

@@ -84,6 +84,8 @@ namespace Manager.Modules
         /// </summary>
         public void Start()
         {
+            // The shift module and the locators it imports load their data when the service authenticates.
+            _ = ShiftManagerModule?.Value;
             if (ConfigurationService.IsInitial || ConfigurationService.Current.Services.Count == 0)
                 ShowServicesEdit();
             else

@@ -18,8 +18,8 @@ namespace Manager.Services.Extensions
         public const string SHIFT_OPTION_CLAIM = "ShiftOption";
 
         /// <summary>
-        /// Connects the service, authenticates the operator, makes the service the current one and the operator's
-        /// principal the thread's principal.
+        /// Makes the service the current one, so that the modules hear its authentication, connects it, authenticates
+        /// the operator and makes the operator's principal the thread's principal; a refused log in leaves no current service.
         /// </summary>
         /// <returns>The principal of the operator, with the claims the server grants and the operator's id.</returns>
         /// <exception cref="SharedLib.Dispatcher.Exceptions.AccessDeniedException">The server refused the credentials.</exception>
@@ -27,6 +27,7 @@ namespace Manager.Services.Extensions
             string username, string password)
         {
             var welvinexService = service as WelvinexService ?? throw new ArgumentException("Not a Welvinex service.", nameof(service));
+            manager.Current = welvinexService;
             try
             {
                 await Task.Run(() =>
@@ -48,11 +49,11 @@ namespace Manager.Services.Extensions
                 var principal = new ClaimsUserPrincipal(new ClaimsUserIdentity(user.Id, claims, nameof(WelvinexService)));
 
                 Thread.CurrentPrincipal = principal;
-                manager.Current = welvinexService;
                 return principal;
             }
             catch
             {
+                manager.Current = null;
                 welvinexService.Logout();
                 throw;
             }
