@@ -69,6 +69,11 @@ namespace Manager.Services
             ServiceDispatcherRouter.Set(this, Dispatcher);
         }
 
+        /// <summary>
+        /// Gets the name the server list shows for this server.
+        /// </summary>
+        public override string ToString() => string.IsNullOrEmpty(config.FriendlyName) ? config.HostName : config.FriendlyName;
+
         #endregion
 
         #region Events
