@@ -1,6 +1,6 @@
 using Manager.Views;
+using ServerService;
 using SharedLib;
-using SharedLib.Adapters;
 using SharedLib.Plugins;
 using SharedLib.ViewModels;
 using SharedLib.Views;
@@ -16,6 +16,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Runtime.Serialization;
 using System.Windows.Data;
+using Welvinex.DAL.Entities;
 
 namespace Manager.ViewModels
 {

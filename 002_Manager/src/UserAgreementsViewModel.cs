@@ -2,6 +2,7 @@ using Manager.Views;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using ServerService;
+using SharedLib;
 using SharedLib.Plugins;
 using SharedLib.ViewModels;
 using System;

@@ -1,4 +1,3 @@
-using ConfigurationService;
 using Manager.Services;
 using Manager.Views;
 using MahApps.Metro.Controls.Dialogs;
@@ -9,6 +8,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.ComponentModel.Composition;
 using System.Linq;
+using Welvinex.DAL.Entities;
 
 namespace Manager.ViewModels
 {

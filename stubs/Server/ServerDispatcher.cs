@@ -28,6 +28,8 @@ namespace Welvinex.Server.StandIn
         {
             this.state = state;
             Parsers.Add(new OperationParser(state));
+            Parsers.Add(new ServerState.HostOperationParser(state));
+            Parsers.Add(new ServerState.HostFileParser(state));
         }
         #endregion
 

@@ -37,6 +37,11 @@ namespace Welvinex.Server.StandIn
         public ServerState State { get; }
 
         /// <summary>
+        /// Gets the settings the stand-in runs with.
+        /// </summary>
+        public ServerSettings Settings => settings;
+
+        /// <summary>
         /// Gets the address and port the stand-in listens on.
         /// </summary>
         public IPEndPoint EndPoint => (IPEndPoint)listener.LocalEndpoint;

@@ -17,6 +17,11 @@ namespace Welvinex.Server.StandIn
         public List<OperatorAccount> Operators { get; set; } = new List<OperatorAccount>();
 
         /// <summary>
+        /// Gets or sets the folders that stand for the disks of the hosts, by host name.
+        /// </summary>
+        public List<HostDisk> HostDisks { get; set; } = new List<HostDisk>();
+
+        /// <summary>
         /// Reads the settings from the JSON file.
         /// </summary>
         public static ServerSettings Load(string path)
@@ -26,12 +31,15 @@ namespace Welvinex.Server.StandIn
     }
 
     /// <summary>
-    /// An operator account: the user name and the password, kept plain in the settings file.
+    /// An operator account: the user name and the password, kept plain in the settings file, and the permissions it
+    /// holds, each "Resource:Operation".
     /// </summary>
     public class OperatorAccount
     {
         public string Username { get; set; }
 
         public string Password { get; set; }
+
+        public List<string> Permissions { get; set; } = new List<string>();
     }
 }

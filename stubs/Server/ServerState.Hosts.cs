@@ -1,8 +1,13 @@
-// Stand-in of the Welvinex server: the hosts, their state and the commands that change it.
+// Stand-in of the Welvinex server: the hosts, their state and the commands that change it; and a plain stand-in of the hosts
+// themselves, answering the operations the Managers address to a host: its processes, its screen and remote-desktop sessions.
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using CoreLib.Diagnostics;
 using ServerService;
 using SharedLib.Commands;
+using SharedLib.Dispatcher;
 using Welvinex.DAL;
 using Welvinex.DAL.Entities;
 
@@ -16,6 +21,84 @@ namespace Welvinex.Server.StandIn
         /// The state of the hosts that is not stored with them: connection, maintenance and security, by host id.
         /// </summary>
         private readonly Dictionary<int, Dictionary<HostPropertyType, object>> hostStates = new Dictionary<int, Dictionary<HostPropertyType, object>>();
+
+        /// <summary>
+        /// The processes running on the connected hosts, by host id; the first is the host's client.
+        /// </summary>
+        private readonly Dictionary<int, List<CoreProcess>> hostProcesses = new Dictionary<int, List<CoreProcess>>();
+
+        private readonly Dictionary<int, RemoteDesktopSession> remoteSessions = new Dictionary<int, RemoteDesktopSession>();
+        private int lastHostObjectId;
+
+        #endregion
+
+        #region Types
+
+        /// <summary>
+        /// A remote-desktop session a host has open for a Manager: view-only, or in control.
+        /// </summary>
+        public sealed class RemoteDesktopSession
+        {
+            public int Id { get; set; }
+
+            public int HostId { get; set; }
+
+            public bool IsViewOnly { get; set; }
+        }
+
+        /// <summary>
+        /// Hands the system operations addressed to a host's dispatcher to the stand-in host.
+        /// </summary>
+        public sealed class HostOperationParser : CommandParserBase
+        {
+            private readonly ServerState state;
+
+            public HostOperationParser(ServerState state)
+            {
+                this.state = state;
+            }
+
+            public override bool TryParse(IDispatcherCommand cmd)
+            {
+                if (cmd.DestinationId == 0 || cmd.Type != CommandType.SystemOperation || cmd.ParamsArray.Length == 0 || !(cmd.ParamsArray[0] is SystemOperations))
+                {
+                    return false;
+                }
+
+                cmd.Operation = new HostOperation(cmd, state);
+                return true;
+            }
+        }
+
+        private sealed class HostOperation : IOperationBase
+        {
+            private readonly ServerState state;
+
+            public HostOperation(IDispatcherCommand cmd, ServerState state) : base(cmd)
+            {
+                this.state = state;
+            }
+
+            public override void Execute()
+            {
+                object result;
+                lock (state)
+                {
+                    result = state.RunOnHost(Command.DestinationId, (SystemOperations)Command.ParamsArray[0], Command.ParamsArray.Skip(1).ToArray());
+                }
+
+                RaiseCompleted(result);
+            }
+        }
+
+        #endregion
+
+        #region Properties
+
+        /// <summary>
+        /// Gets the remote-desktop sessions the hosts have open.
+        /// </summary>
+        public IEnumerable<RemoteDesktopSession> RemoteDesktopSessions => remoteSessions.Values.ToList();
 
         #endregion
 
@@ -40,10 +123,18 @@ namespace Welvinex.Server.StandIn
             On(ManagerToServiceOpType.Power, (manager, args) => SetHostState((int)args[0], HostPropertyType.IsConnected, args[1].ToString() != "Off"));
             On(ManagerToServiceOpType.HostEndpointTurnOn, (manager, args) => SetHostState((int)args[0], HostPropertyType.IsConnected, true));
             On(ManagerToServiceOpType.HostEndpointTurnOff, (manager, args) => SetHostState((int)args[0], HostPropertyType.IsConnected, false));
-            // The module restarts on the host and comes back as it was: no state changes.
+            // The client module restarts as a new process, or is terminated.
             On(ManagerToServiceOpType.RestartModule, (manager, args) =>
             {
                 Get<Host>((int)args[0]);
+                if (hostProcesses.TryGetValue((int)args[0], out var processes))
+                {
+                    processes.RemoveAll(x => x.ProcessName == CLIENT_PROCESS);
+                    if ((ModuleManagement)args[1] == ModuleManagement.Restart)
+                    {
+                        processes.Insert(0, NewProcess(CLIENT_PROCESS + ".exe", null, null));
+                    }
+                }
                 return null;
             });
 
@@ -63,6 +154,94 @@ namespace Welvinex.Server.StandIn
         #endregion
 
         #region Functions
+
+        private const string CLIENT_PROCESS = "Client";
+
+        /// <summary>
+        /// Runs an operation of the stand-in host reached by the dispatcher id; a connected host's dispatcher id is its id.
+        /// </summary>
+        private object RunOnHost(int dispatcherId, SystemOperations type, object[] args)
+        {
+            if (!hostProcesses.TryGetValue(dispatcherId, out var processes))
+            {
+                throw new InvalidOperationException("No host is connected with the dispatcher id.");
+            }
+
+            switch (type)
+            {
+                case SystemOperations.ProcessStart:
+                    var info = (ICoreProcessStartInfo)args[0];
+                    var process = NewProcess(info.FileName, info.Arguments, info.WorkingDirectory);
+                    process.ParentId = processes.FirstOrDefault()?.Id ?? 0;
+                    processes.Add(process);
+                    return process;
+                case SystemOperations.ProcessGetList:
+                    return processes.ToList();
+                case SystemOperations.ScreenCapture:
+                    return Screen(dispatcherId, (int)args[0]);
+                case SystemOperations.RemoteDesktopStart:
+                    var session = new RemoteDesktopSession { Id = ++lastHostObjectId, HostId = dispatcherId, IsViewOnly = (bool)args[0] };
+                    remoteSessions.Add(session.Id, session);
+                    return session.Id;
+                case SystemOperations.RemoteDesktopStop:
+                    remoteSessions.Remove((int)args[0]);
+                    return null;
+                default:
+                    throw new NotSupportedException(type.ToString());
+            }
+        }
+
+        private CoreProcess NewProcess(string fileName, string arguments, string directory)
+        {
+            return new CoreProcess
+            {
+                Id = ++lastHostObjectId,
+                ProcessName = Path.GetFileNameWithoutExtension(fileName.Replace('\\', '/')),
+                CommandLine = string.IsNullOrEmpty(arguments) ? fileName : fileName + " " + arguments,
+                CurrentDirectory = directory,
+                StartTime = DateTime.Now,
+                MainModule = new CoreProcessModule { FileName = fileName },
+            };
+        }
+
+        /// <summary>
+        /// The host's screen as a 24-bit bitmap, sized by the quality, in the colour of its state: locked, out of order, in
+        /// use by a user, or free.
+        /// </summary>
+        private byte[] Screen(int hostId, int quality)
+        {
+            var host = Get<Host>(hostId);
+            var color = host.State.HasFlag(HostState.Locked) ? new byte[] { 128, 0, 0 }
+                : host.State.HasFlag(HostState.OutOfOrder) ? new byte[] { 96, 96, 96 }
+                : sessions.Any(x => x.HostId == hostId && !x.End.HasValue) ? new byte[] { 0, 128, 0 }
+                : new byte[] { 0, 64, 160 };
+
+            int width = 16 * (1 + Math.Max(1, Math.Min(quality, 100)) / 10), height = width * 9 / 16, stride = (width * 3 + 3) & ~3;
+            var data = new byte[54 + stride * height];
+            void Put(int offset, int value) => BitConverter.GetBytes(value).CopyTo(data, offset);
+            data[0] = (byte)'B';
+            data[1] = (byte)'M';
+            Put(2, data.Length);
+            Put(10, 54);
+            Put(14, 40);
+            Put(18, width);
+            Put(22, height);
+            data[26] = 1;
+            data[28] = 24;
+            Put(34, stride * height);
+            for (int y = 0; y < height; y++)
+            {
+                for (int x = 0; x < width; x++)
+                {
+                    int i = 54 + y * stride + x * 3;
+                    data[i] = color[2];
+                    data[i + 1] = color[1];
+                    data[i + 2] = color[0];
+                }
+            }
+
+            return data;
+        }
 
         /// <summary>
         /// The properties of the host as the Managers see them.
@@ -127,6 +306,24 @@ namespace Welvinex.Server.StandIn
             }
 
             var changed = new Dictionary<HostPropertyType, object> { [property] = value };
+            if (property == HostPropertyType.IsConnected)
+            {
+                // A connected host has a dispatcher the Managers reach it by, and its client running.
+                changed[HostPropertyType.DispatcherId] = hostStates[hostId][HostPropertyType.DispatcherId] = (bool)value ? (int?)hostId : null;
+                if (!(bool)value)
+                {
+                    hostProcesses.Remove(hostId);
+                    foreach (var session in remoteSessions.Values.Where(x => x.HostId == hostId).ToList())
+                    {
+                        remoteSessions.Remove(session.Id);
+                    }
+                }
+                else if (!hostProcesses.ContainsKey(hostId))
+                {
+                    hostProcesses[hostId] = new List<CoreProcess> { NewProcess(CLIENT_PROCESS + ".exe", null, null) };
+                }
+            }
+
             server.Push(new HostIdEventArgs { HostId = hostId, Type = HostEventType.PropertiesChanged, ParametersArray = new object[] { host, changed } });
             return null;
         }

@@ -20,7 +20,18 @@ namespace Welvinex.Server.StandIn
     {
         #region Fields
         private readonly Dictionary<string, IDictionary<string, string>> options = new Dictionary<string, IDictionary<string, string>>();
-        private ConfigurationRoot configuration = new ConfigurationRoot { Global = new GlobalConfiguration(), Service = new ServiceConfig(), Client = new ClientConfig() };
+        private ConfigurationRoot configuration = new ConfigurationRoot
+        {
+            Global = new GlobalConfiguration(),
+            Service = new ServiceConfig
+            {
+                Network = new ServiceNetworkConfig { BindIpAddress = "0.0.0.0", BindPort = 44966, ManagerBindPort = 44967 },
+                General = new ServiceGeneralConfig(),
+                Database = new ServiceDatabaseConfig(),
+                FileSystem = new ServiceFileSystemConfig(),
+            },
+            Client = new ClientConfig { General = new ClientGeneralConfig(), Shell = new ClientShellConfig() },
+        };
         #endregion
 
         #region Handlers
@@ -44,10 +55,7 @@ namespace Welvinex.Server.StandIn
                 Changed(typeof(AppCategory), EntityEventType.Updated, category);
                 return null;
             });
-            On(ManagerToServiceOpType.AppGetByUsage, (manager, args) => All<App>()
-                .Where(app => string.IsNullOrEmpty(args[4] as string) || (app.Title ?? string.Empty).IndexOf((string)args[4], StringComparison.OrdinalIgnoreCase) >= 0)
-                .Take((int)args[2])
-                .ToList());
+            On(ManagerToServiceOpType.AppGetByUsage, (manager, args) => AppsByUsage((DateTime)args[0], (DateTime)args[1], (int)args[2], (FilterResultDirection)args[3], args[4] as string));
             On(ManagerToServiceOpType.AppExeGetWithDeployment, (manager, args) => Get<App>((int)args[0]).AppExes.ToList());
             On(ManagerToServiceOpType.DeploymentGetDependentApp, (manager, args) => AppsUsing(exe => exe.Deployments.Any(x => x.DeploymentId == (int)args[0])));
             On(ManagerToServiceOpType.PersonalFileGetDependentApp, (manager, args) => AppsUsing(exe => exe.PersonalFiles.Any(x => x.PersonalFileId == (int)args[0])));
@@ -66,7 +74,7 @@ namespace Welvinex.Server.StandIn
                 Number = asset.Number,
                 Tag = asset.Tag,
                 IsEnabled = asset.IsEnabled,
-                UsedById = ActiveCheckout(asset.Id)?.UserId ?? 0,
+                UsedById = ActiveCheckout(asset.Id)?.UserId,
             }).ToList());
             On(ManagerToServiceOpType.AssetCheckOut, (manager, args) =>
             {
@@ -109,7 +117,13 @@ namespace Welvinex.Server.StandIn
             On(ManagerToServiceOpType.AssistanceRequestReject, (manager, args) => SetAssistanceRequestStatus((int)args[0], Welvinex.DAL.Entities.AssistanceRequestStatus.Rejected));
 
             On(ManagerToServiceOpType.WaitingLineGet, (manager, args) => All<HostGroupWaitingLine>().ToList());
-            On(ManagerToServiceOpType.WaitingLineAddOrUpdate, (manager, args) => GenericUpdate(typeof(HostGroupWaitingLine), args[0]));
+            // A waiting line has the id of its host group: it is added under that id or replaces the stored one.
+            On(ManagerToServiceOpType.WaitingLineAddOrUpdate, (manager, args) =>
+            {
+                var lines = ((IEnumerable<HostGroupWaitingLine>)args[0]).ToList();
+                lines.ForEach(line => Items(typeof(HostGroupWaitingLine))[Get<HostGroup>(line.Id).Id] = line);
+                return lines;
+            });
             On(ManagerToServiceOpType.WaitingLinePrioritiesSet, (manager, args) =>
             {
                 foreach (var pair in (Dictionary<int, int>)args[0])
@@ -127,7 +141,12 @@ namespace Welvinex.Server.StandIn
                     throw new WaitingLineException(WaitingLineExceptionErrorCode.AlreadyLoggedIn);
                 }
 
-                var groups = args.Length > 1 ? new[] { Get<HostGroup>((int)args[1]) } : All<HostGroup>().ToArray();
+                if (args.Length > 1 && IsDisallowed(user, (int)args[1]))
+                {
+                    throw new WaitingLineException(WaitingLineExceptionErrorCode.DisallowedHostGroup);
+                }
+
+                var groups = args.Length > 1 ? new[] { Get<HostGroup>((int)args[1]) } : All<HostGroup>().Where(group => !IsDisallowed(user, group.Id)).ToArray();
                 var entries = groups.Where(group => !All<HostGroupWaitingLineEntry>().Any(x => x.UserId == user.Id && x.HostGroupId == group.Id))
                     .Select(group => (HostGroupWaitingLineEntry)Add(typeof(HostGroupWaitingLineEntry), new HostGroupWaitingLineEntry
                     {
@@ -141,6 +160,7 @@ namespace Welvinex.Server.StandIn
                     throw new WaitingLineException(WaitingLineExceptionErrorCode.AlreadyInWaitingLine);
                 }
 
+                entries.ForEach(x => Renumber(Prioritized(x)));
                 WaitingLineChanged(entries.Select(x => x.HostGroupId));
                 return entries;
             });
@@ -174,9 +194,8 @@ namespace Welvinex.Server.StandIn
             });
             On(ManagerToServiceOpType.WaitingLineEntryInfoGet, (manager, args) => All<HostGroupWaitingLineEntry>().Select(EntryInfo).ToList());
 
-            // Reservations are made by the clients and the web; none reach the stand-in.
-            On(ManagerToServiceOpType.ReservationInfoGet, (manager, args) => new List<ReservationInfo>());
-            On(ManagerToServiceOpType.LicenseReservationGet, (manager, args) => new List<ILicenseReservation>());
+            On(ManagerToServiceOpType.ReservationInfoGet, (manager, args) => Reservations((ReservationFilter)args[0]));
+            On(ManagerToServiceOpType.LicenseReservationGet, (manager, args) => LicenseReservations());
 
             On(ManagerToServiceOpType.ConfigurationGet, (manager, args) => configuration);
             On(ManagerToServiceOpType.ConfigurationSet, (manager, args) => configuration = (ConfigurationRoot)args[0]);
@@ -238,7 +257,9 @@ namespace Welvinex.Server.StandIn
 
         private object SetAssistanceRequestStatus(int requestId, Welvinex.DAL.Entities.AssistanceRequestStatus status)
         {
-            Get<AssistanceRequestModel>(requestId).Status = status;
+            var request = Get<AssistanceRequestModel>(requestId);
+            request.Status = status;
+            Changed(typeof(AssistanceRequest), EntityEventType.Updated, CopyProperties(request, new AssistanceRequest()));
             return null;
         }
 
@@ -265,7 +286,7 @@ namespace Welvinex.Server.StandIn
                 .ToArray<EventArgs>());
         }
 
-        private static WaitingEntryInfo EntryInfo(HostGroupWaitingLineEntry entry)
+        private WaitingEntryInfo EntryInfo(HostGroupWaitingLineEntry entry)
         {
             return new WaitingEntryInfo
             {
@@ -277,6 +298,8 @@ namespace Welvinex.Server.StandIn
                 CreatedTime = entry.CreatedTime,
                 TimeInLine = (DateTime.Now - entry.CreatedTime).TotalSeconds,
                 State = entry.State,
+                EstimatedHostId = EstimatedHost(entry),
+                EstimatedWaitTime = EstimatedHost(entry).HasValue ? 0 : (double?)null,
             };
         }
 

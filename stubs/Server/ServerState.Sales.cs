@@ -21,17 +21,26 @@ namespace Welvinex.Server.StandIn
         private readonly Dictionary<int, decimal> stock = new Dictionary<int, decimal>();
         private readonly HashSet<int> voidedDeposits = new HashSet<int>();
         private readonly Dictionary<int, int> withdrawalMethods = new Dictionary<int, int>();
+        private readonly Dictionary<int, Dictionary<int, decimal>> invoiceStock = new Dictionary<int, Dictionary<int, decimal>>();
+        private readonly Dictionary<int, List<RefundDTO>> refunds = new Dictionary<int, List<RefundDTO>>();
+        private readonly HashSet<int> pointsNotRefunded = new HashSet<int>();
         #endregion
 
         #region Handlers
 
         private void AddSaleHandlers()
         {
+            // The built-in payment methods, with the ids of PaymentMethodType.
+            foreach (var method in new[] { (PaymentMethodType.Cash, "Cash", PaymentMethodOptionType.Cash), (PaymentMethodType.Card, "Credit card", PaymentMethodOptionType.None), (PaymentMethodType.Deposit, "Deposit", PaymentMethodOptionType.None), (PaymentMethodType.Points, "Points", PaymentMethodOptionType.None) })
+            {
+                Items(typeof(PaymentMethod))[(int)method.Item1] = new PaymentMethod { Id = (int)method.Item1, Name = method.Item2, Options = method.Item3, IsEnabled = true, IsManager = true, IsClient = true };
+            }
+
             On(ManagerToServiceOpType.ProductPrioritySet, (manager, args) =>
             {
                 foreach (var pair in (Dictionary<int, int>)args[0])
                 {
-                    Get<ProductBase>(pair.Key).DisplayOrder = pair.Value;
+                    ((ProductTime)Get<ProductBase>(pair.Key)).UseOrder = pair.Value;
                 }
 
                 return null;
@@ -39,9 +48,9 @@ namespace Welvinex.Server.StandIn
 
             On(ManagerToServiceOpType.ProductOrderInvoice, (manager, args) =>
             {
-                var order = (ProductOrder)GenericAdd(typeof(ProductOrder), args[0], false, false);
-                var invoice = AddInvoice(manager, 0, order, (IEnumerable<Payment>)args[1]);
-                orders[order.Id] = new ProductOrderInfo { ProductOrderId = order.Id, CreatedTime = DateTime.Now, Status = OrderStatus.COMPLETED, Total = invoice.Total, InvoiceId = invoice.Id, InvoiceStatus = invoice.Status };
+                var order = (ProductOrder)args[0];
+                var invoice = InvoiceOrder(manager, order, (IEnumerable<Payment>)args[1], true);
+                orders[order.Id] = new ProductOrderInfo { ProductOrderId = order.Id, UserId = order.UserId, CreatedTime = DateTime.Now, Status = OrderStatus.COMPLETED, Total = invoice.Total, InvoiceId = invoice.Id, InvoiceStatus = invoice.Status, Outstanding = Outstanding(invoice) };
                 return invoice;
             });
             On(ManagerToServiceOpType.ProductOrderOpenInfoGet, (manager, args) => args.Length > 0
@@ -52,7 +61,15 @@ namespace Welvinex.Server.StandIn
             On(ManagerToServiceOpType.ProductOrderAccept, (manager, args) =>
             {
                 var info = OrderInfo((int)args[0]);
-                info.InvoiceId = info.InvoiceId ?? AddInvoice(manager, info.UserId, Get<ProductOrder>(info.ProductOrderId), new Payment[0]).Id;
+                if (info.InvoiceId == null)
+                {
+                    var invoice = InvoiceOrder(manager, Get<ProductOrder>(info.ProductOrderId), new Payment[0], false);
+                    info.InvoiceId = invoice.Id;
+                    info.InvoiceStatus = invoice.Status;
+                    info.Outstanding = Outstanding(invoice);
+                    server.Push(new OrderInvoicedEventArgs { OrderId = info.ProductOrderId, InvoiceId = invoice.Id });
+                }
+
                 SetOrderStatus(info.ProductOrderId, OrderStatus.ACCEPTED);
                 return new ProductOrderAcceptResult { InvoiceId = info.InvoiceId.Value };
             });
@@ -78,7 +95,7 @@ namespace Welvinex.Server.StandIn
             On(ManagerToServiceOpType.InvoicePayment, (manager, args) =>
             {
                 var invoice = Get<Invoice>((int)args[0]);
-                var added = AddPayments(invoice, (IEnumerable<Payment>)args[1]);
+                var added = AddPayments(manager, invoice, (IEnumerable<Payment>)args[1]);
                 server.Push(new UserBalanceEventArgs { UserId = invoice.UserId, Balance = Balance(invoice.UserId) });
                 return added;
             });
@@ -90,14 +107,50 @@ namespace Welvinex.Server.StandIn
                     throw new AccessDeniedException("VoidClosedShiftInvoices");
                 }
 
+                if (invoice.IsVoided)
+                {
+                    throw new InvalidOperationException("The invoice is already voided.");
+                }
+
+                // The stock sold comes back; the paid amount is refunded with the refund method, the points paid when asked.
+                if (invoiceStock.TryGetValue(invoice.Id, out var sold))
+                {
+                    foreach (var item in sold)
+                    {
+                        SetStock(manager, item.Key, StockOf(item.Key) + item.Value, StockTransactionType.Return);
+                    }
+                }
+
+                var refund = new RefundDTO { CreatedTime = DateTime.Now };
+                var paid = invoice.InvoicePayments.Sum(x => x.Amount);
+                if (Arg<int?>(args, 1) is int refundMethodId && Find<PaymentMethod>(refundMethodId) != null && paid > 0)
+                {
+                    refund.PaymentMethodId = refundMethodId;
+                    refund.Amount = paid;
+                    if (refundMethodId == (int)PaymentMethodType.Deposit)
+                    {
+                        AddDepositTransaction(manager, invoice.UserId, DepositTransactionType.Credit, paid);
+                    }
+                }
+
+                if (Arg<bool>(args, 2))
+                {
+                    refund.Points = invoice.InvoiceLines.Sum(x => x.PointsTotal);
+                }
+                else
+                {
+                    pointsNotRefunded.Add(invoice.Id);
+                }
+
+                refunds[invoice.Id] = new List<RefundDTO> { refund };
                 invoice.IsVoided = true;
                 invoice.Status = InvoiceStatus.Refunded;
-                invoice.Voids.Add(new InvoiceVoid { Id = ++lastId, InvoiceId = invoice.Id });
+                invoice.Voids.Add(new InvoiceVoid { Id = ++lastId, InvoiceId = invoice.Id, CreatedTime = refund.CreatedTime });
                 Changed(typeof(Invoice), EntityEventType.Updated, invoice);
                 server.Push(new UserBalanceEventArgs { UserId = invoice.UserId, Balance = Balance(invoice.UserId) });
                 return null;
             });
-            On(ManagerToServiceOpType.InvoiceRefundGet, (manager, args) => Get<Invoice>((int)args[0]).Voids.Select(x => new RefundDTO()).ToList());
+            On(ManagerToServiceOpType.InvoiceRefundGet, (manager, args) => refunds.TryGetValue(Get<Invoice>((int)args[0]).Id, out var made) ? made : new List<RefundDTO>());
 
             On(ManagerToServiceOpType.DepositAdd, (manager, args) =>
             {
@@ -149,11 +202,10 @@ namespace Welvinex.Server.StandIn
                 return (filter.Take.HasValue ? found.Take(filter.Take.Value) : found).Select(DepositInfo).ToList();
             });
 
-            // Points are awarded by time and sales the stand-in does not bill, so every balance is zero.
             On(ManagerToServiceOpType.PointsBalanceGet, (manager, args) =>
             {
                 var users = args.Length > 0 ? new[] { Get<UserMember>((int)args[0]) } : All<UserMember>();
-                var balances = users.ToDictionary(user => user.Id, user => 0);
+                var balances = users.ToDictionary(user => user.Id, user => PointsBalance(user.Id));
                 return args.Length > 0 ? balances.Values.Single() : (object)balances;
             });
 
@@ -161,9 +213,9 @@ namespace Welvinex.Server.StandIn
                 ? (int)StockOf(productId)
                 : (object)Where(All<StockTransaction>().GroupBy(x => x.ProductId).Select(x => x.Last()), (IEnumerable<Filter>)args[0]).ToList());
             On(ManagerToServiceOpType.StockGetLogical, (manager, args) => (decimal?)StockOf((int)args[0]));
-            On(ManagerToServiceOpType.StockAdd, (manager, args) => SetStock((int)args[0], StockOf((int)args[0]) + (decimal)args[1]));
-            On(ManagerToServiceOpType.StockRemove, (manager, args) => SetStock((int)args[0], StockOf((int)args[0]) - (decimal)args[1]));
-            On(ManagerToServiceOpType.StockSet, (manager, args) => SetStock((int)args[0], (decimal)args[1]));
+            On(ManagerToServiceOpType.StockAdd, (manager, args) => SetStock(manager, (int)args[0], StockOf((int)args[0]) + (decimal)args[1], StockTransactionType.Add));
+            On(ManagerToServiceOpType.StockRemove, (manager, args) => SetStock(manager, (int)args[0], StockOf((int)args[0]) - (decimal)args[1], StockTransactionType.Remove));
+            On(ManagerToServiceOpType.StockSet, (manager, args) => SetStock(manager, (int)args[0], (decimal)args[1], StockTransactionType.Set));
 
             On(ManagerToServiceOpType.SettingGet, (manager, args) =>
             {
@@ -197,27 +249,156 @@ namespace Welvinex.Server.StandIn
         #region Functions
 
         /// <summary>
-        /// Makes an invoice of the order, in the active shift of the Manager's register, paid with the payments.
+        /// Stores the order and makes its invoice in the active shift of the Manager's register: a line for each order line
+        /// priced with the product's taxes (prices include tax) and points; the stock it sells is taken and the payments
+        /// are added. Refused when the stock, the user's points or deposits do not cover it.
         /// </summary>
-        private Invoice AddInvoice(ServerDispatcher manager, int userId, ProductOrder order, IEnumerable<Payment> payments)
+        private Invoice InvoiceOrder(ServerDispatcher manager, ProductOrder order, IEnumerable<Payment> payments, bool isNew)
         {
+            var lines = order.OrderLines.Where(x => !x.IsDeleted).ToList();
+            var sold = new Dictionary<int, decimal>();
+            foreach (var line in lines)
+            {
+                var product = ProductOf(line);
+                if (product == null)
+                {
+                    continue;
+                }
+
+                foreach (var need in StockNeeds(product, line.Quantity))
+                {
+                    sold[need.Key] = (sold.TryGetValue(need.Key, out var amount) ? amount : 0) + need.Value;
+                }
+            }
+
+            var missing = sold.FirstOrDefault(x => StockOf(x.Key) < x.Value);
+            if (missing.Value > 0)
+            {
+                throw new InvalidOperationException($"The order exceeds the stock of {Get<ProductBase>(missing.Key).Name}.");
+            }
+
+            var points = lines.Where(x => x.PayType == OrderLinePayType.Points).Sum(x => x.UnitPointsPrice * (int)x.Quantity);
+            if (points > 0 && points > PointsBalance(order.UserId))
+            {
+                throw new InvalidOperationException("The user's points do not cover the order.");
+            }
+
+            CheckDeposits(order.UserId, payments);
+            if (isNew)
+            {
+                GenericAdd(typeof(ProductOrder), order, false, false);
+            }
+
             var register = CurrentRegister(manager);
             var invoice = new Invoice
             {
-                UserId = userId,
+                UserId = order.UserId,
                 ProductOrder = order,
                 CreatedById = manager.Operator.Id,
                 RegisterId = register?.Id,
+                Register = register,
                 Shift = register == null ? null : ActiveShift(x => x.RegisterId == register.Id)?.Entity,
-                Total = payments.Sum(x => x.Amount),
             };
+            foreach (var line in lines)
+            {
+                var product = ProductOf(line);
+                var byPoints = line.PayType == OrderLinePayType.Points;
+                var invoiceLine = line is ProductOLTime ? new InvoiceLineTime() : line is ProductOLTimeFixed ? new InvoiceLineTimeFixed() : new InvoiceLineExtended();
+                invoiceLine.Id = ++lastId;
+                invoiceLine.ProductName = product?.Name ?? line.ProductName;
+                invoiceLine.Quantity = line.Quantity;
+                invoiceLine.UnitPrice = line.UnitPrice;
+                invoiceLine.TaxRate = product?.Taxes.Where(x => x.IsEnabled).Sum(x => Find<Tax>(x.TaxId)?.Value ?? 0) ?? line.TaxRate;
+                invoiceLine.Total = byPoints ? 0 : decimal.Round(line.UnitPrice * line.Quantity, 2);
+                invoiceLine.PointsTotal = byPoints ? line.UnitPointsPrice * (int)line.Quantity : 0;
+                invoiceLine.PointsAward = !byPoints && product?.Points != null ? product.Points.Value * (int)line.Quantity : 0;
+                invoice.InvoiceLines.Add(invoiceLine);
+                line.Id = line.Id == 0 ? ++lastId : line.Id;
+                line.ProductOrderId = order.Id;
+            }
+
+            invoice.Total = invoice.InvoiceLines.Sum(x => x.Total);
+            invoice.TaxTotal = invoice.InvoiceLines.Sum(x => x.Total - decimal.Round(x.Total / (1 + x.TaxRate / 100), 2));
+            invoice.SubTotal = invoice.Total - invoice.TaxTotal;
             Add(typeof(Invoice), invoice);
-            AddPayments(invoice, payments);
+            foreach (var item in sold)
+            {
+                var product = lines.Select(ProductOf).FirstOrDefault(x => x != null && x.Id != item.Key && x.StockProductId == item.Key && x.StockOptions.HasFlag(StockOptionType.UsesStockProduct));
+                SetStock(manager, item.Key, StockOf(item.Key) - item.Value, StockTransactionType.Sale, product);
+            }
+
+            invoiceStock[invoice.Id] = sold;
+            Changed(typeof(Invoice), EntityEventType.Added, invoice);
+            AddPayments(manager, invoice, payments);
+            server.Push(new UserBalanceEventArgs { UserId = invoice.UserId, Balance = Balance(invoice.UserId) });
             return invoice;
+        }
+
+        private ProductBase ProductOf(ProductOL line)
+        {
+            return line is ProductOLProduct product ? Find<ProductBase>(product.ProductId) : line is ProductOLTime time ? Find<ProductBase>(time.ProductTimeId) : null;
+        }
+
+        /// <summary>
+        /// The stock a sale of the product takes, by the product whose stock it is: the product's own, the product it takes
+        /// its stock from, or for a bundle without stock of its own the stock of its bundled products.
+        /// </summary>
+        private Dictionary<int, decimal> StockNeeds(ProductBase product, decimal quantity)
+        {
+            var needs = new Dictionary<int, decimal>();
+            if (product is ProductBundle bundle && !bundle.BundleStockOptions.HasFlag(BundleStockOptionType.IsBundleStockControlled))
+            {
+                foreach (var bundled in bundle.BundledProducts.Select(x => new { Product = Find<ProductBase>(x.ProductId), x.Quantity }).Where(x => x.Product != null))
+                {
+                    foreach (var need in StockNeeds(bundled.Product, quantity * bundled.Quantity))
+                    {
+                        needs[need.Key] = (needs.TryGetValue(need.Key, out var amount) ? amount : 0) + need.Value;
+                    }
+                }
+            }
+            else if (product.StockOptions.HasFlag(StockOptionType.IsStockControlled))
+            {
+                var usesStockProduct = product.StockOptions.HasFlag(StockOptionType.UsesStockProduct) && product.StockProductId.HasValue;
+                needs[usesStockProduct ? product.StockProductId.Value : product.Id] = quantity * (usesStockProduct ? product.StockProductAmount : 1);
+            }
+
+            return needs;
+        }
+
+        /// <summary>
+        /// The user's points: those awarded by the lines paid with money of the invoices not voided, less those paid, unless
+        /// given back when the invoice was voided.
+        /// </summary>
+        private int PointsBalance(int userId)
+        {
+            return All<Invoice>().Where(x => x.UserId == userId).Sum(invoice =>
+                (invoice.IsVoided ? 0 : invoice.InvoiceLines.Sum(x => x.PointsAward))
+                - (!invoice.IsVoided || pointsNotRefunded.Contains(invoice.Id) ? invoice.InvoiceLines.Sum(x => x.PointsTotal) : 0));
+        }
+
+        /// <summary>
+        /// Refuses payments from the user's deposits that the deposits do not cover.
+        /// </summary>
+        private void CheckDeposits(int userId, IEnumerable<Payment> payments)
+        {
+            if (payments.Where(x => x.PaymentMethodId == (int)PaymentMethodType.Deposit).Sum(x => x.Amount) > DepositBalance(userId))
+            {
+                throw new DepositException("The deposit balance is lower than the amount paid.");
+            }
         }
 
         private List<InvoicePayment> AddPayments(Invoice invoice, IEnumerable<Payment> payments)
         {
+            return AddPayments(null, invoice, payments);
+        }
+
+        /// <summary>
+        /// Adds the payments to the invoice; those paid from the deposits are charged to them. The open order of the invoice
+        /// learns what is left to pay.
+        /// </summary>
+        private List<InvoicePayment> AddPayments(ServerDispatcher manager, Invoice invoice, IEnumerable<Payment> payments)
+        {
+            CheckDeposits(invoice.UserId, payments);
             var added = payments.Select(payment => (InvoicePayment)Add(typeof(InvoicePayment), new InvoicePayment
             {
                 InvoiceId = invoice.Id,
@@ -225,8 +406,20 @@ namespace Welvinex.Server.StandIn
                 Payment = (Payment)Add(typeof(Payment), payment),
             })).ToList();
             added.ForEach(x => invoice.InvoicePayments.Add(x));
+            foreach (var payment in added.Where(x => x.Payment.PaymentMethodId == (int)PaymentMethodType.Deposit && x.Amount > 0))
+            {
+                AddDepositTransaction(manager, invoice.UserId, DepositTransactionType.Charge, payment.Amount);
+            }
+
             invoice.Status = Outstanding(invoice) > 0 ? InvoiceStatus.UnPaid : InvoiceStatus.Paid;
             Changed(typeof(Invoice), EntityEventType.Updated, invoice);
+            foreach (var info in orders.Values.Where(x => x.InvoiceId == invoice.Id && x.Status != OrderStatus.COMPLETED))
+            {
+                info.Outstanding = Outstanding(invoice);
+                info.InvoiceStatus = invoice.Status;
+                server.Push(new OrderInvoicePaymentEventArgs { OrderId = info.ProductOrderId, Outstanding = info.Outstanding });
+            }
+
             return added;
         }
 
@@ -249,8 +442,8 @@ namespace Welvinex.Server.StandIn
 
         private DepositTransaction AddDepositTransaction(ServerDispatcher manager, int userId, DepositTransactionType type, decimal amount)
         {
-            var balance = DepositBalance(Get<UserMember>(userId).Id) + (type == DepositTransactionType.Deposit ? amount : -amount);
-            var transaction = new DepositTransaction { UserId = userId, Type = type, Amount = amount, Balance = balance, CreatedById = manager.Operator.Id };
+            var balance = DepositBalance(Get<UserMember>(userId).Id) + (IsCredit(type) ? amount : -amount);
+            var transaction = new DepositTransaction { UserId = userId, Type = type, Amount = amount, Balance = balance, CreatedById = manager?.Operator.Id };
             Add(typeof(DepositTransaction), transaction);
             server.Push(new UserBalanceEventArgs { UserId = userId, Balance = Balance(userId) });
             return transaction;
@@ -259,7 +452,15 @@ namespace Welvinex.Server.StandIn
         private decimal DepositBalance(int userId)
         {
             return All<DepositTransaction>().Where(x => x.UserId == userId)
-                .Sum(x => x.Type == DepositTransactionType.Deposit || x.Type == DepositTransactionType.Credit || x.Type == DepositTransactionType.Recharge || x.Type == DepositTransactionType.Opening ? x.Amount : -x.Amount);
+                .Sum(x => IsCredit(x.Type) ? x.Amount : -x.Amount);
+        }
+
+        /// <summary>
+        /// Gets a value indicating whether a transaction of the type raises the deposits.
+        /// </summary>
+        private static bool IsCredit(DepositTransactionType type)
+        {
+            return type == DepositTransactionType.Deposit || type == DepositTransactionType.Credit;
         }
 
         private DepositTransactionInfo DepositInfo(DepositTransaction transaction)
@@ -271,7 +472,7 @@ namespace Welvinex.Server.StandIn
                 Username = Find<UserMember>(transaction.UserId)?.Username,
                 Type = transaction.Type,
                 Amount = transaction.Amount,
-                PreviousBalance = transaction.Balance - (transaction.Type == DepositTransactionType.Deposit ? transaction.Amount : -transaction.Amount),
+                PreviousBalance = transaction.Balance - (IsCredit(transaction.Type) ? transaction.Amount : -transaction.Amount),
                 CurrentBalance = transaction.Balance,
                 CurrentTransactionId = transaction.Id,
                 CurrentTransactionType = transaction.Type,
@@ -289,12 +490,64 @@ namespace Welvinex.Server.StandIn
             return stock.TryGetValue(Get<ProductBase>(productId).Id, out var amount) ? amount : 0;
         }
 
-        private StockTransaction SetStock(int productId, decimal amount)
+        /// <summary>
+        /// Sets the product's stock and records the change; a sale of a product that takes its stock from this one records
+        /// the change in the sold product's units too.
+        /// </summary>
+        private StockTransaction SetStock(ServerDispatcher manager, int productId, decimal amount, StockTransactionType type, ProductBase soldProduct = null)
         {
+            var transaction = new StockTransaction { ProductId = productId, Type = type, Amount = Math.Abs(amount - StockOf(productId)), OnHand = amount, CreatedById = manager?.Operator.Id };
+            if (soldProduct != null && soldProduct.StockProductAmount > 0)
+            {
+                transaction.SourceProductId = soldProduct.Id;
+                transaction.SourceProductAmount = transaction.Amount / soldProduct.StockProductAmount;
+                transaction.SourceProductOnHand = amount / soldProduct.StockProductAmount;
+            }
+
             stock[productId] = amount;
-            var transaction = (StockTransaction)Add(typeof(StockTransaction), new StockTransaction { ProductId = productId });
+            Add(typeof(StockTransaction), transaction);
             Changed(typeof(StockTransaction), EntityEventType.Added, transaction);
             return transaction;
+        }
+
+        /// <summary>
+        /// Places an order from the client PC of a host, as a user does there: the order waits to be accepted by an operator.
+        /// </summary>
+        public ProductOrderInfo PlaceOrder(int hostId, ProductOrder order, int? preferedPaymentMethodId = null, string userNote = null)
+        {
+            lock (this)
+            {
+                GenericAdd(typeof(ProductOrder), order, false, false);
+                foreach (var line in order.OrderLines)
+                {
+                    line.Id = ++lastId;
+                    line.ProductOrderId = order.Id;
+                }
+
+                var total = order.OrderLines.Where(x => x.PayType != OrderLinePayType.Points).Sum(x => decimal.Round(x.UnitPrice * x.Quantity, 2));
+                var info = orders[order.Id] = new ProductOrderInfo
+                {
+                    ProductOrderId = order.Id,
+                    UserId = Get<UserMember>(order.UserId).Id,
+                    OrderHostId = hostId,
+                    CreatedTime = DateTime.Now,
+                    Status = OrderStatus.RESERVED,
+                    UserNote = userNote,
+                    PreferedPaymentMethodId = preferedPaymentMethodId,
+                    Total = total,
+                    Outstanding = total,
+                    Products = order.OrderLines.Select(x => new ProductOrderLineInfo
+                    {
+                        OrderLineId = x.Id,
+                        Name = ProductOf(x)?.Name ?? x.ProductName,
+                        Type = x is ProductOLTime ? ProductType.Time : ProductType.Product,
+                        PayType = x.PayType,
+                        Quantity = x.Quantity,
+                    }).ToList(),
+                };
+                server.Push(new OrderStatusChangeEventArgs { OrderId = order.Id, NewStatus = OrderStatus.RESERVED });
+                return info;
+            }
         }
 
         #endregion

@@ -3,7 +3,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
+using Microsoft.PointOfService;
 using ServerService;
+using SharedLib;
 using SharedLib.Commands;
 using Welvinex.DAL;
 using Welvinex.DAL.Entities;
@@ -29,6 +31,8 @@ namespace Welvinex.Server.StandIn
             public decimal StartCash { get; set; }
             public DateTime ShiftStart { get; set; }
             public DateTime? ShiftEnd { get; set; }
+            public DateTime CreatedTime => ShiftStart;
+            public DateTime? EndTime => ShiftEnd;
             public int? EndedById { get; set; }
             public List<ShiftCount> Counts { get; set; } = new List<ShiftCount>();
         }
@@ -48,6 +52,7 @@ namespace Welvinex.Server.StandIn
             {
                 RegisterId = CurrentRegister(manager)?.Id ?? 0,
                 ShiftId = RegisterShift(manager)?.ShiftId,
+                CreatedById = manager.Operator.Id,
                 Type = (RegisterTransactionType)args[0],
                 Amount = (decimal)args[1],
                 Note = args[2] as string,
@@ -86,6 +91,7 @@ namespace Welvinex.Server.StandIn
                 record.ShiftEnd = DateTime.Now;
                 record.EndedById = manager.Operator.Id;
                 record.Counts = ((IEnumerable<ShiftCount>)args[1]).ToList();
+                record.Counts.ForEach(x => x.PaymentMethodName = x.PaymentMethodName ?? Find<PaymentMethod>(x.PaymentMethodId)?.Name);
                 Changed(typeof(Shift), EntityEventType.Updated, record.Entity);
                 return null;
             });
@@ -112,48 +118,7 @@ namespace Welvinex.Server.StandIn
                 return report;
             }).ToList());
 
-            On(ManagerToServiceOpType.SaleReportGet, (manager, args) =>
-            {
-                var invoices = InvoicesIn(Arg<DateTime?>(args, 0), Arg<DateTime?>(args, 1))
-                    .Where(x => (Arg<int?>(args, 2) == null || x.CreatedById == Arg<int?>(args, 2)) && (Arg<int?>(args, 3) == null || x.RegisterId == Arg<int?>(args, 3)))
-                    .Where(x => !x.IsVoided)
-                    .SelectMany(x => x.InvoiceLines)
-                    .ToList();
-                var products = ReportItems(invoices.Where(x => !(x is InvoiceLineTime) && !(x is InvoiceLineTimeFixed)));
-                var fixedTime = ReportItems(invoices.OfType<InvoiceLineTimeFixed>().Where(x => !x.IsDeleted));
-                var deletedTime = ReportItems(invoices.OfType<InvoiceLineExtended>().Where(x => (x is InvoiceLineTime || x is InvoiceLineTimeFixed) && x.IsDeleted));
-                return new SaleReport
-                {
-                    Products = products,
-                    ProductTotal = products.Sum(x => x.Total),
-                    FixedTime = fixedTime,
-                    TimeTotal = fixedTime.Sum(x => x.Total),
-                    DeletedTimeProducts = deletedTime,
-                    DeletedTimeTotal = deletedTime.Sum(x => x.Total),
-                };
-            });
-            On(ManagerToServiceOpType.SaleSummaryReportGet, (manager, args) =>
-            {
-                var invoices = InvoicesIn(Arg<DateTime?>(args, 0), Arg<DateTime?>(args, 1)).ToList();
-                var valid = invoices.Where(x => !x.IsVoided).ToList();
-                var deposits = All<DepositPayment>().Where(x => InPeriod(Find<DepositTransaction>(x.DepositTransactionId)?.CreatedTime, Arg<DateTime?>(args, 0), Arg<DateTime?>(args, 1))).Sum(x => x.Amount);
-                var paid = valid.Sum(x => x.InvoicePayments.Sum(p => p.Amount));
-                return new SaleSummaryReport
-                {
-                    InvoiceCount = valid.Count,
-                    Invoiced = valid.Sum(x => x.Total),
-                    Total = valid.Sum(x => x.Total),
-                    InvoicePaymentTotal = paid,
-                    DepositPaymentTotal = deposits,
-                    Outstanding = valid.Sum(Outstanding),
-                    Proceeds = paid + deposits,
-                    VoidedInvoicesCount = invoices.Count - valid.Count,
-                    VoidedInvocesTotal = invoices.Where(x => x.IsVoided).Sum(x => x.Total),
-                };
-            });
-
-            // No fiscal printer is attached to the stand-in.
-            On(ManagerToServiceOpType.PrintXReport, (manager, args) => throw new FiscalPrinterException("No fiscal printer is attached."));
+            On(ManagerToServiceOpType.PrintXReport, (manager, args) => PrintXReport(manager));
             On(ManagerToServiceOpType.PrintZReport, (manager, args) => throw new FiscalPrinterException("No fiscal printer is attached."));
         }
 
@@ -241,11 +206,44 @@ namespace Welvinex.Server.StandIn
             summary.StartCash = record.StartCash;
             summary.PayIns = transactions.Where(x => x.Type == RegisterTransactionType.PayIn).Sum(x => x.Amount);
             summary.PayOuts = transactions.Where(x => x.Type == RegisterTransactionType.PayOut).Sum(x => x.Amount);
-            summary.Payments = ByMethod(invoices.Where(x => !x.IsVoided).SelectMany(x => x.InvoicePayments).Select(x => (x.Payment.PaymentMethodId, x.Amount)));
+            var depositPayments = All<DepositPayment>().Where(x => depositTransactions.Any(t => t.Id == x.DepositTransactionId)).Select(x => (x.PaymentMethodId, x.Amount)).ToList();
+            summary.Payments = ByMethod(invoices.Where(x => !x.IsVoided).SelectMany(x => x.InvoicePayments).Select(x => (x.Payment.PaymentMethodId, x.Amount)).Concat(depositPayments));
             summary.Refunds = ByMethod(invoices.Where(x => x.IsVoided).SelectMany(x => x.InvoicePayments).Select(x => (x.Payment.PaymentMethodId, x.Amount)));
-            summary.DepositPayments = ByMethod(All<DepositPayment>().Where(x => depositTransactions.Any(t => t.Id == x.DepositTransactionId)).Select(x => (x.PaymentMethodId, x.Amount)));
+            summary.DepositPayments = ByMethod(depositPayments);
             summary.Withdrawals = ByMethod(depositTransactions.Where(x => withdrawalMethods.ContainsKey(x.Id)).Select(x => (withdrawalMethods[x.Id], x.Amount)));
             return summary;
+        }
+
+        /// <summary>
+        /// Prints the X report, the money of the register's active shift so far, on the first POS printer of the stand-in's
+        /// device settings; without a printer it is refused as the fiscal printer's error.
+        /// </summary>
+        private object PrintXReport(ServerDispatcher manager)
+        {
+            var record = RegisterShift(manager) ?? throw new ShiftException(ShiftExceptionErrorCode.NoActiveShift);
+            var explorer = new PosExplorer();
+            var device = explorer.GetDevices().FirstOrDefault(x => x.Type == "PosPrinter") ?? throw new FiscalPrinterException("No printer is attached.");
+            var printer = (PosPrinter)explorer.CreateInstance(device);
+            var summary = Summary(record, new ShiftSummaryReport());
+            printer.Open();
+            printer.Claim(1000);
+            printer.DeviceEnabled = true;
+            try
+            {
+                printer.PrintNormal(PrinterStation.Receipt, $"X REPORT {Find<Register>(record.RegisterId)?.Name} #{record.ShiftId} {DateTime.Now:g}\n");
+                printer.PrintNormal(PrinterStation.Receipt, $"START CASH {summary.StartCash:F2}\nPAY IN {summary.PayIns:F2}\nPAY OUT {summary.PayOuts:F2}\n");
+                foreach (var payment in summary.Payments)
+                {
+                    printer.PrintNormal(PrinterStation.Receipt, $"{Find<PaymentMethod>(payment.Key)?.Name ?? ((PaymentMethodType)payment.Key).ToString()} {payment.Value.Amount:F2}\n");
+                }
+            }
+            finally
+            {
+                printer.Release();
+                printer.Close();
+            }
+
+            return null;
         }
 
         private static IDictionary<int, PaymentSummary> ByMethod(IEnumerable<(int Method, decimal Amount)> amounts)
@@ -261,11 +259,6 @@ namespace Welvinex.Server.StandIn
         private static bool InPeriod(DateTime? time, DateTime? start, DateTime? end)
         {
             return time.HasValue && (start == null || time >= start) && (end == null || time <= end);
-        }
-
-        private static List<SaleReportItem> ReportItems(IEnumerable<InvoiceLine> lines)
-        {
-            return lines.GroupBy(x => x.ProductName).Select(x => new SaleReportItem { ProductName = x.Key, Quantity = x.Sum(l => l.Quantity), Total = x.Sum(l => l.Total) }).ToList();
         }
 
         #endregion

@@ -45,7 +45,6 @@ namespace Welvinex.Server.StandIn
         #region Fields
         private readonly List<SessionRecord> sessions = new List<SessionRecord>();
         private readonly Dictionary<int, byte[]> pictures = new Dictionary<int, byte[]>();
-        private readonly Dictionary<int, string> smartCards = new Dictionary<int, string>();
 
         /// <summary>
         /// The salted password hashes of the users, kept apart from the entities sent to the Managers.
@@ -57,7 +56,29 @@ namespace Welvinex.Server.StandIn
 
         private void AddUserHandlers()
         {
-            On(ManagerToServiceOpType.UserCreate, (manager, args) => AddUser((UserMember)args[0]));
+            On(ManagerToServiceOpType.UserCreate, (manager, args) => AddUser(CheckUserName((UserMember)args[0])));
+            On(ManagerToServiceOpType.UserUpdate, (manager, args) =>
+            {
+                var profile = CheckUserName((UserMember)args[0]);
+                ChangeUser(profile.Id, user =>
+                {
+                    user.Username = profile.Username;
+                    user.UserGroupId = profile.UserGroupId;
+                    user.FirstName = profile.FirstName;
+                    user.LastName = profile.LastName;
+                    user.Email = profile.Email;
+                    user.Phone = profile.Phone;
+                    user.MobilePhone = profile.MobilePhone;
+                    user.Address = profile.Address;
+                    user.City = profile.City;
+                    user.Country = profile.Country;
+                    user.PostCode = profile.PostCode;
+                    user.Sex = profile.Sex;
+                    user.BirthDate = profile.BirthDate;
+                    user.Identification = profile.Identification;
+                }, UserChangeType.InfoResset);
+                return Get<UserMember>(profile.Id);
+            });
             On(ManagerToServiceOpType.UserDelete, (manager, args) => ChangeUser((int)args[0], user => user.IsDeleted = true, UserChangeType.Deleted));
             On(ManagerToServiceOpType.UserUndelete, (manager, args) => ChangeUser((int)args[0], user => user.IsDeleted = false, UserChangeType.Undeleted));
             On(ManagerToServiceOpType.UserRemove, (manager, args) =>
@@ -98,12 +119,12 @@ namespace Welvinex.Server.StandIn
             On(ManagerToServiceOpType.UserSmartCardUIDSet, (manager, args) =>
             {
                 var uid = args[1] as string;
-                foreach (var owner in smartCards.Where(x => uid != null && x.Value == uid).Select(x => x.Key).ToList())
+                foreach (var owner in All<UserMember>().Where(x => uid != null && x.SmartCardUID == uid))
                 {
-                    smartCards.Remove(owner);
+                    owner.SmartCardUID = null;
                 }
 
-                smartCards[Get<UserMember>((int)args[0]).Id] = uid;
+                Get<UserMember>((int)args[0]).SmartCardUID = uid;
                 server.Push(new UserSmartCardChangedEventArgs { UserId = (int)args[0], Type = UserChangeType.SmartCardAssigned, SmartCardUID = uid });
                 return null;
             });
@@ -118,6 +139,23 @@ namespace Welvinex.Server.StandIn
                 Get<UserMember>((int)args[0]).IsNegativeBalanceAllowed = (bool)args[1];
                 server.Push(new UserEnableNegativeBalanceEventArgs { UserId = (int)args[0], Type = UserChangeType.NegativeBalanceEnabled, Enabled = (bool)args[1] });
                 return args[1];
+            });
+            On(ManagerToServiceOpType.UserNoteAdd, (manager, args) =>
+            {
+                var note = (UserNote)args[0];
+                Get<UserMember>(note.UserId);
+                note.CreatedTime = DateTime.Now;
+                note.CreatedById = manager.Operator?.Id;
+                return GenericAdd(typeof(UserNote), note, false, false);
+            });
+            On(ManagerToServiceOpType.UserNoteUpdate, (manager, args) =>
+            {
+                var note = (UserNote)args[0];
+                var stored = Get<UserNote>(note.Id);
+                note.CreatedTime = stored.CreatedTime;
+                note.CreatedById = stored.CreatedById;
+                note.ModifiedById = manager.Operator?.Id;
+                return GenericUpdate(typeof(UserNote), note);
             });
             On(ManagerToServiceOpType.UserNoteGet, (manager, args) => args[0] is int userId
                 ? All<UserNote>().Where(note => note.UserId == userId).ToList()
@@ -218,8 +256,27 @@ namespace Welvinex.Server.StandIn
             credentials[userId] = password == null ? null : new UserCredential { Salt = salt, Password = PasswordHasher.GetHashedPassword(password, salt) };
         }
 
+        /// <summary>
+        /// Refuses a user without a user name or with the name of another user.
+        /// </summary>
+        private UserMember CheckUserName(UserMember user)
+        {
+            if (string.IsNullOrWhiteSpace(user.Username))
+            {
+                throw new ArgumentException("The user name is empty.");
+            }
+
+            if (All<UserMember>().Any(x => x.Id != user.Id && string.Equals(x.Username, user.Username, StringComparison.OrdinalIgnoreCase)))
+            {
+                throw new ArgumentException($"The user name {user.Username} is used.");
+            }
+
+            return user;
+        }
+
         private UserMember AddUser(UserMember user)
         {
+            user.CreatedTime = DateTime.Now;
             GenericAdd(typeof(UserMember), user, false, false);
             server.Push(new UserProfileEventArgs { UserId = user.Id, Type = UserChangeType.Created, UserProfile = user });
             return user;
@@ -256,7 +313,11 @@ namespace Welvinex.Server.StandIn
         /// </summary>
         private LoginResult Login(int userId, int hostId, int? slot)
         {
-            Get<UserMember>(userId);
+            if (Get<UserMember>(userId).IsDisabled)
+            {
+                throw new InvalidOperationException("The user is disabled.");
+            }
+
             var host = Get<Host>(hostId);
             if (host.State.HasFlag(HostState.OutOfOrder))
             {
@@ -273,6 +334,7 @@ namespace Welvinex.Server.StandIn
             sessions.Add(session);
             server.Push(new UserStateChangeEventArgs { UserId = userId, HostId = hostId, NewState = LoginState.LoggedIn },
                 new UserSessionChangedEventArgs { UserId = userId, HostId = hostId, Slot = session.Slot, State = SessionState.Active });
+            LeaveWaitingLines(userId);
             return LoginResult.Success;
         }
 
@@ -296,7 +358,7 @@ namespace Welvinex.Server.StandIn
         {
             var deposits = DepositBalance(userId);
             var onInvoices = All<Invoice>().Where(x => x.UserId == userId).Sum(Outstanding);
-            return new UserBalance { Deposits = deposits, OnInvoices = onInvoices, Balance = deposits - onInvoices };
+            return new UserBalance { Deposits = deposits, OnInvoices = onInvoices, Balance = deposits - onInvoices, Points = PointsBalance(userId) };
         }
 
         #endregion

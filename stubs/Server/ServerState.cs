@@ -59,7 +59,13 @@ namespace Welvinex.Server.StandIn
 
             foreach (var account in operators)
             {
-                SetPassword(IdOf(Add(typeof(UserOperator), new UserOperator { Username = account.Username })), account.Password);
+                var user = new UserOperator { Username = account.Username };
+                foreach (var permission in account.Permissions.Select(x => x.Split(':')))
+                {
+                    user.Permissions.Add(new UserPermission { Type = permission[0], Value = permission[1] });
+                }
+
+                SetPassword(IdOf(Add(typeof(UserOperator), user)), account.Password);
             }
 
             AddHostHandlers();
@@ -67,6 +73,11 @@ namespace Welvinex.Server.StandIn
             AddSaleHandlers();
             AddShiftHandlers();
             AddOtherHandlers();
+            AddReservationHandlers();
+            AddAssetHandlers();
+            AddAppHandlers();
+            AddConfigurationHandlers();
+            AddReportHandlers();
 
             foreach (ManagerToServiceOpType type in Enum.GetValues(typeof(ManagerToServiceOpType)))
             {
@@ -94,7 +105,15 @@ namespace Welvinex.Server.StandIn
         /// </summary>
         public object Run(ManagerToServiceOpType type, ServerDispatcher manager, object[] args)
         {
-            return handlers[type](manager, args);
+            try
+            {
+                return handlers[type](manager, args);
+            }
+            catch (Exception ex)
+            {
+                Record(LogCategories.Operation, SharedLib.EventTypes.Warning, $"{type} of {manager.Operator?.Username} refused: {ex.Message}");
+                throw;
+            }
         }
 
         /// <summary>
@@ -104,7 +123,9 @@ namespace Welvinex.Server.StandIn
         {
             var user = All<UserOperator>().FirstOrDefault(x => string.Equals(x.Username, username, StringComparison.OrdinalIgnoreCase));
             var credential = user == null ? null : credentials.TryGetValue(user.Id, out var stored) ? stored : null;
-            return credential != null && PasswordHasher.IsValidPassword(password, credential.Salt, credential.Password) ? user : null;
+            var valid = credential != null && PasswordHasher.IsValidPassword(password, credential.Salt, credential.Password);
+            Record(LogCategories.Authentication, valid ? SharedLib.EventTypes.Information : SharedLib.EventTypes.Warning, valid ? $"{username} logged in." : $"Log in of {username} refused.");
+            return valid ? user : null;
         }
 
         private void On(ManagerToServiceOpType type, Handler handler)
@@ -189,6 +210,7 @@ namespace Welvinex.Server.StandIn
         {
             if (typeof(EntityBase).IsAssignableFrom(type))
             {
+                Record(LogCategories.General, SharedLib.EventTypes.Information, $"{type.Name} {eventType}.");
                 var removed = eventType == EntityEventType.Removed ? items : new object[0];
                 var added = eventType == EntityEventType.Removed ? new object[0] : items;
                 server.Push((EventArgs)Activator.CreateInstance(typeof(EntityEventArgs<>).MakeGenericType(type), eventType, ListOf(type, added), ListOf(type, removed)));

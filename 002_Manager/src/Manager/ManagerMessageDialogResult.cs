@@ -7,6 +7,9 @@ namespace Manager
     {
         Negative = 0,
         Affirmative = 1,
-        Ok = 1
+        Affermative = 1,
+        Ok = 1,
+        Yes = 1,
+        Left = 1
     }
 }

@@ -18,5 +18,15 @@ namespace Manager
             var text = string.IsNullOrWhiteSpace(ex.Message) ? null : localizationService.Loc(ex.Message);
             return messageService.ShowErrorMessageAsync(string.IsNullOrEmpty(text) ? ex.Message : text);
         }
+
+        /// <summary>
+        /// Shows the server's refusal of a deposit operation: the resource string its message names, else the message itself.
+        /// </summary>
+        public static Task<ManagerMessageDialogResult> ShowDepositError(ManagerMetroMessageServiceBase messageService,
+            LocalizationService localizationService, DepositException ex)
+        {
+            var text = string.IsNullOrWhiteSpace(ex.Message) ? null : localizationService.Loc(ex.Message);
+            return messageService.ShowErrorMessageAsync(string.IsNullOrEmpty(text) ? ex.Message : text);
+        }
     }
 }

@@ -1,4 +1,5 @@
 using Welvinex.DAL.Entities;
+using CoreLib;
 using Manager.Controls;
 using Manager.Services;
 using Manager.ViewModels;

@@ -149,6 +149,7 @@ namespace ServerService
         public int Id { get; set; }
         public int RegisterId { get; set; }
         public int? ShiftId { get; set; }
+        public int? CreatedById { get; set; }
         public RegisterTransactionType Type { get; set; }
         public decimal Amount { get; set; }
         public string Note { get; set; }
@@ -250,7 +251,7 @@ namespace ServerService
         public int Number { get; set; }
         public string Tag { get; set; }
         public bool IsEnabled { get; set; }
-        public int UsedById { get; set; }
+        public int? UsedById { get; set; }
     }
 
     /// <summary>
@@ -308,6 +309,12 @@ namespace ServerService
     [Serializable]
     public class AppStat
     {
+        public DateTime StartTime { get; set; }
+
+        /// <summary>
+        /// Gets or sets the seconds the application ran.
+        /// </summary>
+        public int Span { get; set; }
     }
 
     /// <summary>

@@ -10,6 +10,7 @@ namespace ServerService
     [Serializable]
     public class LogChangeEventArgs : EventArgs
     {
+        public Log Log { get; set; }
     }
 
     /// <summary>
@@ -27,6 +28,7 @@ namespace ServerService
     public class LicenseReservationEventArgs : EventArgs
     {
         public bool Released { get; set; }
+        public IntegrationLib.ILicenseReservation Reservation { get; set; }
     }
 
     /// <summary>

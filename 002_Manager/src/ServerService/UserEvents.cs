@@ -118,7 +118,7 @@ namespace ServerService
         BillingOptionsChanged,
         PictureChanged,
         UserPictureChanged = PictureChanged,
-        UserStateChanged,
+        UserStateChanged = Enabled,
     }
 
     /// <summary>

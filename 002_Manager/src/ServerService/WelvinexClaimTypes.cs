@@ -71,6 +71,15 @@ namespace ServerService
         [ClaimDescription("User", "AccessStats", GroupKey = "PERMISSION_GROUP_USER", NameKey = "PERMISSION_ACTION_USER_ACCESS_STATS", IsAssignable = true)]
         UserStatsGeneral,
 
+        [ClaimDescription("User", "ChangeUsername", GroupKey = "PERMISSION_GROUP_USER", NameKey = "PERMISSION_ACTION_USER_CHANGE_USERNAME", IsAssignable = true)]
+        ChangeUsername,
+
+        [ClaimDescription("User", "ChangeUserGroup", GroupKey = "PERMISSION_GROUP_USER", NameKey = "PERMISSION_ACTION_USER_CHANGE_USERGROUP")]
+        ChangeUsergroup,
+
+        [ClaimDescription("User", "Edit", GroupKey = "PERMISSION_GROUP_USER", NameKey = "PERMISSION_ACTION_USER_EDIT", IsAssignable = true)]
+        EditUser,
+
         [ClaimDescription("Monitoring", "UserManualLogin", GroupKey = "PERMISSION_GROUP_MONITORING", NameKey = "HEADER_LOGIN", IsAssignable = true)]
         UsersLogIn,
 

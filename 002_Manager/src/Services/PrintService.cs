@@ -104,7 +104,10 @@ namespace Manager.Services
                 }
 
                 var viewModel = CreateViewModel(foundInvoice);
-                PrintReceipt(viewModel, printer.Name);
+                if (printer is POSDeviceService.IPOSDevicePrinter)
+                    PrintReceipt(viewModel, printer.Name);
+                else
+                    DeviceService.ReceiptPrinter?.Print(viewModel.ToString());
             }
         }
 
@@ -183,7 +186,10 @@ namespace Manager.Services
                 };
             }
 
-            PrintReceipt(model, printer.Name, isWithdraw);
+            if (printer is POSDeviceService.IPOSDevicePrinter)
+                PrintReceipt(model, printer.Name, isWithdraw);
+            else
+                DeviceService.ReceiptPrinter?.Print(model.ToString());
         }
 
         void PrintReceipt(InvoiceReceiptViewModel model, string printQueueName)

@@ -7,6 +7,11 @@ namespace System.Linq.Expressions
     /// </summary>
     public interface IFilterSet : IEnumerable<Filter>
     {
+        List<string> Includes { get; }
+
+        int? Take { get; set; }
+
+        int? Skip { get; set; }
     }
 
     /// <summary>
@@ -39,6 +44,11 @@ namespace System.Linq.Expressions
         /// </summary>
         public int? Take { get; set; }
 
+        /// <summary>
+        /// Gets or sets the number of results to skip.
+        /// </summary>
+        public int? Skip { get; set; }
+
         #endregion
     }
 
@@ -53,6 +63,38 @@ namespace System.Linq.Expressions
         public static FilterSet ToFilterSet(this IEnumerable<Filter> filters, int? take)
         {
             return new FilterSet(filters) { Take = take };
+        }
+
+        /// <summary>
+        /// Creates the condition that an item of <typeparamref name="T"/> passes every filter.
+        /// </summary>
+        public static Expression<Func<T, bool>> GetExpression<T>(this IEnumerable<Filter> filters)
+        {
+            var item = Expression.Parameter(typeof(T));
+            Expression body = Expression.Constant(true);
+            foreach (var filter in filters)
+            {
+                var property = Expression.Property(item, filter.PropertyName);
+                var type = Nullable.GetUnderlyingType(property.Type) ?? property.Type;
+                var value = Expression.Constant(filter.Value == null ? null : type.IsEnum ? Enum.ToObject(type, filter.Value) : Convert.ChangeType(filter.Value, type), property.Type);
+                switch (filter.Operation)
+                {
+                    case Op.NotEquals:
+                        body = Expression.AndAlso(body, Expression.NotEqual(property, value));
+                        break;
+                    case Op.GreaterOrEqual:
+                        body = Expression.AndAlso(body, Expression.GreaterThanOrEqual(property, value));
+                        break;
+                    case Op.LessOrEqual:
+                        body = Expression.AndAlso(body, Expression.LessThanOrEqual(property, value));
+                        break;
+                    default:
+                        body = Expression.AndAlso(body, Expression.Equal(property, value));
+                        break;
+                }
+            }
+
+            return Expression.Lambda<Func<T, bool>>(body, item);
         }
     }
 }

@@ -1,4 +1,3 @@
-using Welvinex.Web.Api.Models.Vue;
 using Manager.Services;
 using Manager.Views;
 using SharedLib;

@@ -7,6 +7,8 @@ using System.Linq;
 
 namespace Manager.ViewModels
 {
+    using App = Welvinex.DAL.Entities.App;
+
     public class AppTreeItemViewModel : AppTreeItemViewModelBase
     {
         private IEnumerable<string> executableNames;

@@ -5,6 +5,8 @@ using System.ComponentModel.DataAnnotations;
 
 namespace Manager.ViewModels
 {
+    using App = Welvinex.DAL.Entities.App;
+
     public abstract class AppTreeItemViewModelBase : TreeItemViewModelObservableItemList, ISourceConverter<App>
     {
         private byte[] image;

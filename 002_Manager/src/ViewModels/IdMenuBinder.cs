@@ -5,7 +5,7 @@ namespace Manager.ViewModels
 {
     public class IdMenuBinder : MenuItemViewModel
     {
-        public IdMenuBinder(string header, int? id)
+        public IdMenuBinder(string header, int? id = null)
             : base(header)
         {
             ItemId = id;

@@ -24,5 +24,37 @@ namespace CoreLib
         {
             return enumValue.GetAttributeOfType<T>() != null;
         }
+
+        /// <summary>
+        /// Gets the text of the enum value's description attribute, else its name.
+        /// </summary>
+        public static string GetEnumDescription(this Enum enumValue)
+        {
+            return enumValue.GetAttributeOfType<System.ComponentModel.DescriptionAttribute>()?.Description ?? enumValue.ToString();
+        }
+
+        /// <summary>
+        /// Gets the flags value with the flag set.
+        /// </summary>
+        public static T Add<T>(this T value, T flag) where T : struct, Enum
+        {
+            return (T)Enum.ToObject(typeof(T), Convert.ToInt64(value) | Convert.ToInt64(flag));
+        }
+
+        /// <summary>
+        /// Gets the flags value with the flag cleared.
+        /// </summary>
+        public static T Remove<T>(this T value, T flag) where T : struct, Enum
+        {
+            return (T)Enum.ToObject(typeof(T), Convert.ToInt64(value) & ~Convert.ToInt64(flag));
+        }
+
+        /// <summary>
+        /// Gets the single-bit values of the enum that are set in the flags value.
+        /// </summary>
+        public static System.Collections.Generic.IEnumerable<T> GetFlags<T>(this T value) where T : struct, Enum
+        {
+            return Enum.GetValues(typeof(T)).Cast<T>().Where(x => Convert.ToInt64(x) != 0 && value.HasFlag(x));
+        }
     }
 }

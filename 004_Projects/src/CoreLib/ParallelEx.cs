@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 
@@ -16,6 +18,21 @@ namespace CoreLib
         public static void ParallelInvoke<T>(object sender, EventHandler<T> handler, T args)
         {
             Parallel.ForEach(handler.GetInvocationList().Cast<EventHandler<T>>(), h => h(sender, args));
+        }
+
+        /// <summary>
+        /// Runs the body for every item, at most the given number at a time.
+        /// </summary>
+        public static Task ForEachAsync<T>(this IEnumerable<T> source, int degreeOfParallelism, Func<T, Task> body)
+        {
+            return Task.WhenAll(Partitioner.Create(source).GetPartitions(degreeOfParallelism).Select(partition => Task.Run(async () =>
+            {
+                using (partition)
+                {
+                    while (partition.MoveNext())
+                        await body(partition.Current);
+                }
+            })));
         }
     }
 }

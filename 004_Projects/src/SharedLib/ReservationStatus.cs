@@ -5,6 +5,7 @@ namespace SharedLib
     /// </summary>
     public enum ReservationStatus
     {
+        Active,
         Completed,
     }
 }

@@ -11,6 +11,12 @@ namespace MahApps.Metro.Controls.Dialogs
         public bool AnimateHide { get; set; } = true;
 
         public MetroDialogColorScheme ColorScheme { get; set; }
+
+        public string AffirmativeButtonText { get; set; } = "OK";
+
+        public string NegativeButtonText { get; set; } = "Cancel";
+
+        public string FirstAuxiliaryButtonText { get; set; }
     }
 
     public enum MetroDialogColorScheme

@@ -13,6 +13,11 @@ namespace Microsoft.PointOfService
     {
         private readonly List<KeyValuePair<PrinterStation, string>> printed = new List<KeyValuePair<PrinterStation, string>>();
 
+        /// <summary>
+        /// Gets what the printer printed, by station, oldest first (the stand-in's own view of its paper).
+        /// </summary>
+        public IReadOnlyList<KeyValuePair<PrinterStation, string>> Printed => printed;
+
         public void PrintNormal(PrinterStation station, string data)
         {
             CheckEnabled();

@@ -1,4 +1,5 @@
 using SharedLib;
+using Welvinex.DAL.Entities;
 using SharedLib.ViewModels;
 using SkinInterfaces;
 using System;

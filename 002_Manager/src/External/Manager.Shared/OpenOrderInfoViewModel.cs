@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
 using SharedLib;
+using Welvinex.DAL.Entities;
 using SkinInterfaces;
 using Manager.Services;
 

@@ -24,7 +24,7 @@ namespace Manager.ViewModels
         public NumpadViewModel NumpadViewModel { get; protected set; }
 
         [Import]
-        private ICompositionService CompositionService { get; set; }
+        private Manager.Services.ICompositionService CompositionService { get; set; }
 
         public decimal ResultAmount { get; set; }
 

@@ -19,7 +19,7 @@ namespace Manager.Modules
 
         #region Protected
 
-        protected override async void OnSaveButtonClick()
+        protected async void OnSaveButtonClick()
         {
             var service = this.CurrentService;
             if (service == null)
@@ -800,7 +800,7 @@ namespace Manager.Modules
 
                     controller.ResetModifications();
                     this.icons = this.EntityLocator.Icons.Select(x => x.ToSource()).ToList();
-                    this.hosts = controller.Items.OfType<HostComputerViewModel>().Select(x => x.ToSource()).Union(controller.Items.OfType<HostEndpointViewModel>().Select(x => x.ToSource())).ToList();
+                    this.hosts = controller.Items.OfType<HostComputerViewModel>().Select(x => x.ToSource()).Cast<Host>().Union(controller.Items.OfType<HostEndpointViewModel>().Select(x => x.ToSource())).ToList();
                 }
 
                 #endregion
@@ -1397,7 +1397,7 @@ namespace Manager.Modules
 
                             await service.DeviceDeleteAsync(entity.Id);
 
-                            var currentHosts = this.hosts.Where(x => !x.Disabled && x.Devices != null).ToList();
+                            var currentHosts = this.hosts.Where(x => !x.IsDeleted && x.Devices != null).ToList();
                             foreach (var host in currentHosts)
                             {
                                 var hostDevices = host.Devices;

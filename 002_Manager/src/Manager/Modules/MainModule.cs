@@ -27,6 +27,12 @@ namespace Manager.Modules
         private readonly HashSet<object> initializedModules = new HashSet<object>();
         private IManagerPlugableModule currentModule;
         private bool isBusy;
+        private Flyout advancedSearchFlyout;
+
+        /// <summary>
+        /// Opens the advanced user search; the users module hands it to its view.
+        /// </summary>
+        internal IExecutionChangedAwareCommand advancedSearchCommand;
 
         #endregion
 
@@ -55,6 +61,9 @@ namespace Manager.Modules
 
         [ImportMany]
         private IEnumerable<Lazy<IInitEnumerator>> InitEnumerators { get; set; }
+
+        [ImportMany]
+        private IEnumerable<Lazy<Services.ILocatorModule>> LocatorModules { get; set; }
 
         /// <summary>
         /// The shift module; null while a part it needs is not in the program.
@@ -114,13 +123,45 @@ namespace Manager.Modules
 
             MenuService.CreateMenu(KnownMenuArea.MainModule, KnownMenuItem.Main_Tools, Loc("TOOLS"));
             MenuService.CreateMenu(KnownMenuItem.Main_Tools, KnownMenuItem.Main_Settings, Loc("SETTINGS"), executing: x => !isBusy, execute: x => ShowServicesEdit());
+            MenuService.CreateMenu(KnownMenuItem.Main_Tools, KnownMenuItem.Main_Apps, Loc("APPS"), executing: x => App.Principal != null && !isBusy, execute: async x => await GetExportedValue<AppsModule>().Start());
+            MenuService.CreateMenu(KnownMenuItem.Main_Tools, KnownMenuItem.Main_Configuration, Loc("CONFIGURATION"), executing: x => App.Principal != null && !isBusy, execute: async x => await GetExportedValue<ConfigurationModule>().Start());
+            MenuService.CreateMenu(KnownMenuItem.Main_Tools, KnownMenuItem.Main_News, Loc("MODULE_NEWS_HEADER"), executing: x => App.Principal != null && !isBusy, execute: async x => await GetExportedValue<NewsModule>().Start());
+            MenuService.CreateMenu(KnownMenuItem.Main_Tools, KnownMenuItem.Main_LicenseReservations, Loc("HEADER_LICENSE_RESERVATIONS"), executing: x => App.Principal != null && !isBusy, execute: async x => await GetExportedValue<LicenseReservationModule>().StartAync());
+            MenuService.CreateMenu(KnownMenuItem.Main_Tools, KnownMenuItem.Main_AssetCheckouts, Loc("HEADER_ASSET_CHECKOUTS"), executing: x => App.Principal != null && !isBusy, execute: async x => await GetExportedValue<AssetsMonitoringModule>().StartAync());
             MenuService.CreateMenu(KnownMenuItem.Main_Tools, KnownMenuItem.Main_Logout, Loc("LOGOUT"), executing: x => App.Principal != null && !isBusy, execute: async x => await LogoutAsync());
             MenuService.CreateMenu(KnownMenuItem.Main_Tools, KnownMenuItem.Main_Exit, Loc("EXIT"), execute: x => Application.Current.Shutdown());
             MenuService.CreateMenu(KnownMenuArea.MainModule, KnownMenuItem.Main_Help, Loc("HELP"));
             MenuService.CreateMenu(KnownMenuItem.Main_Help, KnownMenuItem.Main_About, Loc("ABOUT"), execute: x => GetExportedValue<AboutViewModel>().ShowDialog());
 
+            advancedSearchCommand = new SimpleCommand<object, object>(x => App.Principal != null, x => ShowAdvancedUserSearch());
             ShellViewModel.Binders = MenuService.GetMenus(KnownMenuArea.MainModule);
             ShellViewModel.SelectedChanged += (sender, e) => SwitchTo(e.Current?.Value);
+        }
+
+        /// <summary>
+        /// Hands a card scan to the module shown, when it takes scans.
+        /// </summary>
+        protected override void OnRFIDScannerServiceScan(object sender, RFIDScanEventArgs e)
+        {
+            base.OnRFIDScannerServiceScan(sender, e);
+            if (!e.IsHandled && CurrentModule is Services.IRFIDReceiver receiver)
+                e.IsHandled = receiver.HandleRFIDScannerServiceScan(sender, e);
+        }
+
+        /// <summary>
+        /// Shows the advanced user search in a flyout of the shell.
+        /// </summary>
+        private void ShowAdvancedUserSearch()
+        {
+            var model = GetExportedValue<AdvancedUserSearchViewModel>();
+            if (advancedSearchFlyout == null)
+            {
+                advancedSearchFlyout = RegisterFlyout();
+                advancedSearchFlyout.Content = model.View;
+                advancedSearchFlyout.SetBinding(Flyout.IsOpenProperty, new System.Windows.Data.Binding(nameof(model.IsOpen)) { Source = model, Mode = System.Windows.Data.BindingMode.TwoWay });
+            }
+
+            model.IsOpen = true;
         }
 
         #endregion
@@ -161,6 +202,8 @@ namespace Manager.Modules
             ShellViewModel.CurrentService = CurrentService;
             foreach (var enumerator in GetInitEnumerators())
                 await enumerator.EnumerateAsync();
+            foreach (var locator in LocatorModules)
+                await locator.Value.InitializeAync(CancellationToken.None);
 
             var shiftManager = ShiftManagerModule?.Value;
             if (shiftManager != null)
@@ -179,13 +222,15 @@ namespace Manager.Modules
                 LogService.AddError(ex.Message, ex);
             }
 
-            foreach (var sideModule in SideModules.Select(x => x.Value))
+            // A side module that exports itself and inherits the export of its base is listed once.
+            var sideModules = SideModules.GroupBy(x => x.Value).Select(x => x.First()).OrderBy(x => x.Metadata.DisplayOrder).ToList();
+            foreach (var sideModule in sideModules.Select(x => x.Value))
             {
                 if (initializedModules.Add(sideModule))
                     sideModule.Initialize();
                 sideModule.Start();
             }
-            ShellViewModel.SideModules.SetItemSource(SideModules.OrderBy(x => x.Metadata.DisplayOrder).ToList());
+            ShellViewModel.SideModules.SetItemSource(sideModules);
 
             ShellViewModel.SetItemSource(PlugableModules.Where(x => !x.Value.IsHidden).OrderBy(x => x.Metadata.DisplayOrder).ToList());
             ShellViewModel.SelectFirstOrDefault();

@@ -9,6 +9,7 @@ namespace Manager.Modules
     using System.Security.Permissions;
     using System.Threading;
     using System.Threading.Tasks;
+    using Welvinex.DAL.Entities;
     using Welvinex.Server.Exceptions;
     using IntegrationLib;
     using Manager.Controls;

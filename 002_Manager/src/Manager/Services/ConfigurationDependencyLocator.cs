@@ -9,6 +9,8 @@ using System.Windows;
 
 namespace Manager.Services
 {
+    using App = Welvinex.DAL.Entities.App;
+
     [Export]
     [PartCreationPolicy(CreationPolicy.Shared)]
     [Export(typeof(IEntityDependencyLocator))]

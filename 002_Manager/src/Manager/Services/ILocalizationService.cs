@@ -11,6 +11,11 @@ namespace Manager.Services
         string Loc(string key);
 
         /// <summary>
+        /// Gets the localized name of the enum value.
+        /// </summary>
+        string Loc(System.Enum enumValue);
+
+        /// <summary>
         /// Gets the string of the key in the current culture, in upper case.
         /// </summary>
         string LocUpper(string key);

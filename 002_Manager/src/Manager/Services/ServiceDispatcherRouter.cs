@@ -10,12 +10,14 @@ namespace Manager.Services
 
         public static WelvinexService Get(IMessageDispatcher dispatcher)
         {
-            return map[dispatcher];
+            lock (map)
+                return map[dispatcher];
         }
 
         public static void Set(WelvinexService service, IMessageDispatcher dispatcher)
         {
-            map.Add(dispatcher, service);
+            lock (map)
+                map.Add(dispatcher, service);
         }
     }
 }

@@ -95,6 +95,40 @@ namespace Manager.Services
 
         #endregion
 
+        #region Host system
+
+        /// <summary>
+        /// Gets a picture of the screen of the host reached by the dispatcher id, at the quality (1 to 100).
+        /// </summary>
+        public async Task<byte[]> HostScreenCaptureAsync(int dispatcherId, int quality)
+        {
+            return (byte[])await HostSystemOperationAsync(dispatcherId, SystemOperations.ScreenCapture, quality);
+        }
+
+        /// <summary>
+        /// Asks the host for a remote-desktop session, view-only or in control; returns the session id.
+        /// </summary>
+        public async Task<int> RemoteDesktopStartAsync(int dispatcherId, bool isViewed)
+        {
+            return (int)await HostSystemOperationAsync(dispatcherId, SystemOperations.RemoteDesktopStart, isViewed);
+        }
+
+        public Task RemoteDesktopStopAsync(int dispatcherId, int sessionId)
+        {
+            return HostSystemOperationAsync(dispatcherId, SystemOperations.RemoteDesktopStop, sessionId);
+        }
+
+        private async Task<object> HostSystemOperationAsync(int dispatcherId, SystemOperations type, object parameter)
+        {
+            Dispatcher.ThrowIfInvalidDispatcher();
+            var operation = ProxyDispatcherGet(dispatcherId).CreateSyncOperation(CommandType.SystemOperation, type, parameter);
+            await operation.StartAsync();
+            await operation.WaitCompleteAsync();
+            return GetProtoResult<object>(operation, 0);
+        }
+
+        #endregion
+
         #region HostGroup
 
         public IEnumerable<HostGroup> HostGroupGet()

@@ -120,6 +120,34 @@ namespace Manager.Services
         }
 
         /// <summary>
+        /// Adds the reservation; returns it as the server stored it, with its id.
+        /// </summary>
+        public async Task<ReservationInfo> ReservationAddAsync(ReservationInfo reservation)
+        {
+            Dispatcher.ThrowIfInvalidDispatcher();
+            var operation = Dispatcher.CreateSyncOperation((CommandType)WorkerRequest, ManagerToServiceOpType.ReservationAdd, reservation);
+            await operation.StartAsync();
+            await operation.WaitCompleteAsync();
+            return GetProtoResult<ReservationInfo>(operation, 0);
+        }
+
+        public async Task ReservationUpdateAsync(ReservationInfo reservation)
+        {
+            Dispatcher.ThrowIfInvalidDispatcher();
+            var operation = Dispatcher.CreateSyncOperation((CommandType)WorkerRequest, ManagerToServiceOpType.ReservationUpdate, reservation);
+            await operation.StartAsync();
+            await operation.WaitCompleteAsync();
+        }
+
+        public async Task ReservationRemoveAsync(int reservationId)
+        {
+            Dispatcher.ThrowIfInvalidDispatcher();
+            var operation = Dispatcher.CreateSyncOperation((CommandType)WorkerRequest, ManagerToServiceOpType.ReservationRemove, reservationId);
+            await operation.StartAsync();
+            await operation.WaitCompleteAsync();
+        }
+
+        /// <summary>
         /// Gets the licenses reserved for the executables running on the hosts.
         /// </summary>
         public async Task<IEnumerable<ILicenseReservation>> LicenseReservationGetAsync()

@@ -38,7 +38,7 @@ namespace Manager.ViewModels
             }
         }
     }
-    public class AppExeMaxUserProxy : PropertyChangedBase, SharedLib.ISourceConverter<AppExeMaxUser>
+    public class AppExeMaxUserProxy : PropertyChangedBase, ISourceConverter<AppExeMaxUser>
     {
         private ApplicationModes mode;
         private int? maxUsers;

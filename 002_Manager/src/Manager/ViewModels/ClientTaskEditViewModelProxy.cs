@@ -63,6 +63,11 @@ namespace Manager.ViewModels
         /// <summary>
         /// Gets or sets activation of task.
         /// </summary>
+        /// <summary>
+        /// Gets the category of the client task; client tasks have none, so it is 0.
+        /// </summary>
+        public int TaskCategoryId { get; }
+
         public ClientTaskActivationType Activation
         {
             get => activation;

@@ -5,7 +5,6 @@ using System.Windows.Input;
 using Welvinex.DAL.Entities;
 using Manager.Views;
 using SkinInterfaces;
-using SkinMain;
 using SharedLib.ViewModels;
 
 namespace Manager.ViewModels

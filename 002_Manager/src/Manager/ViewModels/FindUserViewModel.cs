@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Collections.Generic;
 using Welvinex.DAL.Entities;
-using Welvinex.Server.Shared.Resources.ViewModel;
 using Manager.Services;
 using Manager.Views;
 using SharedLib;
@@ -12,7 +11,6 @@ using SharedLib.Extensions;
 using SharedLib.ViewModels;
 using SkinInterfaces;
 using ServerService;
-using Welvinex.Shared.Models;
 using POSDeviceService;
 
 namespace Manager.ViewModels

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.ComponentModel.Composition;
 using System.Linq;
 using Welvinex.DAL.Entities;
-using Manager.Client;
 using Manager.Services;
 using SharedLib;
 using SharedLib.ViewModels;

@@ -9,6 +9,7 @@ namespace Manager.ViewModels
     using Manager.Views;
     using SharedLib;
     using SharedLib.ViewModels;
+    using Welvinex.DAL.Entities;
 
     /// <summary>Hosts edit view model.</summary>
     /// <seealso

@@ -16,5 +16,18 @@ namespace Manager.ViewModels
         bool IsOutOfOrder { get; set; }
 
         int MaximumUsers { get; set; }
+
+        bool IsDeleted { get; set; }
+
+        bool HasReservedGuest { get; set; }
+
+        /// <summary>
+        /// Gets the first user logged in on the host, null when there is none.
+        /// </summary>
+        IUserMemberViewModel CurrentUser { get; }
+
+        void AddUser(IUserMemberViewModel user);
+
+        void RemoveUser(IUserMemberViewModel user);
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using CoreLib.Tools;
 using SharedLib.Configuration;
 using Welvinex.DAL.Entities;
@@ -36,5 +37,20 @@ namespace Manager.ViewModels
         OperatingSystemInfo OsInfo { get; set; }
 
         int? IconId { get; set; }
+
+        /// <summary>
+        /// Gets the users logged in on the host.
+        /// </summary>
+        IEnumerable<IUserMemberViewModel> Users { get; }
+
+        int UsersCount { get; }
+
+        int X { get; set; }
+
+        int Y { get; set; }
+
+        int Width { get; set; }
+
+        int Height { get; set; }
     }
 }

@@ -22,5 +22,9 @@ namespace Manager.ViewModels
         /// Gets the sub-items.
         /// </summary>
         ObservableCollection<IMenuItemViewModel> Children { get; }
+
+        string Shortcut { get; set; }
+
+        bool IsChecked { get; set; }
     }
 }

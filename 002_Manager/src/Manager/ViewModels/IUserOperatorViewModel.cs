@@ -3,7 +3,7 @@ namespace Manager.ViewModels
     /// <summary>
     /// View model of an operator, as the operator locator gives it.
     /// </summary>
-    public interface IUserOperatorViewModel
+    public interface IUserOperatorViewModel : IUserViewModel
     {
     }
 

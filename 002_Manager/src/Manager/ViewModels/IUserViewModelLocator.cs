@@ -1,9 +1,11 @@
+using SharedLib.ViewModels;
+
 namespace Manager.ViewModels
 {
     /// <summary>
     /// Locates the view models of the users.
     /// </summary>
-    public interface IUserViewModelLocator
+    public interface IUserViewModelLocator : IViewModelLocator<UserMemberViewModel>
     {
     }
 }

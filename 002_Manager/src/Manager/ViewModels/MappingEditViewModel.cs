@@ -12,6 +12,7 @@ namespace Manager.ViewModels
     using SharedLib.Plugins;
     using SharedLib.ViewModels;
     using SharedLib.Views;
+    using Welvinex.DAL.Entities;
 
     /// <summary>FilesystemMapping view model.</summary>
     /// <seealso cref="DialogViewModelBase{SharedLib.Views.IClosableView}" />

@@ -10,7 +10,7 @@ namespace Manager.ViewModels
 {
     [Export]
     [PartCreationPolicy(CreationPolicy.NonShared)]
-    public class MonetaryUnitViewModel : ValidateViewModelBase<NullView>, SharedLib.ISourceConverter<Welvinex.DAL.Entities.MonetaryUnit>, SharedLib.IDisplayOrder
+    public class MonetaryUnitViewModel : ValidateViewModelBase<NullView>, ISourceConverter<Welvinex.DAL.Entities.MonetaryUnit>, SharedLib.IDisplayOrder
     {
         private int id;
         private string name;

@@ -1,3 +1,4 @@
+using CoreLib;
 using IntegrationLib;
 using Manager.Services;
 using Manager.Views;
@@ -13,6 +14,7 @@ using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows.Controls;
+using Welvinex.DAL.Entities;
 
 namespace Manager.ViewModels
 {
@@ -101,7 +103,7 @@ namespace Manager.ViewModels
 
     [Export]
     [PartCreationPolicy(CreationPolicy.NonShared)]
-    public class UserOperatorEditViewModel : ItemListDialogSelectViewModelBase<IClosableView>, SharedLib.ISourceConverter<Welvinex.DAL.Entities.UserOperator>
+    public class UserOperatorEditViewModel : ItemListDialogSelectViewModelBase<IClosableView>, ISourceConverter<Welvinex.DAL.Entities.UserOperator>
     {
         private string userName;
         private string firstName;
@@ -429,7 +431,7 @@ namespace Manager.ViewModels
 
     [Export]
     [PartCreationPolicy(CreationPolicy.NonShared)]
-    public class UserPermissionViewModel : ValidateViewModelBase<IView>, SharedLib.ISourceConverter<Welvinex.DAL.Entities.UserPermission>
+    public class UserPermissionViewModel : ValidateViewModelBase<IView>, ISourceConverter<Welvinex.DAL.Entities.UserPermission>
     {
         private bool isGranted;
         private bool isDisabled;

@@ -12,6 +12,9 @@ namespace Manager.ViewModels
         private string displayName;
         private bool isEnabled;
         private bool isManager;
+        private bool isDeleted;
+        private int displayOrder;
+        private PaymentMethodOptionType options;
 
         public PaymentMethodViewModel(PaymentMethod source)
         {
@@ -51,6 +54,24 @@ namespace Manager.ViewModels
             private set => SetProperty(ref isManager, value);
         }
 
+        public bool IsDeleted
+        {
+            get => isDeleted;
+            private set => SetProperty(ref isDeleted, value);
+        }
+
+        public int DisplayOrder
+        {
+            get => displayOrder;
+            private set => SetProperty(ref displayOrder, value);
+        }
+
+        public PaymentMethodOptionType Options
+        {
+            get => options;
+            private set => SetProperty(ref options, value);
+        }
+
         /// <summary>
         /// Takes the values of the changed payment method.
         /// </summary>
@@ -60,6 +81,9 @@ namespace Manager.ViewModels
             DisplayName = source.Name;
             IsEnabled = source.IsEnabled;
             IsManager = source.IsManager;
+            IsDeleted = source.IsDeleted;
+            DisplayOrder = source.DisplayOrder;
+            Options = source.Options;
         }
     }
 }

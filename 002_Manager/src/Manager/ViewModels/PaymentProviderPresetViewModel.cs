@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel.Composition;
-using Welvinex.Host;
 using SharedLib.ViewModels;
 
 namespace Manager.ViewModels

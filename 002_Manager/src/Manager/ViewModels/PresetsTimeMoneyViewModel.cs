@@ -1,7 +1,6 @@
 using System.ComponentModel.Composition;
 using Welvinex;
 using Welvinex.DAL.Entities;
-using Manager.Client;
 using SharedLib.ViewModels;
 
 namespace Manager.ViewModels

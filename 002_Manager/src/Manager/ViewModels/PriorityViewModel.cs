@@ -1,6 +1,5 @@
 using System.ComponentModel.Composition;
 using Welvinex.DAL.Entities;
-using Manager.Client;
 using Manager.Views;
 using SharedLib;
 using SharedLib.ViewModels;

@@ -1,6 +1,5 @@
 using Welvinex.DAL.Entities;
 using Manager.Services;
-using Manager.Views.Dialogs;
 using SharedLib;
 using SharedLib.ViewModels;
 using System;
@@ -40,7 +39,7 @@ namespace Manager.ViewModels
             {
                 if (assigmentView == null)
                 {
-                    assigmentView = new ListCollectionView(ProductLocator.ListSource);
+                    assigmentView = new ListCollectionView((System.Collections.IList)ProductLocator.ListSource);
                     assigmentView.SortDescriptions.Add(new SortDescription("Name", ListSortDirection.Ascending));
                     assigmentView.Filter = OnAsigmentProductFilter;
                 }

@@ -1,6 +1,6 @@
 using Manager.Views;
 using SharedLib;
-using SharedLib.Patterns;
+using Welvinex.DAL.Entities;
 using SharedLib.ViewModels;
 using SkinInterfaces;
 using System;

@@ -3,7 +3,6 @@ using System.ComponentModel.Composition;
 using System.Data;
 using System.Linq;
 using System.Text.RegularExpressions;
-using Welvinex.Controls;
 using Welvinex.DAL.Entities;
 using SharedLib;
 using SharedLib.ViewModels;

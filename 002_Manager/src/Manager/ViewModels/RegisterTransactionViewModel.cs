@@ -1,6 +1,5 @@
 using ServerService;
 using SharedLib;
-using SharedLib.Patterns;
 using System;
 using System.ComponentModel.Composition;
 

@@ -1,9 +1,6 @@
 using Manager.Views;
-using Manager.ViewReports;
-using Manager.Reports.Definitions;
 using ServerService;
 using SharedLib;
-using SharedLib.Patterns;
 using SharedLib.ViewModels;
 using SkinInterfaces;
 using System.ComponentModel.Composition;

@@ -123,6 +123,11 @@ namespace Manager.ViewModels
             this.Reports.InitFrom(source.Reports.Items.Select(a => (ReportScheduleTaskViewModel)a.Clone()).ToList());
         }
 
+        /// <summary>
+        /// Gets the schedule itself: the view model is the source of the scheduled task it stands for.
+        /// </summary>
+        public ReportMailScheduleViewModel ToSource() => this;
+
         public void OnImportsSatisfied()
         {
             this.Recipients.ErrorsChanged += Recipients_ErrorsChanged;

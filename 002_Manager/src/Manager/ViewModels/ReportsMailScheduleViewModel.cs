@@ -1,14 +1,10 @@
 using Welvinex.DAL.Entities;
-using Welvinex.DAL.Entities.XmlTypes;
-using Manager.Modules.System;
-using Manager.Modules.System.Views;
 using SharedLib;
 using SharedLib.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
-using Manager.Views.Dialogs;
 using Manager.Services;
 
 namespace Manager.ViewModels

@@ -2,7 +2,7 @@ namespace Manager.ViewModels
 {
     using System;
 
-    public class ReservationFilterViewModel : SharedLib.PropertyChangedBase
+    public class ReservationFilterViewModel : SharedLib.ViewModels.ViewModel
     {
         private int? _id;
         private int? _userId;

@@ -1,7 +1,6 @@
 using System.Collections.ObjectModel;
 using System.ComponentModel.Composition;
 using System.Linq;
-using Manager.Services.RealtimeTimers;
 using SharedLib;
 using SharedLib.ViewModels;
 

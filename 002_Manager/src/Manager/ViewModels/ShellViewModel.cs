@@ -16,7 +16,7 @@ namespace Manager.ViewModels
     /// </summary>
     [Export(typeof(IManagerShellViewModel))]
     [Export(typeof(ShellViewModel))]
-    public class ShellViewModel : SelectViewModelBaseOfType<Lazy<Modules.IManagerPlugableModule, IPluginMetaDataView>, Views.IShellView>, IManagerShellViewModel
+    public class ShellViewModel : SelectViewModelBaseOfType<Lazy<Manager.Modules.IManagerPlugableModule, IPluginMetaDataView>, Views.IShellView>, IManagerShellViewModel
     {
         private IEnumerable<IMenuItemViewModel> binders;
         private IRemoteWelvinexService currentService;
@@ -30,7 +30,7 @@ namespace Manager.ViewModels
         /// <summary>
         /// Gets shift manager module.
         /// </summary>
-        public Modules.ShiftManagerModule ShiftManager { get; internal set; }
+        public Manager.Modules.ShiftManagerModule ShiftManager { get; internal set; }
 
         /// <summary>
         /// Create new instance of this class.

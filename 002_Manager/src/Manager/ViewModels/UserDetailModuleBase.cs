@@ -100,4 +100,13 @@ namespace Manager.ViewModels
         public virtual Task StartAsync() { return Task.CompletedTask; }
         public virtual Task StopAsync() { return Task.CompletedTask; }
     }
+
+    /// <summary>
+    /// Base of a statistics section of the user detail; the detail leaves such sections out for operators without the
+    /// user statistics claim.
+    /// </summary>
+    [PartNotDiscoverable]
+    public abstract class UserStatsModule : UserDetailSectionModuleBase
+    {
+    }
 }

@@ -1,15 +1,13 @@
 using Welvinex;
 using Welvinex.DAL;
 using Welvinex.DAL.Entities;
-using Welvinex.Linq;
 using Manager.Modules;
 using Manager.Services;
 using Manager.Views;
-using ModelService;
-using PropertyChanged;
 using ServerService;
 using SharedLib;
 using SharedLib.ViewModels;
+using SkinInterfaces;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -23,7 +21,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Resources;
-using SkinInterfaces = SharedLib.ViewModels;
 
 namespace Manager.ViewModels
 {

@@ -4,7 +4,6 @@ using Manager.Views;
 using Manager.Modules;
 using ServerService;
 using SharedLib;
-using SharedLib.Patterns;
 using SharedLib.ViewModels;
 using SkinInterfaces;
 using System;
@@ -16,7 +15,6 @@ using System.Security;
 using System.Security.Permissions;
 using System.Threading;
 using System.Windows;
-using Manager.Extensions;
 using SharedLib.Configuration;
 
 namespace Manager.ViewModels
@@ -159,7 +157,7 @@ namespace Manager.ViewModels
             return true;
         }
 
-        [ClaimsPrincipalPermission(SecurityAction.Demand, Resource = nameof(Resources.User), Operation = nameof(Operations.Add))]
+        [ClaimsPrincipalPermission(SecurityAction.Demand, Resource = "User", Operation = "Add")]
         protected virtual async void OnAddUserCommand(object param)
         {
             var newUser = await this.UserHelper.UserCreateAsync();

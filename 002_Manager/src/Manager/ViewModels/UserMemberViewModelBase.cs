@@ -6,6 +6,7 @@ using SharedLib;
 using SharedLib.Plugins;
 using SharedLib.ViewModels;
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.ComponentModel.Composition;
@@ -22,6 +23,11 @@ namespace Manager.ViewModels
     {
         private string email;
         private string username;
+        private string firstName, lastName, phone, mobile, address, city, country, postCode, identification, smartCardUID;
+        private Sex sex;
+        private DateTime? birthDate;
+        private DateTime createdTime;
+        private bool isDeleted, isDisabled;
 
         private int groupId;
         private decimal deposits;
@@ -60,6 +66,27 @@ namespace Manager.ViewModels
             get => email;
             set => SetPropertyAndValidate(ref email, value);
         }
+
+        public string FirstName { get => firstName; set => SetProperty(ref firstName, value); }
+        public string LastName { get => lastName; set => SetProperty(ref lastName, value); }
+        public string Phone { get => phone; set => SetProperty(ref phone, value); }
+        public string Mobile { get => mobile; set => SetProperty(ref mobile, value); }
+        public string Address { get => address; set => SetProperty(ref address, value); }
+        public string City { get => city; set => SetProperty(ref city, value); }
+        public string Country { get => country; set => SetProperty(ref country, value); }
+        public string PostCode { get => postCode; set => SetProperty(ref postCode, value); }
+        public Sex Sex { get => sex; set => SetProperty(ref sex, value); }
+        public DateTime? BirthDate { get => birthDate; set => SetProperty(ref birthDate, value); }
+        public string Identification { get => identification; set => SetProperty(ref identification, value); }
+        public DateTime CreatedTime { get => createdTime; set => SetProperty(ref createdTime, value); }
+        public bool IsDeleted { get => isDeleted; set => SetProperty(ref isDeleted, value); }
+        public bool IsDisabled { get => isDisabled; set => SetProperty(ref isDisabled, value); }
+        public string SmartCardUID { get => smartCardUID; set => SetProperty(ref smartCardUID, value); }
+
+        /// <summary>
+        /// Gets or sets the values of the user's custom attributes.
+        /// </summary>
+        public IEnumerable<UserAttribute> Attributes { get; set; } = Enumerable.Empty<UserAttribute>();
 
         public DateTime? EnableDate
         {
@@ -271,6 +298,21 @@ namespace Manager.ViewModels
             DisabledDate = entity.DisabledDate;
             IsNegativeBalanceAllowed = entity.IsNegativeBalanceAllowed;
             BillingOptions = entity.BillingOptions;
+            FirstName = entity.FirstName;
+            LastName = entity.LastName;
+            Phone = entity.Phone;
+            Mobile = entity.MobilePhone;
+            Address = entity.Address;
+            City = entity.City;
+            Country = entity.Country;
+            PostCode = entity.PostCode;
+            Sex = entity.Sex;
+            BirthDate = entity.BirthDate;
+            Identification = entity.Identification;
+            CreatedTime = entity.CreatedTime;
+            IsDeleted = entity.IsDeleted;
+            IsDisabled = entity.IsDisabled;
+            SmartCardUID = entity.SmartCardUID;
             FromSourceBase(entity);
         }
 
@@ -284,6 +326,22 @@ namespace Manager.ViewModels
                 EnableDate = EnableDate,
                 DisabledDate = DisabledDate,
                 IsNegativeBalanceAllowed = IsNegativeBalanceAllowed,
+                BillingOptions = BillingOptions,
+                FirstName = FirstName,
+                LastName = LastName,
+                Phone = Phone,
+                MobilePhone = Mobile,
+                Address = Address,
+                City = City,
+                Country = Country,
+                PostCode = PostCode,
+                Sex = Sex,
+                BirthDate = BirthDate,
+                Identification = Identification,
+                CreatedTime = CreatedTime,
+                IsDeleted = IsDeleted,
+                IsDisabled = IsDisabled,
+                SmartCardUID = SmartCardUID,
             };
             ToSourceBase(userMember);
             return userMember;

@@ -1,7 +1,6 @@
 using Welvinex.DAL.Entities;
 using Manager.Views;
 using SharedLib;
-using SharedLib.Patterns;
 using SkinInterfaces;
 using System.ComponentModel.Composition;
 using System.Threading.Tasks;

@@ -21,9 +21,13 @@ namespace Manager.ViewModels
         }
 
         /// <summary>
-        /// Gets the id of the user, which its credential shares.
+        /// Gets or sets the id of the user, which its credential shares.
         /// </summary>
-        public int UserId => Id;
+        public int UserId
+        {
+            get => Id;
+            set => Id = value;
+        }
 
         /// <summary>
         /// Fills the shared values from the user entity.

@@ -20,13 +20,9 @@ using Manager.ViewModels;
 using Manager.Views;
 using Microsoft.Win32;
 using Sheets = DocumentFormat.OpenXml.Spreadsheet.Sheets;
-using Manager.I18n;
 using SharedLib.Extensions;
-using Welvinex.DTOs;
-using Manager.Extensions;
 using SharedLib.ViewModels;
 using ServerService;
-using TyrosSellModule.Views;
 using IntegrationLib;
 
 namespace Manager.Modules

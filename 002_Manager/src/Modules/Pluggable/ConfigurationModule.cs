@@ -8,13 +8,9 @@ using System.Windows;
 using System.Windows.Controls;
 using Manager.Services;
 using System.Runtime.InteropServices.WindowsRuntime;
-using Manager.Controls.Printing;
-using Manager.Controls.Calendar;
-using DataInterfaces;
 using SkinInterfaces;
 using Manager.Views;
 using Manager.ViewModels;
-using Manager.Views.Shared;
 
 namespace Manager.Modules
 {

@@ -1,9 +1,6 @@
 using IntegrationLib;
 using Manager;
-using Manager.Commands;
-using Manager.Hooks;
 using Manager.Services;
-using Manager.Triggers;
 using Manager.ViewModels;
 using Manager.Views;
 using Microsoft.Win32;

@@ -72,5 +72,9 @@ namespace ServerService.Reporting
     [Serializable]
     public class RefundDTO
     {
+        public int? PaymentMethodId { get; set; }
+        public decimal Amount { get; set; }
+        public int Points { get; set; }
+        public DateTime CreatedTime { get; set; }
     }
 }

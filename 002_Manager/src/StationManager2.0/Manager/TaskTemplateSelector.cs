@@ -2,6 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Manager.ViewModels;
 using SharedLib;
+using Welvinex.DAL.Entities;
 
 namespace Manager
 {
@@ -25,7 +26,7 @@ namespace Manager
                 }
             }
 
-            var taskVm = item as TaskBaseViewModelProxy;
+            var taskVm = item as TaskBaseEditViewModelProxy;
             if (taskVm != null)
             {
                 switch (taskVm.Type)

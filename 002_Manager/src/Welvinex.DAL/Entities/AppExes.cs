@@ -32,6 +32,7 @@ namespace Welvinex.DAL.Entities
         public ISet<AppExeDeployment> Deployments { get; set; } = new HashSet<AppExeDeployment>();
         public ISet<AppExePersonalFile> PersonalFiles { get; set; } = new HashSet<AppExePersonalFile>();
         public ISet<AppExeLicense> Licenses { get; set; } = new HashSet<AppExeLicense>();
+        public ISet<ServerService.AppStat> AppStats { get; set; } = new HashSet<ServerService.AppStat>();
     }
 
     /// <summary>
@@ -63,6 +64,7 @@ namespace Welvinex.DAL.Entities
     {
         public Guid Guid { get; set; }
         public int AppExeId { get; set; }
+        public AppExe AppExe { get; set; }
         public string Path { get; set; }
         public string DeviceId { get; set; }
         public string MountOptions { get; set; }
@@ -147,6 +149,14 @@ namespace Welvinex.DAL.Entities
     public enum ApplicationModes
     {
         None = 0,
+    }
+
+    /// <summary>
+    /// Marks the application modes whose users an executable counts.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class IsGameModeAttibute : System.Attribute
+    {
     }
 
     /// <summary>

@@ -26,6 +26,7 @@ namespace Welvinex.DAL.Entities
         public AppImage Image { get; set; }
         public ISet<AppExe> AppExes { get; set; } = new HashSet<AppExe>();
         public ISet<AppLink> AppLinks { get; set; } = new HashSet<AppLink>();
+        public ISet<ServerService.AppStat> AppStats { get; set; } = new HashSet<ServerService.AppStat>();
     }
 
     /// <summary>

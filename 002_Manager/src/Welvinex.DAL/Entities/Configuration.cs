@@ -79,6 +79,16 @@ namespace Welvinex.DAL.Entities
     }
 
     /// <summary>
+    /// Kind of the mount point of a mapping.
+    /// </summary>
+    public enum MountPointType
+    {
+        VirtualDrive,
+        NetworkDrive,
+        VirtualFolder,
+    }
+
+    /// <summary>
     /// A plugin library the server hands to its modules.
     /// </summary>
     [Serializable]
@@ -86,6 +96,7 @@ namespace Welvinex.DAL.Entities
     {
         public string FileName { get; set; }
         public bool IsEnabled { get; set; }
+        public ModuleScopes Scope { get; set; }
     }
 
     /// <summary>
@@ -107,6 +118,7 @@ namespace Welvinex.DAL.Entities
     public class SecurityProfilePolicy : EntityBase
     {
         public int SecurityProfileId { get; set; }
+        public CoreLib.SecurityPolicyType Type { get; set; }
     }
 
     /// <summary>
@@ -117,6 +129,7 @@ namespace Welvinex.DAL.Entities
     {
         public int SecurityProfileId { get; set; }
         public string Parameter { get; set; }
+        public CoreLib.RestrictionType Type { get; set; }
     }
 
     /// <summary>
@@ -132,11 +145,14 @@ namespace Welvinex.DAL.Entities
     }
 
     /// <summary>
-    /// Category of a log message.
+    /// Category of a log message; a filter combines them.
     /// </summary>
+    [Flags]
     public enum LogCategories
     {
-        General,
+        General = 1,
+        Authentication = 2,
+        Operation = 4,
     }
 
     /// <summary>
@@ -145,6 +161,10 @@ namespace Welvinex.DAL.Entities
     [Serializable]
     public class News : EntityBase
     {
+        public string Title { get; set; }
+        public string Data { get; set; }
+        public string Url { get; set; }
+        public DateTime CreatedTime { get; set; }
     }
 
     /// <summary>
@@ -153,6 +173,8 @@ namespace Welvinex.DAL.Entities
     [Serializable]
     public class Feed : EntityBase
     {
+        public string Title { get; set; }
+        public string Url { get; set; }
     }
 
     /// <summary>

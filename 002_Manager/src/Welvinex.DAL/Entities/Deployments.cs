@@ -19,6 +19,7 @@ namespace Welvinex.DAL.Entities
         public string ExcludeDirectories { get; set; }
         public string RegistryString { get; set; }
         public DeployOptionType Options { get; set; }
+        public CyClone.FileInfoLevel ComparisonLevel { get; set; }
     }
 
     /// <summary>

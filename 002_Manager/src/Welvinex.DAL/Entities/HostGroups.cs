@@ -45,6 +45,7 @@ namespace Welvinex.DAL.Entities
     [Serializable]
     public class HostGroupWaitingLine : EntityBase
     {
+        public bool IsEnabled { get; set; }
     }
 
     /// <summary>

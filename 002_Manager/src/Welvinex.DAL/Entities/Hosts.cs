@@ -14,6 +14,7 @@ namespace Welvinex.DAL.Entities
         public int? HostGroupId { get; set; }
         public int? IconId { get; set; }
         public HostState State { get; set; }
+        public bool IsDeleted { get; set; }
         public ISet<DeviceHost> Devices { get; set; } = new HashSet<DeviceHost>();
     }
 

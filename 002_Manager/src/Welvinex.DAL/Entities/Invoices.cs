@@ -40,7 +40,7 @@ namespace Welvinex.DAL.Entities
         public decimal TaxRate { get; set; }
         public decimal Total { get; set; }
         public int PointsTotal { get; set; }
-        public int? PointsAward { get; set; }
+        public int PointsAward { get; set; }
         public bool IsDeleted { get; set; }
     }
 
@@ -78,6 +78,7 @@ namespace Welvinex.DAL.Entities
         public int InvoiceId { get; set; }
         public decimal Amount { get; set; }
         public Payment Payment { get; set; }
+        public DateTime CreatedTime { get; set; }
     }
 
     /// <summary>
@@ -87,6 +88,7 @@ namespace Welvinex.DAL.Entities
     public class InvoiceVoid : EntityBase
     {
         public int InvoiceId { get; set; }
+        public DateTime CreatedTime { get; set; }
     }
 
     /// <summary>
@@ -151,40 +153,5 @@ namespace Welvinex.DAL.Entities
         None = 0,
         Cash = 1,
         FiscalReceiptMethod = 2,
-    }
-
-    /// <summary>
-    /// The built-in payment methods; their ids are negative, user-defined methods have positive ids.
-    /// </summary>
-    public enum PaymentMethodType
-    {
-        Custom = 0,
-        CustomPayment = Custom,
-        FORMA_PAGAMENTO_TIPO_CASH = Custom,
-        Cash = -1,
-        CASH = Cash,
-        Deposit = -2,
-        DEPOSIT = Deposit,
-        Points = -3,
-        LOYALTY_POINTS = Points,
-        Card = -4,
-        Voucher = -5,
-        InternetAccount = -6,
-        CashMixed = -7,
-        Return = -8,
-    }
-
-    /// <summary>
-    /// Kind of deposit transaction.
-    /// </summary>
-    public enum DepositTransactionType
-    {
-        Deposit,
-        Withdraw,
-        Payment,
-        Charge,
-        Credit,
-        Recharge,
-        Opening,
     }
 }

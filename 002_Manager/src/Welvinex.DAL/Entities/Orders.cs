@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace Welvinex.DAL.Entities
 {
@@ -8,6 +9,8 @@ namespace Welvinex.DAL.Entities
     [Serializable]
     public class ProductOrder : EntityBase
     {
+        public int UserId { get; set; }
+        public ISet<ProductOL> OrderLines { get; set; } = new HashSet<ProductOL>();
     }
 
     /// <summary>

@@ -79,7 +79,7 @@ namespace Welvinex.DAL.Entities
     {
         public int ProductBundleId { get; set; }
         public int ProductId { get; set; }
-        public int Quantity { get; set; }
+        public decimal Quantity { get; set; }
         public decimal Price { get; set; }
         public int DisplayOrder { get; set; }
         public ProductBundleOptionType Options { get; set; }

@@ -54,6 +54,14 @@ namespace Welvinex.DAL.Entities
     public class StockTransaction : EntityBase
     {
         public int ProductId { get; set; }
+        public StockTransactionType Type { get; set; }
+        public decimal Amount { get; set; }
+        public decimal OnHand { get; set; }
+        public int? SourceProductId { get; set; }
+        public decimal? SourceProductAmount { get; set; }
+        public decimal? SourceProductOnHand { get; set; }
+        public int? CreatedById { get; set; }
+        public DateTime CreatedTime { get; set; }
     }
 
     /// <summary>

@@ -68,6 +68,7 @@ namespace Welvinex.DAL.Entities
         public int TaskBaseId { get; set; }
         public int UseOrder { get; set; }
         public bool IsEnabled { get; set; }
+        public SharedLib.ClientTaskActivationType Activation { get; set; }
     }
 
     /// <summary>

@@ -39,6 +39,7 @@ namespace Welvinex.DAL.Entities
         public DateTime? DisabledDate { get; set; }
         public bool? IsNegativeBalanceAllowed { get; set; }
         public BillingOption? BillingOptions { get; set; }
+        public string SmartCardUID { get; set; }
     }
 
     /// <summary>
@@ -92,6 +93,8 @@ namespace Welvinex.DAL.Entities
     {
         public int UserId { get; set; }
         public NoteSeverity Sevirity { get; set; }
+        public string Text { get; set; }
+        public DateTime CreatedTime { get; set; }
         public int? CreatedById { get; set; }
         public int? ModifiedById { get; set; }
     }

@@ -12,6 +12,29 @@ namespace Welvinex.DAL.Entities
     }
 
     /// <summary>
+    /// Why a host failed a deployment.
+    /// </summary>
+    public enum HostDeployFailState
+    {
+        None,
+        FailedNoDestination,
+        FailedNoSpace,
+    }
+
+    /// <summary>
+    /// The step a deployment is at.
+    /// </summary>
+    public enum DeploymentState
+    {
+        None,
+        CollectingSource,
+        Comparing,
+        ImportingRegistry,
+        CreatingStructure,
+        Deploying,
+    }
+
+    /// <summary>
     /// How deployments reach the hosts.
     /// </summary>
     public enum TransportMode

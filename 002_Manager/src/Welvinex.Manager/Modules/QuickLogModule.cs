@@ -1,4 +1,3 @@
-using Welvinex.Data.Services;
 using IntegrationLib;
 using Manager.Properties;
 using Manager.ViewModels;

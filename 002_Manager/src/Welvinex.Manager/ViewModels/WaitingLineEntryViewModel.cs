@@ -1,8 +1,6 @@
-using CommonServiceLocator;
 using IntegrationLib;
 using Manager.Properties;
 using Manager.Services;
-using Plugin.Binders;
 using ServerService;
 using SharedLib;
 using SharedLib.ViewModels;

@@ -15,7 +15,7 @@ namespace CyClone.Core
     using System.Threading.Tasks;
 
     [Serializable()]
-    public class cyStructure : cyStructureBase
+    public class cyStructure : cyStructureBase, IcyStructure
     {
         // Structure destination.
         private string destination;

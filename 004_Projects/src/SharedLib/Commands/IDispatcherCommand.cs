@@ -26,5 +26,10 @@ namespace SharedLib.Commands
         /// Gets the dispatcher the command was received on.
         /// </summary>
         IMessageDispatcher Dispatcher { get; }
+
+        /// <summary>
+        /// Gets the id of the dispatcher the command is addressed to through the receiver; 0 for the receiver itself.
+        /// </summary>
+        int DestinationId { get; }
     }
 }

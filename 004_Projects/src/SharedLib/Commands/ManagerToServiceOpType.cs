@@ -258,6 +258,9 @@ namespace SharedLib.Commands
         WaitingLineEntryMoveTo,
         WaitingLineEntryInfoGet,
         ReservationInfoGet,
+        ReservationAdd,
+        ReservationUpdate,
+        ReservationRemove,
         LicenseReservationGet,
 
         ConfigurationGet,

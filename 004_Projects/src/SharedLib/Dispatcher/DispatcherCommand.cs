@@ -32,5 +32,7 @@ namespace SharedLib.Dispatcher
         public IOperationBase Operation { get; set; }
 
         public IMessageDispatcher Dispatcher => Owner;
+
+        public int DestinationId { get; set; }
     }
 }

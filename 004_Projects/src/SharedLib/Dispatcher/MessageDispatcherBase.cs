@@ -323,7 +323,7 @@ namespace SharedLib.Dispatcher
                 return;
             }
 
-            var command = new DispatcherCommand(this, message.Id, message.Type, message.Parameters ?? new object[0]);
+            var command = new DispatcherCommand(this, message.Id, message.Type, message.Parameters ?? new object[0]) { DestinationId = message.DestinationId };
             try
             {
                 if (!Parsers.Any(parser => parser.TryParse(command)) || command.Operation == null)

@@ -14,5 +14,10 @@ namespace SharedLib.ViewModels
         /// Gets a value indicating whether the view model and its items are valid.
         /// </summary>
         bool IsValid { get; }
+
+        /// <summary>
+        /// Takes the current state as unmodified.
+        /// </summary>
+        void ResetModifications();
     }
 }

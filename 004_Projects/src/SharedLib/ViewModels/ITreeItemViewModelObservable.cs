@@ -1,3 +1,5 @@
+using System.Windows.Data;
+
 namespace SharedLib.ViewModels
 {
     /// <summary>
@@ -9,6 +11,11 @@ namespace SharedLib.ViewModels
         /// Gets the check state; null when the children differ.
         /// </summary>
         bool? IsChecked { get; }
+
+        /// <summary>
+        /// Gets the view of the children.
+        /// </summary>
+        ListCollectionView ChildrenView { get; }
 
         /// <summary>
         /// Sets the check state.

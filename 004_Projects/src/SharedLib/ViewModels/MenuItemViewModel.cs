@@ -20,8 +20,13 @@ namespace SharedLib.ViewModels
         private bool isChecked;
         private IExecutionChangedAwareCommand command;
         private object commandParameter;
+        private ObservableCollection<IMenuItemViewModel> children = new ObservableCollection<IMenuItemViewModel>();
 
         #endregion
+
+        public MenuItemViewModel()
+        {
+        }
 
         public MenuItemViewModel(string header)
         {
@@ -38,7 +43,16 @@ namespace SharedLib.ViewModels
         /// <summary>
         /// Gets the sub-items.
         /// </summary>
-        public ObservableCollection<IMenuItemViewModel> Children { get; } = new ObservableCollection<IMenuItemViewModel>();
+        public ObservableCollection<IMenuItemViewModel> Children
+        {
+            get => children;
+            set => SetProperty(ref children, value);
+        }
+
+        /// <summary>
+        /// Gets the default view of the sub-items.
+        /// </summary>
+        public System.ComponentModel.ICollectionView ChildrenView => System.Windows.Data.CollectionViewSource.GetDefaultView(Children);
 
         public string Header
         {
@@ -98,6 +112,19 @@ namespace SharedLib.ViewModels
         {
             get => commandParameter;
             set => SetProperty(ref commandParameter, value);
+        }
+
+        /// <summary>
+        /// Gets or sets the text of the item's shortcut key.
+        /// </summary>
+        public string Shortcut { get; set; }
+
+        /// <summary>
+        /// Tells the menu that the item's children have changed.
+        /// </summary>
+        public void Refresh()
+        {
+            RaisePropertyChanged(nameof(Children));
         }
 
         #endregion

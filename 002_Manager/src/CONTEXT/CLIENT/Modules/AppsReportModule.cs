@@ -170,7 +170,7 @@ namespace Manager.Modules
 
                     var props = typeof(AppStatViewModelBase)
                         .GetProperties()
-                        .Where(prop => Attribute.IsDefined(prop, typeof(ExportMapAttribute)))
+                        .Where(prop => System.Attribute.IsDefined(prop, typeof(ExportMapAttribute)))
                         .OrderBy(prop => prop.GetCustomAttributes(typeof(ExportMapAttribute), false).OfType<ExportMapAttribute>().First().Order).ToList();
 
                     foreach (var prop in props)

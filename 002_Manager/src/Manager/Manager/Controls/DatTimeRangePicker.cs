@@ -809,6 +809,13 @@ namespace Manager.Controls
         }
         #endregion
     }
+
+    internal enum MarkMode
+    {
+        None,
+        Add,
+        Remove
+    }
     #endregion
 
     #region Public classes

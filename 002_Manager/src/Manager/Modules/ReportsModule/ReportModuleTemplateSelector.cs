@@ -1,6 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using Lazy = System.Lazy<Manager.Modules.IReportModuleItem, IPluginMetaDataView>;
+using Lazy = System.Lazy<Manager.Modules.IReportModule, Manager.IPluginMetaDataView>;
 using Application = System.Windows.Application;
 
 namespace Manager

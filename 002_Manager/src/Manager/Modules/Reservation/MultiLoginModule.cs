@@ -1,10 +1,7 @@
 using Welvinex.DAL;
 using Welvinex.DAL.Entities;
-using Welvinex.Server.Enums;
-using Welvinex.Server.Extensions;
 using Welvinex.Shared;
 using Manager.Controls;
-using Manager.Extension;
 using Manager.Services;
 using Manager.ViewModels;
 using SharedLib;

@@ -7,7 +7,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Data;
 using Manager.Modules;
-using Manager.Resources;
 using Manager.Services;
 using Manager.Views;
 using ServerService;
@@ -65,7 +64,7 @@ namespace Manager.ViewModels
 
         private async void AdvancedReservationSearchViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == PropertyComparer<ReservationSearchViewModel>.Instance.GetPropertyName(p => p.IsOpen))
+            if (e.PropertyName == PropertyComparer<AdvancedReservationSearchViewModel>.Instance.GetPropertyName(p => p.IsOpen))
             {
                 if (IsOpen)
                 {

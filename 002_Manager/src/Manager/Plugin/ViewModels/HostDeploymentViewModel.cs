@@ -1,6 +1,7 @@
 using System.ComponentModel.Composition;
 using System.Windows.Input;
 using CyClone.Core;
+using Welvinex.DAL.Entities;
 
 namespace Manager.ViewModels
 {

@@ -2,7 +2,6 @@ using System.ComponentModel.Composition;
 using MahApps.Metro.Controls;
 using MahApps.Metro.Controls.Dialogs;
 using SharedLib;
-using SharedLib.Messages;
 
 namespace Manager.Services
 {

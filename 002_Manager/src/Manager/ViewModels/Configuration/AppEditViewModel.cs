@@ -19,6 +19,10 @@ using System.Windows.Data;
 
 namespace Manager.ViewModels
 {    
+    using App = Welvinex.DAL.Entities.App;
+    using Welvinex.DAL.Entities;
+    using License = Welvinex.DAL.Entities.License;
+
     [Export]
     public class AppEditViewModel : ItemsListViewModelBase<AppEditView>, IPartImportsSatisfiedNotification
     {

@@ -1,4 +1,5 @@
 using Welvinex;
+using Welvinex.DAL.Entities;
 using Manager.Services;
 using Manager.Views;
 using SharedLib;

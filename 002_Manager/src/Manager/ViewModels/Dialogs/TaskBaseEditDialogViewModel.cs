@@ -1,6 +1,5 @@
 using CoreLib;
 using Manager.Services;
-using Manager.Settings;
 using Manager.Views;
 using SharedLib;
 using SharedLib.Plugins;
@@ -12,6 +11,8 @@ using System.ComponentModel.Composition;
 using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using System.Runtime.Serialization;
+using Welvinex;
+using Welvinex.DAL.Entities;
 
 namespace Manager.ViewModels
 {

@@ -10,6 +10,7 @@ namespace Manager.Views
 	using Manager.ViewModels;
 	using SharedLib.Views;
 	using SkinInterfaces;
+	using Welvinex.DAL.Entities;
 
     [Export(typeof(IHostModuleMainView))]
 	[Export]

@@ -1,4 +1,3 @@
-using Manager.Models;
 using Manager.ViewModels;
 using SharedLib;
 using SharedLib.Views;

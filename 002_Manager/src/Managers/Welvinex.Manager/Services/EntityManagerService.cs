@@ -12,7 +12,6 @@ using System.ComponentModel.Composition;
 using SharedLib.ViewModels;
 using SharedLib.Dispatcher;
 using CyClone.Core;
-using Welvinex.Security;
 
 namespace Manager.Services
 {

@@ -5,6 +5,7 @@ using SkinInterfaces;
 using System;
 using System.ComponentModel.Composition;
 using System.ComponentModel.DataAnnotations;
+using FiscalPaymentType = POSDeviceService.FiscalPrinterPaymentMethods;
 
 namespace Manager.ViewModels
 {

@@ -18,6 +18,8 @@ using SkinInterfaces;
 
 namespace Manager.Modules
 {
+    using App = Welvinex.DAL.Entities.App;
+
     [Export]
     public class AppsModule : ModuleBase
     {

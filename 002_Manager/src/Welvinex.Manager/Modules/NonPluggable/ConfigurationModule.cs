@@ -28,7 +28,7 @@ namespace Manager.Modules
             pluginLibs = await service.PluginLibGetAsync();
             variables = await service.VariableGetAsync();
             tasks = await service.TaskGetAsync();
-            clientTasks = await service.ClientTaskGetAsync();
+            clientTasks = (await service.ClientTaskGetAsync()).ToList();
             mappings = await service.MappingGetAsync();
             userGroups = await service.UserGroupGetAsync();
             hostGroups = await service.HostGroupGetAsync();

@@ -1,6 +1,6 @@
 using Manager.Views;
 using Microsoft.VisualStudio.Threading;
-using PaymentMethodType = Welvinex.DAL.Entities.PaymentMethodType;
+using PaymentMethodType = SharedLib.PaymentMethodType;
 using SharedLib;
 using SharedLib.ViewModels;
 using SkinInterfaces;

@@ -11,11 +11,9 @@ using System.ComponentModel.Composition;
 using System.Threading.Tasks;
 using System.Linq;
 using System.Windows;
-using SharedLib.Models;
 using Manager.Services;
 using System.Windows.Input;
 using ServerService;
-using SharedLib.ExtentionMethods;
 using System.Windows.Controls;
 
 namespace Manager.Modules

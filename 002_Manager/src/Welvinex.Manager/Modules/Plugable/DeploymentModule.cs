@@ -31,6 +31,8 @@ using System.Windows;
 
 namespace Manager.Modules
 {
+    using App = Welvinex.DAL.Entities.App;
+
     [PluginMetadata("MODULE_DEPLOYMENT", "1", "MODULE_DEPLOYMENT_DESCRIPTION", IconResource = "hdd")]
     [ExportMetadata("DisplayOrder", 5)]
     [Export(typeof(IHostViewModelExposer))]
@@ -469,7 +471,7 @@ namespace Manager.Modules
                         }
                         if (
                             (driveInfo.IsReady && driveInfo.DriveType == DriveType.Fixed) &&
-                            (driveInfo.AvailableFreeSpace < sourceStructure.TotalSize)
+                            ((long)driveInfo.AvailableFreeSpace < sourceStructure.TotalSize)
                             )
                         {
                             hostViewModel.DeployState = HostDeployState.Failed;

@@ -17,7 +17,6 @@ using Welvinex.DAL;
 using Welvinex.DAL.Entities;
 using Welvinex.Web.Api.Models;
 
-using Manager.Configuration;
 using Manager.Services;
 using Manager.ViewModels;
 

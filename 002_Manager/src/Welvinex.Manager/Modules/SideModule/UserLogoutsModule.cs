@@ -1,3 +1,4 @@
+using Welvinex.DAL.Entities;
 using Welvinex.Server.Exceptions;
 using IntegrationLib;
 using Manager.ViewModels;
@@ -19,6 +20,7 @@ using System.Threading.Tasks;
 
 namespace Manager.Modules
 {
+    [Export]
     [Export(typeof(IManagerSideModule))]
     [PluginMetadata(Name = "MODULE_USER_LOGOUTS", Description = "MODULE_USER_LOGOUTS")]
     public class UserLogoutsModule : ManagerSideModuleBase
@@ -347,11 +349,11 @@ namespace Manager.Modules
         {
             base.OnUserSessionChangeCompleted(sender, e);
 
-            if (e.State.HasFlag(SessionState.End))
+            if (e.State.HasFlag(SessionState.Active))
             {
                 RemoveUser(e.UserId);
             }
-            else if (e.State == SessionState.Reserved)
+            else if (e.State == SessionState.Ended)
             {
                 if (IsSupressed(e.UserId))
                 {

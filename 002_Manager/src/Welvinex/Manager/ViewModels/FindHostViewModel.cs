@@ -1,7 +1,5 @@
 using System.ComponentModel.Composition;
 using SharedLib.Plugins;
-using SharedLib.Messaging;
-using ManagerMessages.Group;
 using SharedLib.ViewModels;
 using Manager.Views;
 using Manager.Services;

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.ComponentModel.Composition;
 
 namespace Manager.ViewModels
@@ -14,6 +15,7 @@ namespace Manager.ViewModels
         private double screenHeight;
         private bool isGettingImage;
         private bool isNumberHidden;
+        private IEnumerable<ProcessViewModel> processes;
         #endregion
 
         #region Constructors
@@ -63,6 +65,8 @@ namespace Manager.ViewModels
         public double ScreenHeight { get => screenHeight; set => SetProperty(ref screenHeight, value); }
 
         public bool IsNumberHidden { get => isNumberHidden; set => SetProperty(ref isNumberHidden, value); }
+
+        public IEnumerable<ProcessViewModel> Processes { get => processes; set => SetProperty(ref processes, value); }
 
         #endregion
     }

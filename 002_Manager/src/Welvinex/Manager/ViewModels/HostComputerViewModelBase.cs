@@ -1,5 +1,4 @@
 using Welvinex.DAL.Entities;
-using ManagerMessages.Host.Settings;
 using SharedLib;
 
 namespace Manager.ViewModels

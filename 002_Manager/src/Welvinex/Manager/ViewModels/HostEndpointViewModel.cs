@@ -1,6 +1,5 @@
 using System.ComponentModel.Composition;
 using Welvinex.DAL.Entities;
-using ManagerMessages.Host.Settings;
 using SharedLib;
 using SharedLib.ViewModels;
 

@@ -29,7 +29,7 @@ namespace Manager.ViewModels
         #endregion
     }
 
-    public class HostLayoutGroupDisplayViewModel : DynamicPropertyObjectBase, ISourceConverter<HostLayoutGroup>
+    public class HostLayoutGroupDisplayViewModel : PropertyChangedBase, ISourceConverter<HostLayoutGroup>
     {
         private int id;
         private int displayOrder;

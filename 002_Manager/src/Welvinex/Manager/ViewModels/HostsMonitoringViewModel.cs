@@ -8,11 +8,7 @@ using CoreLib.Diagnostics;
 using Welvinex.DAL.Entities;
 using Welvinex.Server.Shared;
 using MahApps.Metro.Controls;
-using ManagerMessages;
-using ManagerMessages.Host;
 using SharedLib;
-using SharedLib.Messaging;
-using SharedLib.Settings;
 using SharedLib.ViewModels;
 using SkinInterfaces;
 

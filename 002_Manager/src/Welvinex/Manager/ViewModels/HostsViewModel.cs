@@ -6,18 +6,12 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using CoreLib.Extensions;
 using Welvinex.DAL.Entities;
-using Manager.Messages;
 using Manager.Views;
-using ManagerMessages.Host.Settings;
 using SharedLib;
-using SharedLib.Messaging;
 using SharedLib.ViewModels;
 using System.ComponentModel;
 using System.Linq;
-using SharedLib.Attributes;
-using ManagerMessages.Group;
 using SkinInterfaces;
 
 namespace Manager.ViewModels

@@ -25,6 +25,17 @@ namespace Manager.ViewModels
         public bool HasDepositPayments => Payments?.Any(payment => payment.PaymentMethod == PaymentMethodType.DEPOSIT) ?? false;
         public bool HasPointsPayments => Payments?.Any(payment => payment.PaymentMethod == PaymentMethodType.LOYALTY_POINTS) ?? false;
         public IEnumerable<InvoiceReceiptPaymentViewModel> Payments { get; set; }
+
+        /// <summary>
+        /// Gets the receipt as text, for printers that print lines: the header, the body lines and the payments.
+        /// </summary>
+        protected string ToText(IEnumerable<string> body)
+        {
+            var lines = new List<string> { $"#{Id} {CreatedTime:g}", $"{RegisterName} {OperatorUsername}", CustomerUsername };
+            lines.AddRange(body);
+            lines.AddRange((Payments ?? Enumerable.Empty<InvoiceReceiptPaymentViewModel>()).Select(payment => $"{payment.MethodName} {payment.Amount:N2}"));
+            return string.Join(Environment.NewLine, lines) + Environment.NewLine;
+        }
     }
 
     public class DepositReceiptViewModel : ReceiptViewModelBase
@@ -32,6 +43,8 @@ namespace Manager.ViewModels
         public decimal TransactionAmount { get; set; }
         public decimal CurrentBalance { get; set; }
         public decimal PreviousBalance { get; set; }
+
+        public override string ToString() => ToText(new[] { $"{PreviousBalance:N2} {TransactionAmount:N2} {CurrentBalance:N2}" });
     }
 
     public class InvoiceReceiptViewModel : ReceiptViewModelBase
@@ -41,6 +54,10 @@ namespace Manager.ViewModels
         public decimal TaxTotal { get; set; }
         public decimal SubTotal { get; set; }
         public IEnumerable<InvoiceReceiptLineViewModel> InvoiceLines { get; set; }
+
+        public override string ToString() => ToText((InvoiceLines ?? Enumerable.Empty<InvoiceReceiptLineViewModel>())
+            .Select(line => $"{line.ReceiptProductName} {line.Total:N2}")
+            .Concat(new[] { $"{SubTotal:N2} {TaxTotal:N2}", $"{Total:N2}" }));
     }
 
     public class InvoiceReceiptLineViewModel

@@ -17,6 +17,8 @@ using System.IdentityModel.Services;
 
 namespace Manager.Modules
 {
+    using FixedPaymentMethodType = SharedLib.PaymentMethodType;
+
     [Export]
     public class SharedFunctionsModule : ModuleBase
     {
@@ -764,7 +766,7 @@ namespace Manager.Modules
             }
         }
 
-        public Task<IntegrationLib.LoginResult> UserLoginAsync(int userId, int hostId, int? slot, bool waitForClient = false, bool ignoreNegative = false, bool enableNegativeBalanceIfRequired = true)
+        public Task<IntegrationLib.LoginResult> UserLoginAsync(int userId, int hostId, int? slot = null, bool waitForClient = false, bool ignoreNegative = false, bool enableNegativeBalanceIfRequired = true)
         {
             var user = UserLocator.TryGetViewModel(userId);
             var host = HostLocator.TryGetViewModel(hostId);
@@ -1171,7 +1173,7 @@ namespace Manager.Modules
                 var workingTask = await messageService.ShowWorkingAsync();
                 try
                 {
-                    await System.Threading.Tasks.ParallelEx.ForEachAsync(dialogVm.Model.AddedAssets.Distinct().Select(assetId => CurrentService.AssetCheckOutAsync(assetId, userId)), 1, async t =>
+                    await CoreLib.ParallelEx.ForEachAsync(dialogVm.Model.AddedAssets.Distinct().Select(assetId => CurrentService.AssetCheckOutAsync(assetId, userId)), 1, async t =>
                     {
                         await t;
                     });

@@ -11,6 +11,8 @@ using System.Linq;
 
 namespace Manager.Modules
 {
+    using App = Welvinex.DAL.Entities.App;
+
     public partial class ConfigurationModule: ModuleBase
     {
         private void ResetConfiguration(ConfigurationSection section)

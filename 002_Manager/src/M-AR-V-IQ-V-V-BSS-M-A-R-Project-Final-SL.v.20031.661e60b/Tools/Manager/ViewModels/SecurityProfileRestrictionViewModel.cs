@@ -32,6 +32,6 @@ namespace Manager.ViewModels
 			set => SetProperty(ref type, value);
 		}
 
-		public Dictionary<System.Enum, string> ItemTypes => System.Enum.GetValues(typeof(RestrictionType)).OfType<System.Enum>().Where(x => CoreLib.EnumeratorExtension.HasCustomAttribute<SharedLib.CanUserAssignAttribute>(x) && CoreLib.EnumeratorExtension.GetAttributeOfType<SharedLib.CanUserAssignAttribute>(x).Assignable).ToDictionary(x => x, x => CoreLib.EnumeratorExtension.GetEnumDescription(x));
+		public Dictionary<System.Enum, string> ItemTypes => System.Enum.GetValues(typeof(RestrictionType)).OfType<System.Enum>().Where(x => CoreLib.EnumeratorExtension.HasCustomAttribute<Welvinex.CanUserAssignAttribute>(x) && CoreLib.EnumeratorExtension.GetAttributeOfType<Welvinex.CanUserAssignAttribute>(x).Assignable).ToDictionary(x => x, x => CoreLib.EnumeratorExtension.GetEnumDescription(x));
 	}
 }

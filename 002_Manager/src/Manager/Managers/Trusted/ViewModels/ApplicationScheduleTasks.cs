@@ -6,6 +6,7 @@ using SharedLib;
 using SharedLib.ViewModels;
 using SharedLib.Views;
 using SharedLib.Plugins;
+using Welvinex;
 using Welvinex.DAL.Entities;
 using CoreLib;
 using System.Windows;

@@ -11,7 +11,6 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.ComponentModel.DataAnnotations;
 using System.Runtime.Serialization;
-using SharedLib.Applications;
 using SharedLib.Plugins;
 using SharedLib.ViewModels;
 using SharedLib.Views;
@@ -20,6 +19,8 @@ using TransformLib;
 
 namespace Manager.ViewModels
 {
+    using License = Welvinex.DAL.Entities.License;
+
     public class LicenseProxy : ItemsListViewModelBase<IView>, ISourceConverter<License>, IProxyItem
     {
         #region Constructors

@@ -1,8 +1,6 @@
 using Welvinex;
 using Welvinex.DAL;
 using Welvinex.DAL.Entities;
-using Welvinex.Exceptions;
-using Welvinex.Managers;
 using Welvinex.Server.Exceptions;
 using Welvinex.Web.Api.Models;
 using Manager.Modules;

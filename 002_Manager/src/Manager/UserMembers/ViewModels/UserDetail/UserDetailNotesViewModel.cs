@@ -1,7 +1,5 @@
 using Welvinex.DAL;
 using Welvinex.DAL.Entities;
-using Welvinex.Managers;
-using Manager.Models;
 using Manager.Modules;
 using Manager.Services;
 using Manager.Views;
@@ -18,7 +16,6 @@ using System.Linq.Expressions;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Data;
-using ManagerInterfaces;
 
 namespace Manager.ViewModels
 {

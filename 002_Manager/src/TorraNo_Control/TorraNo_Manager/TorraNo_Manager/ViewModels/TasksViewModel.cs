@@ -6,15 +6,14 @@ using System.Linq;
 using Manager.Views;
 using SharedLib.Views;
 using SharedLib.ViewModels;
-using Manager.Platform;
 using Manager.Services;
 using SharedLib.Plugins;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel;
+using Welvinex;
 using Welvinex.DAL.Entities;
 using System.Runtime.Serialization;
 using CoreLib;
-using SharedLib.Security;
 
 namespace Manager.ViewModels
 {

@@ -102,10 +102,7 @@ namespace Manager.Modules
 
                     await UserHelper.UserLoginAsync(userId: targetUserId,
                     hostId: Model.Host.Id,
-                    slotNumber: slot.Number,
-                    demo: false,
-                    userNotAllowedToChooseUsername: false,
-                    sendRegisteredBy: true
+                    slot: slot.Number
                     );
 
                 }
@@ -178,10 +175,7 @@ namespace Manager.Modules
                         // registered user login
                         await UserHelper.UserLoginAsync(userId: targetUserId.Value,
                             hostId: hostId,
-                            slotNumber: slotNumber,
-                            demo: false,
-                            userNotAllowedToChooseUsername: false,
-                            sendRegisteredBy: true
+                            slot: slotNumber
                             );
                     }
 

@@ -6,8 +6,6 @@ using System.ComponentModel.Composition;
 using Welvinex.DAL.Entities;
 using SharedLib;
 using SkinInterfaces;
-using Library;
-using SharedLib.Data;
 using System.Windows.Media;
 using SharedLib.ViewModels;
 using CoreLib;
@@ -22,6 +20,8 @@ using Microsoft.Win32;
 
 namespace Manager.ViewModels
 {
+    using App = Welvinex.DAL.Entities.App;
+
     /// <summary>
     /// Represents a <see cref="App"/> edit tree item
     /// </summary>

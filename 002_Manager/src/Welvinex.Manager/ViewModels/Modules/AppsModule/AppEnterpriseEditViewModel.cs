@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using Welvinex.DAL.Entities;
-using Library;
 using SkinInterfaces;
 using SharedLib.ViewModels;
 using SharedLib.Plugins;

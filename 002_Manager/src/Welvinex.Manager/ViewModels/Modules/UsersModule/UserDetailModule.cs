@@ -19,6 +19,7 @@ using Manager.Modules;
 
 using Welvinex.DAL.Entities;
 using Manager.Views;
+using ServerService;
 using static Manager.UserFriendlyErrors;
 
 namespace Manager.ViewModels

@@ -2,10 +2,10 @@ using IntegrationLib;
 using Manager.Services;
 using Manager.ViewModels;
 using Manager.Views;
-using MessagePack;
 using NetLib;
 using POSDeviceService;
 using ServerService;
+using Welvinex.DAL;
 using Welvinex.DAL.Entities;
 using Welvinex.Server.Exceptions;
 using SharedLib;
@@ -677,6 +677,7 @@ namespace Manager.Modules
             var userMembers = CurrentService.UserGet();
             var openSessions = CurrentService.UserSessionOpenInfoGet().ToDictionary(x => x.UserId, y => y);
             var balances = CurrentService.UserBalanceGet();
+            var attributes = CurrentService.UserAttributeGet().ToLookup(x => x.UserId);
 
             foreach (var userMember in userMembers)
             {
@@ -690,6 +691,7 @@ namespace Manager.Modules
                     }
                 }
 
+                user.Attributes = attributes[user.Id].ToList();
                 var balance = balances[user.Id];
                 ProcessUserBalance(user, balance);
 

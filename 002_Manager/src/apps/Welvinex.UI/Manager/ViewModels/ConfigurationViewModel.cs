@@ -1,4 +1,3 @@
-using ClientReportGenerator;
 using CoreLib;
 using Welvinex;
 using Manager.Services;
@@ -18,7 +17,6 @@ using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using System.Windows.Input;
 using Win32API.Headers.Shlobj.Defenitions;
-using Manager.Context;
 
 namespace Manager.ViewModels
 {

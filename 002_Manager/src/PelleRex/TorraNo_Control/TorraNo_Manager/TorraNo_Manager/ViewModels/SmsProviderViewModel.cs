@@ -9,7 +9,6 @@ using SharedLib.ViewModels;
 using Manager.Views;
 using Manager.Services;
 using SharedLib.Plugins;
-using SharedLib.Security;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.Net.NetworkInformation;

@@ -1,6 +1,6 @@
 using Welvinex.DAL.Entities;
 using Manager.Modules;
-using Manager.ServerService;
+using ServerService;
 using Manager.Services;
 using Manager.Views;
 using SharedLib;

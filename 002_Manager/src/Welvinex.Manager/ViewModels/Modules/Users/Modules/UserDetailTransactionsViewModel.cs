@@ -1,7 +1,7 @@
 using Welvinex.DAL;
 using Welvinex.DAL.Entities;
 using Manager.Modules;
-using Manager.ServerService;
+using ServerService;
 using Manager.Services;
 using Manager.Views;
 using SharedLib;

@@ -1,4 +1,5 @@
 using SharedLib;
+using Welvinex.DAL.Entities;
 using SharedLib.ViewModels;
 using SkinInterfaces;
 using System.Collections.Generic;
@@ -36,7 +37,7 @@ namespace Manager.ViewModels
         public Services.NonGuestSearchProvider SearchProvider { get; set; }
 
         [Import]
-        Modules.MainModule MainModule { get; set; }
+        Manager.Modules.MainModule MainModule { get; set; }
 
         public IExecutionChangedAwareCommand SaleCommand
         {

@@ -52,7 +52,7 @@ namespace Manager.Modules
     [Export(typeof(IEntityLocator<HostGroup>))]
     [Export(typeof(IEntityLocator<HostLayoutGroup>))]
     [Export]
-    public class HostsModule : PlugableMultiHostModuleBase<IManagerHostViewModel>, IHostViewModelLocator, IEntityLocator<HostGroup>, IEntityLocator<HostLayoutGroup>, IRFIDReceiver
+    public class HostsModule : PlugableMultiHostModuleBase<IManagerHostViewModel>, IHostViewModelLocator, IViewModelLocatorList<IManagerHostViewModel>, IEntityLocator<HostGroup>, IEntityLocator<HostLayoutGroup>, IRFIDReceiver
     {
         #region Fields
 
@@ -1244,7 +1244,7 @@ namespace Manager.Modules
 
                 try
                 {
-                    await UserHelper.GuestLoginAsync(id.Value, time: null, hours: null, showNewOffline: false, showNewOnline_RetUnpaid: false, showNewOnline_RetPaid: true, showOnlineUsers: false, showOfflineUsers: false);
+                    await UserHelper.GuestLoginAsync(id.Value);
                 }
                 catch (Exception x)
                 {
@@ -2059,7 +2059,7 @@ namespace Manager.Modules
         {
             IEnumerable<HostLayoutGroupDisplayViewModel> layoutViewModels = HostLayoutGroups.Values.Select(entity => new HostLayoutGroupDisplayViewModel(entity));
             LayoutGroupsViewModel.InitFrom(layoutViewModels);
-            _ = LayoutGroupsViewModel.SelectFirstOrDefault();
+            LayoutGroupsViewModel.SelectFirstOrDefault();
             ViewModel.IsEnumerating = false;
         }
 

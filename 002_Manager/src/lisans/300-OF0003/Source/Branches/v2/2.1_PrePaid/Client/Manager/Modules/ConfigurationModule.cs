@@ -14,14 +14,10 @@ using SharedLib;
 using Welvinex.DAL.Entities;
 using Welvinex.Web.Api.Models;
 using Welvinex.DAL;
-using Syncfusion.UI.Xaml.Grid;
 using Manager.ViewModels;
-using GenericTypeConversion;
-using Syncfusion.Windows.Controls.Input;
 using System.Xml.Serialization;
 using System.Windows.Controls.Primitives;
 using System.Net.Http.Headers;
-using Welvinex.Web.Models.Models;
 
 namespace Manager.Modules
 {

@@ -1,0 +1,9 @@
+namespace Manager.ViewModels
+{
+    /// <summary>
+    /// View model of a host endpoint.
+    /// </summary>
+    public interface IHostEndpointViewModel : IManagerHostViewModel
+    {
+    }
+}

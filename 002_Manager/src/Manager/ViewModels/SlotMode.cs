@@ -1,0 +1,11 @@
+namespace Manager.ViewModels
+{
+    /// <summary>
+    /// Who a login slot is for: a guest or a registered user.
+    /// </summary>
+    public enum SlotMode
+    {
+        Guest,
+        User,
+    }
+}

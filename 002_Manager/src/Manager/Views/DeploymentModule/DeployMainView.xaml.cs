@@ -1,0 +1,15 @@
+using System.ComponentModel.Composition;
+using System.Windows.Controls;
+using SharedLib.Views;
+
+namespace Manager.Views
+{
+    [Export]
+    public partial class DeployMainView : UserControl, IView
+    {
+        public DeployMainView()
+        {
+            InitializeComponent();
+        }
+    }
+}

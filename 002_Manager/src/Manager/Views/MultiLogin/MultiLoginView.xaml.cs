@@ -1,0 +1,16 @@
+using System.ComponentModel.Composition;
+using System.Windows.Controls;
+using SharedLib.Views;
+
+namespace Manager.Views
+{
+    [Export]
+    [PartCreationPolicy(CreationPolicy.NonShared)]
+    public partial class MultiLoginView : UserControl, IView
+    {
+        public MultiLoginView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,15 @@
+namespace Manager.Views
+{
+    using System.ComponentModel.Composition;
+    using System.Windows.Controls;
+    using SharedLib.Views;
+
+    [Export, PartCreationPolicy(CreationPolicy.NonShared)]
+    public partial class NewsEditView : UserControl, IView
+    {
+        public NewsEditView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,15 @@
+namespace Manager.Views
+{
+    using System.ComponentModel.Composition;
+    using System.Windows.Controls;
+    using SharedLib.Views;
+
+    [Export]
+    public partial class NewsView : UserControl, IView
+    {
+        public NewsView()
+        {
+            InitializeComponent();
+        }
+    }
+}

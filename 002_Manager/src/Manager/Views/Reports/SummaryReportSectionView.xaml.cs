@@ -1,0 +1,16 @@
+namespace Manager.Views
+{
+    using System.ComponentModel.Composition;
+    using System.Windows.Controls;
+    using SharedLib.Views;
+
+    [Export]
+    [PartCreationPolicy(CreationPolicy.NonShared)]
+    public partial class SummaryReportSectionView : UserControl, IView
+    {
+        public SummaryReportSectionView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using System.ComponentModel.Composition;
+using System.Windows.Controls;
+using SharedLib.Views;
+
+namespace Manager.Views
+{
+    [Export, PartCreationPolicy(CreationPolicy.NonShared)]
+    public partial class CameraCaptureView : UserControl, IView
+    {
+        public CameraCaptureView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace CyClone.Core
+{
+    /// <summary>
+    /// A snapshot of a directory tree.
+    /// </summary>
+    public interface IcyStructure
+    {
+    }
+}
