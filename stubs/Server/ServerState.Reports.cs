@@ -114,6 +114,21 @@ namespace Welvinex.Server.StandIn
         }
 
         /// <summary>
+        /// Receives the report of the client PC of the host that an executable of an app ran from the start for the seconds.
+        /// </summary>
+        public AppStat RecordAppRun(int hostId, int appExeId, DateTime start, int seconds)
+        {
+            lock (this)
+            {
+                Get<Host>(hostId);
+                var exe = All<App>().SelectMany(x => x.AppExes).Single(x => x.Id == appExeId);
+                var stat = new AppStat { StartTime = start, Span = seconds };
+                exe.AppStats.Add(stat);
+                return stat;
+            }
+        }
+
+        /// <summary>
         /// Gets the apps whose title holds the text, with the statistics of their executables in the period, the most used
         /// first when the direction is ascending (the least used first otherwise), at most the number of records.
         /// </summary>
