@@ -1,5 +1,5 @@
-// Stand-in of the Welvinex server: the application catalogue, and the file operations of a deployment relayed to the
-// stand-in hosts, each a folder of the settings that stands for the host's disk.
+// Stand-in of the Welvinex server: the application catalogue, and the file operations and registry imports of a deployment
+// relayed to the stand-in hosts, each a folder of the settings that stands for the host's disk.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -24,16 +24,6 @@ namespace Welvinex.Server.StandIn
         {
             On(ManagerToServiceOpType.AppAdd, (manager, args) => StoreApp((App)args[0]));
             On(ManagerToServiceOpType.AppUpdateEntity, (manager, args) => StoreApp((App)args[0]));
-            On(ManagerToServiceOpType.AppCategoryRemoveEntity, (manager, args) =>
-            {
-                var id = (int)args[0];
-                if (All<App>().Any(x => x.AppCategoryId == id) || All<AppCategory>().Any(x => x.ParentId == id))
-                {
-                    throw new InvalidOperationException($"The app category {id} is not empty.");
-                }
-
-                return GenericRemove(typeof(AppCategory), id);
-            });
         }
 
         #endregion
@@ -101,8 +91,44 @@ namespace Welvinex.Server.StandIn
                 exe.DefaultDeploymentId = exe.DefaultDeployment != null ? Store(exe.DefaultDeployment).Id : exe.DefaultDeploymentId;
             }
 
-            Changed(typeof(App), isNew ? EntityEventType.Added : EntityEventType.Updated, app);
+            if (!isNew)
+            {
+                Changed(typeof(App), EntityEventType.Updated, app);
+            }
+
             return app;
+        }
+
+        /// <summary>
+        /// Gets the stored app with its links to enterprises, deployments, personal files, licenses and tasks pointed at
+        /// the stored entities; a link whose entity was removed is dropped.
+        /// </summary>
+        private App Graph(int id)
+        {
+            var app = Get<App>(id);
+            app.Publisher = app.PublisherId.HasValue ? Find<AppEnterprise>(app.PublisherId.Value) : null;
+            app.PublisherId = app.Publisher?.Id;
+            app.Developer = app.DeveloperId.HasValue ? Find<AppEnterprise>(app.DeveloperId.Value) : null;
+            app.DeveloperId = app.Developer?.Id;
+            foreach (var exe in app.AppExes)
+            {
+                exe.DefaultDeployment = exe.DefaultDeploymentId.HasValue ? Find<Deployment>(exe.DefaultDeploymentId.Value) : null;
+                exe.DefaultDeploymentId = exe.DefaultDeployment?.Id;
+                Relink(exe.Deployments, x => x.Deployment = Find<Deployment>(x.DeploymentId));
+                Relink(exe.PersonalFiles, x => x.PersonalFile = Find<PersonalFile>(x.PersonalFileId));
+                Relink(exe.Licenses, x => x.License = Find<License>(x.LicenseId));
+                Relink(exe.Tasks, x => x.TaskBase = Find<TaskBase>(x.TaskBaseId));
+            }
+
+            return app;
+        }
+
+        private static void Relink<T>(ISet<T> links, Func<T, object> relink)
+        {
+            foreach (var link in links.Where(x => relink(x) == null).ToList())
+            {
+                links.Remove(link);
+            }
         }
 
         private static EntityBase ToExe(EntityBase item, AppExe exe)
@@ -158,7 +184,8 @@ namespace Welvinex.Server.StandIn
 
         /// <summary>
         /// Hands the file operations addressed to a host's dispatcher to the host file service of CyClone, on the host's
-        /// folder: the host paths they name are mapped into it. Multicast is refused, as it would send packets off the machine.
+        /// folder: the host paths they name are mapped into it; a registry import is kept in that folder. Multicast is refused,
+        /// as it would send packets off the machine.
         /// </summary>
         public sealed class HostFileParser : CommandParserBase
         {
@@ -172,6 +199,16 @@ namespace Welvinex.Server.StandIn
             public override bool TryParse(IDispatcherCommand cmd)
             {
                 var args = cmd.ParamsArray;
+                if (cmd.DestinationId != 0 && cmd.Type == CommandType.SystemOperation && args.FirstOrDefault() is SystemManagement.RegistryImport)
+                {
+                    lock (state)
+                    {
+                        cmd.Operation = new RegistryImportOperation(cmd, state.DiskOf(cmd.DestinationId));
+                    }
+
+                    return true;
+                }
+
                 var index = args.Length > 1 && args[0] is int ? 1 : 0;
                 if (cmd.DestinationId == 0 || args.Length <= index || !(args[index] is FileOperations type))
                 {
@@ -206,19 +243,39 @@ namespace Welvinex.Server.StandIn
                     case FileOperations.WriteFile: return new StreamWriteOperation(cmd);
                     case FileOperations.StreamOperation: return new BaseStreamOperation(cmd);
                     case FileOperations.HashStream: return new StreamHashOperation(cmd);
-                    case FileOperations.ContextEnumeration: return new CreateEnumerationContext(cmd);
                     case FileOperations.SetFileTime: return new SetFileTimeOperation(cmd);
                     case FileOperations.SetFileAttributes: return new SetFileAttributesOperation(cmd);
-                    case FileOperations.DeleteFile: return new DeleteFileOperation(cmd);
-                    case FileOperations.MoveFile: return new MoveFileOrDirectoryOperation(cmd);
-                    case FileOperations.FileExists: return new FileExistOperation(cmd);
                     case FileOperations.GetFileAttributesEx: return new GetFileInfoOperation(cmd);
-                    case FileOperations.RetrieveDrives: return new GetDriveInfosOperation(cmd);
                     case FileOperations.GetDriveInfo: return new GetDriveInfoOperation(cmd);
-                    case FileOperations.CreateDirectory: return new CreateDirectoryOperation(cmd);
-                    case FileOperations.DeleteDirectory: return new DeleteDirectoryOperation(cmd);
                     case FileOperations.Structure: return new StructureOperation(cmd, disk);
                     default: return null;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The host's import of registry settings: the stand-in host adds the imported text to a .reg file of its folder.
+        /// </summary>
+        private sealed class RegistryImportOperation : IOperationBase
+        {
+            private readonly HostDisk disk;
+
+            public RegistryImportOperation(IDispatcherCommand cmd, HostDisk disk) : base(cmd)
+            {
+                this.disk = disk;
+            }
+
+            public override void Execute()
+            {
+                try
+                {
+                    Directory.CreateDirectory(disk.Folder);
+                    File.AppendAllText(Path.Combine(disk.Folder, "registry.reg"), (string)Command.ParamsArray[1]);
+                    RaiseCompleted();
+                }
+                catch (Exception ex)
+                {
+                    RaiseFailed(ex);
                 }
             }
         }

@@ -16,6 +16,10 @@ namespace Welvinex.Server.StandIn
 
         private void AddConfigurationHandlers()
         {
+            // A server starts with the deposit's tax settings, which the taxes section saves with its taxes.
+            Add(typeof(Setting), new Setting { Key = Setting.VariableKeys.DEPOSIT_VAT_RATE, Value = ((int)VatRates.None).ToString() });
+            Add(typeof(Setting), new Setting { Key = Setting.VariableKeys.DEPOIST_ADVANCE_PAYMENT_TYPE, Value = ((int)AdvancePaymentTypes.FullPrepayment).ToString() });
+
             // Products of every kind are kept under their base type; their events name their own type.
             On(ManagerToServiceOpType.ProductGet, (manager, args) => args.FirstOrDefault() is int id
                 ? Find<ProductBase>(id)
@@ -51,9 +55,10 @@ namespace Welvinex.Server.StandIn
                 return GenericRemove(typeof(ProductGroup), id);
             });
 
-            // Taxes and currencies are saved as the whole list: those left out of it are removed.
+            // Taxes, currencies and environment variables are saved as the whole list: those left out of it are removed.
             On(ManagerToServiceOpType.TaxUpdate, (manager, args) => UpdateSet(typeof(Tax), (IEnumerable)args[0]));
             On(ManagerToServiceOpType.MonetaryUnitUpdate, (manager, args) => UpdateSet(typeof(MonetaryUnit), (IEnumerable)args[0]));
+            On(ManagerToServiceOpType.VariableUpdate, (manager, args) => UpdateSet(typeof(Variable), (IEnumerable)args[0]));
 
             // An operator's password is kept as the credential its log in checks; its permissions are the claims of its next log in.
             On(ManagerToServiceOpType.UserOperatorCreate, (manager, args) => SaveOperator((UserOperator)args[0], EntityEventType.Added));
@@ -77,19 +82,21 @@ namespace Welvinex.Server.StandIn
 
         /// <summary>
         /// Stores the added or changed operator without the credential it carries; a credential with a password replaces the
-        /// operator's one.
+        /// operator's one. The permissions it gains or loses are pushed as permission events.
         /// </summary>
         private object SaveOperator(UserOperator user, EntityEventType eventType)
         {
             var credential = user.UserCredential;
             user.UserCredential = null;
+            var stored = new List<UserPermission>();
             if (eventType == EntityEventType.Added)
             {
                 Add(typeof(UserOperator), user);
             }
             else
             {
-                Items(typeof(UserOperator))[Get<UserOperator>(user.Id).Id] = user;
+                stored.AddRange(Get<UserOperator>(user.Id).Permissions);
+                Items(typeof(UserOperator))[user.Id] = user;
             }
 
             if (credential?.Password != null)
@@ -97,7 +104,25 @@ namespace Welvinex.Server.StandIn
                 credentials[user.Id] = new UserCredential { Id = user.Id, Salt = credential.Salt, Password = credential.Password };
             }
 
+            foreach (var permission in user.Permissions)
+            {
+                permission.UserId = user.Id;
+            }
+
             Changed(typeof(UserOperator), eventType, user);
+            Func<IEnumerable<UserPermission>, IEnumerable<UserPermission>, object[]> except = (x, y) => x.Where(a => !y.Any(b => a.Type == b.Type && a.Value == b.Value)).ToArray();
+            var added = except(user.Permissions, stored);
+            var removed = except(stored, user.Permissions);
+            if (added.Length > 0)
+            {
+                Changed(typeof(UserPermission), EntityEventType.Added, added);
+            }
+
+            if (removed.Length > 0)
+            {
+                Changed(typeof(UserPermission), EntityEventType.Removed, removed);
+            }
+
             return user;
         }
 

@@ -122,7 +122,8 @@ namespace Welvinex.Server.StandIn
             On(ManagerToServiceOpType.SetHostMaintenanceMode, (manager, args) => SetHostState((int)args[0], HostPropertyType.IsMaintenanceMode, args[1]));
             On(ManagerToServiceOpType.Power, (manager, args) => SetHostState((int)args[0], HostPropertyType.IsConnected, args[1].ToString() != "Off"));
             On(ManagerToServiceOpType.HostEndpointTurnOn, (manager, args) => SetHostState((int)args[0], HostPropertyType.IsConnected, true));
-            On(ManagerToServiceOpType.HostEndpointTurnOff, (manager, args) => SetHostState((int)args[0], HostPropertyType.IsConnected, false));
+            // A PC is switched off by the power operation: turning an endpoint off leaves a PC as it is.
+            On(ManagerToServiceOpType.HostEndpointTurnOff, (manager, args) => Get<Host>((int)args[0]) is HostEndpoint ? SetHostState((int)args[0], HostPropertyType.IsConnected, false) : null);
             // The client module restarts as a new process, or is terminated.
             On(ManagerToServiceOpType.RestartModule, (manager, args) =>
             {
@@ -132,7 +133,7 @@ namespace Welvinex.Server.StandIn
                     processes.RemoveAll(x => x.ProcessName == CLIENT_PROCESS);
                     if ((ModuleManagement)args[1] == ModuleManagement.Restart)
                     {
-                        processes.Insert(0, NewProcess(CLIENT_PROCESS + ".exe", null, null));
+                        processes.Insert(0, NewProcess(CLIENT_PROCESS + ".exe"));
                     }
                 }
                 return null;
@@ -146,7 +147,9 @@ namespace Welvinex.Server.StandIn
             On(ManagerToServiceOpType.HostLayoutGroupImageSet, (manager, args) =>
             {
                 var layoutGroup = Get<HostLayoutGroup>((int)args[0]);
-                Items(typeof(HostLayoutGroupImage))[layoutGroup.Id] = new HostLayoutGroupImage { Id = layoutGroup.Id, Image = args[1] as byte[] };
+                var image = new HostLayoutGroupImage { Id = layoutGroup.Id, Image = args[1] as byte[] };
+                Items(typeof(HostLayoutGroupImage))[layoutGroup.Id] = image;
+                Changed(typeof(HostLayoutGroupImage), EntityEventType.Updated, image);
                 return null;
             });
         }
@@ -169,12 +172,6 @@ namespace Welvinex.Server.StandIn
 
             switch (type)
             {
-                case SystemOperations.ProcessStart:
-                    var info = (ICoreProcessStartInfo)args[0];
-                    var process = NewProcess(info.FileName, info.Arguments, info.WorkingDirectory);
-                    process.ParentId = processes.FirstOrDefault()?.Id ?? 0;
-                    processes.Add(process);
-                    return process;
                 case SystemOperations.ProcessGetList:
                     return processes.ToList();
                 case SystemOperations.ScreenCapture:
@@ -191,14 +188,13 @@ namespace Welvinex.Server.StandIn
             }
         }
 
-        private CoreProcess NewProcess(string fileName, string arguments, string directory)
+        private CoreProcess NewProcess(string fileName)
         {
             return new CoreProcess
             {
                 Id = ++lastHostObjectId,
-                ProcessName = Path.GetFileNameWithoutExtension(fileName.Replace('\\', '/')),
-                CommandLine = string.IsNullOrEmpty(arguments) ? fileName : fileName + " " + arguments,
-                CurrentDirectory = directory,
+                ProcessName = Path.GetFileNameWithoutExtension(fileName),
+                CommandLine = fileName,
                 StartTime = DateTime.Now,
                 MainModule = new CoreProcessModule { FileName = fileName },
             };
@@ -294,6 +290,11 @@ namespace Welvinex.Server.StandIn
             {
                 host.State = (bool)value ? host.State | flag : host.State & ~flag;
                 Changed(typeof(Host), EntityEventType.Updated, host);
+                if (flag == HostState.OutOfOrder && host.HostGroupId is int hostGroupId)
+                {
+                    // The hosts the first users of the group's line can take change.
+                    WaitingLineChanged(new[] { hostGroupId });
+                }
             }
             else
             {
@@ -320,7 +321,7 @@ namespace Welvinex.Server.StandIn
                 }
                 else if (!hostProcesses.ContainsKey(hostId))
                 {
-                    hostProcesses[hostId] = new List<CoreProcess> { NewProcess(CLIENT_PROCESS + ".exe", null, null) };
+                    hostProcesses[hostId] = new List<CoreProcess> { NewProcess(CLIENT_PROCESS + ".exe") };
                 }
             }
 

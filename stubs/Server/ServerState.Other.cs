@@ -44,7 +44,7 @@ namespace Welvinex.Server.StandIn
                 copy.AppExes = new HashSet<AppExe>();
                 return copy;
             }).ToList());
-            On(ManagerToServiceOpType.AppGetGraph, (manager, args) => Get<App>((int)args[0]));
+            On(ManagerToServiceOpType.AppGetGraph, (manager, args) => Graph((int)args[0]));
             On(ManagerToServiceOpType.AppGetImageEntity, (manager, args) => Get<App>((int)args[0]).Image);
             On(ManagerToServiceOpType.AppRenameEntity, (manager, args) => ChangeApp((int)args[0], app => app.Title = (string)args[1]));
             On(ManagerToServiceOpType.AppMoveEntity, (manager, args) => ChangeApp((int)args[0], app => app.AppCategoryId = (int)args[1]));
@@ -56,7 +56,7 @@ namespace Welvinex.Server.StandIn
                 return null;
             });
             On(ManagerToServiceOpType.AppGetByUsage, (manager, args) => AppsByUsage((DateTime)args[0], (DateTime)args[1], (int)args[2], (FilterResultDirection)args[3], args[4] as string));
-            On(ManagerToServiceOpType.AppExeGetWithDeployment, (manager, args) => Get<App>((int)args[0]).AppExes.ToList());
+            On(ManagerToServiceOpType.AppExeGetWithDeployment, (manager, args) => Graph((int)args[0]).AppExes.ToList());
             On(ManagerToServiceOpType.DeploymentGetDependentApp, (manager, args) => AppsUsing(exe => exe.Deployments.Any(x => x.DeploymentId == (int)args[0])));
             On(ManagerToServiceOpType.PersonalFileGetDependentApp, (manager, args) => AppsUsing(exe => exe.PersonalFiles.Any(x => x.PersonalFileId == (int)args[0])));
             On(ManagerToServiceOpType.LicenseGetDependentApp, (manager, args) => AppsUsing(exe => exe.Licenses.Any(x => x.LicenseId == (int)args[0])));
@@ -146,7 +146,13 @@ namespace Welvinex.Server.StandIn
                     throw new WaitingLineException(WaitingLineExceptionErrorCode.DisallowedHostGroup);
                 }
 
-                var groups = args.Length > 1 ? new[] { Get<HostGroup>((int)args[1]) } : All<HostGroup>().Where(group => !IsDisallowed(user, group.Id)).ToArray();
+                // A line the waiting lines section saved as disabled takes no one.
+                if (args.Length > 1 && Find<HostGroupWaitingLine>((int)args[1])?.IsEnabled == false)
+                {
+                    throw new WaitingLineException(WaitingLineExceptionErrorCode.NotActive);
+                }
+
+                var groups = args.Length > 1 ? new[] { Get<HostGroup>((int)args[1]) } : All<HostGroup>().Where(group => !IsDisallowed(user, group.Id) && Find<HostGroupWaitingLine>(group.Id)?.IsEnabled != false).ToArray();
                 var entries = groups.Where(group => !All<HostGroupWaitingLineEntry>().Any(x => x.UserId == user.Id && x.HostGroupId == group.Id))
                     .Select(group => (HostGroupWaitingLineEntry)Add(typeof(HostGroupWaitingLineEntry), new HostGroupWaitingLineEntry
                     {
@@ -200,8 +206,9 @@ namespace Welvinex.Server.StandIn
             On(ManagerToServiceOpType.ConfigurationGet, (manager, args) => configuration);
             On(ManagerToServiceOpType.ConfigurationSet, (manager, args) => configuration = (ConfigurationRoot)args[0]);
 
-            // The stand-in holds no license, no client languages or skins and no provider plugins.
-            On(ManagerToServiceOpType.SystemLicenseGet, (manager, args) => null);
+            // The stand-in holds no license (it answers as a server whose license and trial have expired), no client
+            // languages or skins and no provider plugins.
+            On(ManagerToServiceOpType.SystemLicenseGet, (manager, args) => new LicenseV2 { IsServerExpired = true, IsServerTrialExpired = true });
             On(ManagerToServiceOpType.LanguagesGet, (manager, args) => new List<string>());
             On(ManagerToServiceOpType.SkinsGet, (manager, args) => new List<string>());
             On(ManagerToServiceOpType.PaymentProviderMetadataGet, (manager, args) => new List<PaymentProviderMetadataModel>());

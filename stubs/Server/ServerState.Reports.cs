@@ -20,10 +20,10 @@ namespace Welvinex.Server.StandIn
             {
                 DateTime? start = Arg<DateTime?>(args, 0), end = Arg<DateTime?>(args, 1);
                 int? operatorId = Arg<int?>(args, 2), registerId = Arg<int?>(args, 3);
-                var lines = InvoicesIn(start, end)
+                var invoices = InvoicesIn(start, end)
                     .Where(x => !x.IsVoided && (operatorId == null || x.CreatedById == operatorId) && (registerId == null || x.RegisterId == registerId))
-                    .SelectMany(x => x.InvoiceLines)
                     .ToList();
+                var lines = invoices.SelectMany(x => x.InvoiceLines).ToList();
                 var products = ReportItems(lines.Where(x => !IsTime(x) && !x.IsDeleted));
                 var time = ReportItems(lines.Where(x => IsTime(x) && !x.IsDeleted));
                 var deletedTime = ReportItems(lines.Where(x => IsTime(x) && x.IsDeleted));
@@ -33,7 +33,8 @@ namespace Welvinex.Server.StandIn
                     ProductTotal = products.Sum(x => x.Total),
                     FixedTime = time,
                     TimeTotal = time.Sum(x => x.Total),
-                    SessionTimeMinutes = sessions.Where(x => InPeriod(x.Start, start, end)).Sum(x => (int)((x.End ?? DateTime.Now) - x.Start).TotalMinutes),
+                    // With an operator or a register chosen, the sessions of the users its sales were made to.
+                    SessionTimeMinutes = sessions.Where(x => InPeriod(x.Start, start, end) && (operatorId == null && registerId == null || invoices.Any(i => i.UserId == x.UserId))).Sum(x => (int)((x.End ?? DateTime.Now) - x.Start).TotalMinutes),
                     DeletedTimeProducts = deletedTime,
                     DeletedTimeTotal = deletedTime.Sum(x => x.Total),
                 };
@@ -57,7 +58,7 @@ namespace Welvinex.Server.StandIn
             var orderLines = valid.SelectMany(x => x.ProductOrder?.OrderLines ?? Enumerable.Empty<ProductOL>()).Where(x => !x.IsDeleted).ToList();
             var payments = valid.SelectMany(x => x.InvoicePayments).ToList();
             var received = All<InvoicePayment>()
-                .Where(x => InPeriod(x.CreatedTime, start, end) && x.Payment.PaymentMethodId != (int)PaymentMethodType.Deposit && Find<Invoice>(x.InvoiceId)?.IsVoided == false)
+                .Where(x => InPeriod(x.CreatedTime, start, end) && x.Payment.PaymentMethodId != (int)PaymentMethodType.Deposit)
                 .ToList();
             var deposits = All<DepositPayment>().Select(x => (Payment: x, Transaction: Find<DepositTransaction>(x.DepositTransactionId)))
                 .Where(x => InPeriod(x.Transaction?.CreatedTime, start, end))
@@ -67,7 +68,8 @@ namespace Welvinex.Server.StandIn
                 .Where(x => InPeriod(x.CreatedTime, start, end) && (x.Type == RegisterTransactionType.PayIn || x.Type == RegisterTransactionType.PayOut))
                 .Select(x => (Operator: x.CreatedById, Amount: x.Type == RegisterTransactionType.PayIn ? x.Amount : -x.Amount))
                 .ToList();
-            var refunds = voided.SelectMany(x => x.InvoicePayments.Select(p => (Operator: x.CreatedById, Method: p.Payment.PaymentMethodId, p.Amount))).ToList();
+            var refunds = this.refunds.SelectMany(x => x.Value.Where(r => r.PaymentMethodId.HasValue && InPeriod(r.CreatedTime, start, end))
+                .Select(r => (Operator: Find<Invoice>(x.Key).CreatedById, Method: r.PaymentMethodId.Value, r.Amount))).ToList();
 
             var proceeds = received.Select(x => (Operator: Find<Invoice>(x.InvoiceId).CreatedById, Method: x.Payment.PaymentMethodId, x.Amount))
                 .Concat(deposits.Select(x => (Operator: x.Transaction.CreatedById, Method: x.Payment.PaymentMethodId, x.Payment.Amount)))
@@ -92,8 +94,8 @@ namespace Welvinex.Server.StandIn
                 NonDepositSales = payments.Where(x => x.Payment.PaymentMethodId != (int)PaymentMethodType.Deposit).Sum(x => x.Amount),
                 Outstanding = valid.Sum(Outstanding),
                 Proceeds = proceeds.Sum(x => x.Amount),
-                ProceedsCurrent = received.Where(x => valid.Any(i => i.Id == x.InvoiceId)).Sum(x => x.Amount) + deposits.Sum(x => x.Payment.Amount),
-                ProceedsPrevious = received.Where(x => valid.All(i => i.Id != x.InvoiceId)).Sum(x => x.Amount),
+                ProceedsCurrent = received.Where(x => invoices.Any(i => i.Id == x.InvoiceId)).Sum(x => x.Amount) + deposits.Sum(x => x.Payment.Amount),
+                ProceedsPrevious = received.Where(x => invoices.All(i => i.Id != x.InvoiceId)).Sum(x => x.Amount),
                 Withdrawals = withdrawals.Sum(x => x.Amount),
                 RefundsTotal = refunds.Sum(x => x.Amount),
                 PayInsOutsTotal = payInsOuts.Sum(x => x.Amount),

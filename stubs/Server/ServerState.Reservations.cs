@@ -88,6 +88,21 @@ namespace Welvinex.Server.StandIn
         }
 
         /// <summary>
+        /// Tells the Managers of the keys that a session opened or closed has reserved or released since the keys held before.
+        /// </summary>
+        private void LicenseReservationsChanged(List<ILicenseReservation> before)
+        {
+            var after = LicenseReservations();
+            var events = after.Where(x => before.All(y => y.Id != x.Id)).Select(x => new LicenseReservationEventArgs { Reservation = x })
+                .Concat(before.Where(x => after.All(y => y.Id != x.Id)).Select(x => new LicenseReservationEventArgs { Reservation = x, Released = true }))
+                .ToArray<EventArgs>();
+            if (events.Length > 0)
+            {
+                server.Push(events);
+            }
+        }
+
+        /// <summary>
         /// The key of the license manager plugin that the Manager stored serialized in the license key.
         /// </summary>
         private static IApplicationLicenseKey KeyOf(LicenseKey key)

@@ -150,6 +150,19 @@ namespace Welvinex.Server.StandIn
                 server.Push(new UserBalanceEventArgs { UserId = invoice.UserId, Balance = Balance(invoice.UserId) });
                 return null;
             });
+            On(ManagerToServiceOpType.InvoiceGet, (manager, args) =>
+            {
+                // An invoice has no payment method of its own: a filter on one keeps the invoices with a payment by it.
+                var filters = args.FirstOrDefault() as IEnumerable<Filter>;
+                var method = filters?.FirstOrDefault(x => x.PropertyName == nameof(Payment.PaymentMethodId));
+                if (method == null)
+                {
+                    return GenericGet(typeof(Invoice), args.FirstOrDefault(), false);
+                }
+
+                var paid = All<Invoice>().Where(x => x.InvoicePayments.Any(p => Compare(p.Payment.PaymentMethodId, method.Value) == 0));
+                return Where(paid, new FilterSet(filters.Where(x => x != method)) { Take = (filters as FilterSet)?.Take }).ToList();
+            });
             On(ManagerToServiceOpType.InvoiceRefundGet, (manager, args) => refunds.TryGetValue(Get<Invoice>((int)args[0]).Id, out var made) ? made : new List<RefundDTO>());
 
             On(ManagerToServiceOpType.DepositAdd, (manager, args) =>
@@ -179,6 +192,7 @@ namespace Welvinex.Server.StandIn
                 }
 
                 transaction.ModifiedTime = DateTime.Now;
+                Changed(typeof(DepositTransaction), EntityEventType.Updated, transaction);
                 var refund = AddDepositTransaction(manager, transaction.UserId, DepositTransactionType.Withdraw, (decimal)args[1]);
                 withdrawalMethods[refund.Id] = Arg<int?>(args, 2) ?? payment.PaymentMethodId;
                 return null;
@@ -445,6 +459,7 @@ namespace Welvinex.Server.StandIn
             var balance = DepositBalance(Get<UserMember>(userId).Id) + (IsCredit(type) ? amount : -amount);
             var transaction = new DepositTransaction { UserId = userId, Type = type, Amount = amount, Balance = balance, CreatedById = manager?.Operator.Id };
             Add(typeof(DepositTransaction), transaction);
+            Changed(typeof(DepositTransaction), EntityEventType.Added, transaction);
             server.Push(new UserBalanceEventArgs { UserId = userId, Balance = Balance(userId) });
             return transaction;
         }

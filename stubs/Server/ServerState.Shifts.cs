@@ -201,14 +201,14 @@ namespace Welvinex.Server.StandIn
         {
             var transactions = All<RegisterTransactionInfo>().Where(x => x.ShiftId == record.ShiftId).ToList();
             var invoices = All<Invoice>().Where(x => x.Shift?.Id == record.ShiftId).ToList();
-            var depositTransactions = All<DepositTransaction>().Where(x => InPeriod(x.CreatedTime, record.ShiftStart, record.ShiftEnd)).ToList();
+            var depositTransactions = All<DepositTransaction>().Where(x => x.CreatedById == record.OperatorId && InPeriod(x.CreatedTime, record.ShiftStart, record.ShiftEnd)).ToList();
 
             summary.StartCash = record.StartCash;
             summary.PayIns = transactions.Where(x => x.Type == RegisterTransactionType.PayIn).Sum(x => x.Amount);
             summary.PayOuts = transactions.Where(x => x.Type == RegisterTransactionType.PayOut).Sum(x => x.Amount);
             var depositPayments = All<DepositPayment>().Where(x => depositTransactions.Any(t => t.Id == x.DepositTransactionId)).Select(x => (x.PaymentMethodId, x.Amount)).ToList();
-            summary.Payments = ByMethod(invoices.Where(x => !x.IsVoided).SelectMany(x => x.InvoicePayments).Select(x => (x.Payment.PaymentMethodId, x.Amount)).Concat(depositPayments));
-            summary.Refunds = ByMethod(invoices.Where(x => x.IsVoided).SelectMany(x => x.InvoicePayments).Select(x => (x.Payment.PaymentMethodId, x.Amount)));
+            summary.Payments = ByMethod(invoices.SelectMany(x => x.InvoicePayments).Select(x => (x.Payment.PaymentMethodId, x.Amount)).Concat(depositPayments));
+            summary.Refunds = ByMethod(invoices.Where(x => refunds.ContainsKey(x.Id)).SelectMany(x => refunds[x.Id]).Where(x => x.PaymentMethodId.HasValue).Select(x => (x.PaymentMethodId.Value, x.Amount)));
             summary.DepositPayments = ByMethod(depositPayments);
             summary.Withdrawals = ByMethod(depositTransactions.Where(x => withdrawalMethods.ContainsKey(x.Id)).Select(x => (withdrawalMethods[x.Id], x.Amount)));
             return summary;

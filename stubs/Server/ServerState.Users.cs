@@ -330,24 +330,36 @@ namespace Welvinex.Server.StandIn
             }
 
             Logout(userId);
+            var held = LicenseReservations();
             var session = new SessionRecord { UserId = userId, HostId = hostId, Slot = slot ?? 0, Start = DateTime.Now };
             sessions.Add(session);
             server.Push(new UserStateChangeEventArgs { UserId = userId, HostId = hostId, NewState = LoginState.LoggedIn },
                 new UserSessionChangedEventArgs { UserId = userId, HostId = hostId, Slot = session.Slot, State = SessionState.Active });
+            LicenseReservationsChanged(held);
             LeaveWaitingLines(userId);
             return LoginResult.Success;
         }
 
         private LogoutResult Logout(int userId)
         {
+            var held = LicenseReservations();
             foreach (var session in sessions.Where(x => x.UserId == userId && !x.End.HasValue))
             {
                 session.End = DateTime.Now;
                 var info = session.ToInfo();
+                // The session ends, and its user is left reserved: the state the logouts panel follows up.
                 server.Push(new UserStateChangeEventArgs { UserId = userId, HostId = session.HostId, NewState = LoginState.LoggedOut },
-                    new UserSessionChangedEventArgs { UserId = userId, HostId = session.HostId, Slot = session.Slot, State = info.State, Span = info.Span });
+                    new UserSessionChangedEventArgs { UserId = userId, HostId = session.HostId, Slot = session.Slot, State = info.State, Span = info.Span },
+                    new UserSessionChangedEventArgs { UserId = userId, HostId = session.HostId, Slot = session.Slot, State = SessionState.Reserved });
+
+                // The freed host changes the hosts the first users of its group's line can take.
+                if (Find<Host>(session.HostId)?.HostGroupId is int hostGroupId)
+                {
+                    WaitingLineChanged(new[] { hostGroupId });
+                }
             }
 
+            LicenseReservationsChanged(held);
             return LogoutResult.Ok;
         }
 

@@ -117,13 +117,13 @@ namespace Welvinex.Server.StandIn
         }
 
         /// <summary>
-        /// Gets the operator with the user name when the password is right, else null.
+        /// Gets the operator with the user name when it is not disabled and the password is right, else null.
         /// </summary>
         public UserOperator Authenticate(string username, string password)
         {
             var user = All<UserOperator>().FirstOrDefault(x => string.Equals(x.Username, username, StringComparison.OrdinalIgnoreCase));
             var credential = user == null ? null : credentials.TryGetValue(user.Id, out var stored) ? stored : null;
-            var valid = credential != null && PasswordHasher.IsValidPassword(password, credential.Salt, credential.Password);
+            var valid = credential != null && !user.IsDisabled && PasswordHasher.IsValidPassword(password, credential.Salt, credential.Password);
             Record(LogCategories.Authentication, valid ? SharedLib.EventTypes.Information : SharedLib.EventTypes.Warning, valid ? $"{username} logged in." : $"Log in of {username} refused.");
             return valid ? user : null;
         }

@@ -3,7 +3,7 @@ namespace Manager.Views {
     using System.Windows.Controls;
     using SharedLib.Views;
 
-    [Export]
+    [Export, PartCreationPolicy(CreationPolicy.NonShared)]
     public partial class UserGroupSelectView : UserControl, IView {
         public UserGroupSelectView() {
             this.InitializeComponent();

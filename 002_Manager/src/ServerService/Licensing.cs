@@ -15,6 +15,19 @@ namespace ServerService
     }
 
     /// <summary>
+    /// The server's subscription license as the server sends it.
+    /// </summary>
+    [Serializable]
+    public class LicenseV2 : ILicenseV2
+    {
+        public bool IsServerExpired { get; set; }
+        public bool IsServerTrialExpired { get; set; }
+        public bool IsRecurring { get; set; }
+        public SubscriptionWarnings SubscriptionWarnings { get; set; }
+        public SubscriptionHardwareIdStatus HardwareIdStatus { get; set; }
+    }
+
+    /// <summary>
     /// Warnings about a subscription.
     /// </summary>
     [Flags]

@@ -1,9 +1,12 @@
 // Stands for System.Drawing.IconLib (IconLib, a library that reads the icons of .ico, .exe and .dll files); only the
-// members the Manager calls. An .ico file gives one icon with each of its images; a binary gives its associated icon.
+// members the Manager calls. An .ico file gives one icon with each of its images; a binary gives each of its icons with
+// its large and small images.
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
 
 namespace System.Drawing.IconLib
 {
@@ -12,12 +15,15 @@ namespace System.Drawing.IconLib
     /// </summary>
     public class MultiIcon : List<SingleIcon>
     {
+        [DllImport("shell32.dll", CharSet = CharSet.Unicode)]
+        private static extern int ExtractIconEx(string lpszFile, int nIconIndex, IntPtr[] phiconLarge, IntPtr[] phiconSmall, int nIcons);
+
         public void Load(string fileName)
         {
             Clear();
-            var icon = new SingleIcon();
             if (string.Equals(Path.GetExtension(fileName), ".ico", StringComparison.OrdinalIgnoreCase))
             {
+                var icon = new SingleIcon();
                 using (var reader = new BinaryReader(File.OpenRead(fileName)))
                 {
                     reader.ReadBytes(4);
@@ -29,13 +35,19 @@ namespace System.Drawing.IconLib
                         icon.Add(new IconImage(new Icon(fileName, width == 0 ? 256 : width, height == 0 ? 256 : height)));
                     }
                 }
-            }
-            else
-            {
-                icon.Add(new IconImage(Icon.ExtractAssociatedIcon(fileName)));
+
+                Add(icon);
+                return;
             }
 
-            Add(icon);
+            for (int i = 0, count = ExtractIconEx(fileName, -1, null, null, 0); i < count; i++)
+            {
+                IntPtr[] large = new IntPtr[1], small = new IntPtr[1];
+                ExtractIconEx(fileName, i, large, small, 1);
+                var icon = new SingleIcon();
+                icon.AddRange(large.Concat(small).Where(x => x != IntPtr.Zero).Select(x => new IconImage(Icon.FromHandle(x))));
+                Add(icon);
+            }
         }
     }
 

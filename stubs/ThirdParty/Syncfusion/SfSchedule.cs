@@ -1,6 +1,6 @@
 // Stand-in for the scheduler of Syncfusion.SfSchedule.WPF (Syncfusion.UI.Xaml.Schedule): the appointments of the shown day
-// in a list under the resources; a double click or the add and edit commands ask for the appointment editor, the context
-// menu and the Delete key ask their handlers first.
+// in a list under the resources, the day moved back or forth by the header's buttons; a double click or the add and edit
+// commands ask for the appointment editor, the context menu and the Delete key ask their handlers first.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -117,8 +117,12 @@ namespace Syncfusion.UI.Xaml.Schedule
             resources.MouseDoubleClick += (sender, e) => OpenEditor(null);
             appointments.MouseDoubleClick += (sender, e) => OpenEditor(SelectedAppointment);
             var panel = new DockPanel();
+            var previous = new Button { Content = "<" };
+            var next = new Button { Content = ">" };
+            previous.Click += (sender, e) => MoveToDate(SelectedDate.Value.AddDays(-1));
+            next.Click += (sender, e) => MoveToDate(SelectedDate.Value.AddDays(1));
             var resourcePanel = new UniformStackPanel { Name = "resourcePanel" };
-            resourcePanel.Children.Add(dateText);
+            resourcePanel.Children.Add(new StackPanel { Orientation = Orientation.Horizontal, Children = { previous, dateText, next } });
             resourcePanel.Children.Add(resources);
             DockPanel.SetDock(resourcePanel, Dock.Top);
             panel.Children.Add(resourcePanel);

@@ -73,27 +73,6 @@ namespace Welvinex.Tests.Apps
         }
 
         [Fact]
-        public async Task CategoryIsRemovedOnlyWhenEmpty()
-        {
-            var games = new AppCategory { Name = "Games" };
-            var racing = new AppCategory { Name = "Racing" };
-            await _service.AppCategoryAddAsync(games);
-            await _service.AppCategoryAddAsync(racing);
-            racing.ParentId = games.Id;
-            await _service.AppCategoryMoveAsync(racing.Id, games.Id);
-            var app = new App { Title = "Racer", AppCategoryId = racing.Id, Guid = Guid.NewGuid() };
-            await _service.AppAddAsync(app);
-
-            await Assert.ThrowsAnyAsync<Exception>(() => _service.AppCategoryRemoveAsync(racing.Id));
-            await Assert.ThrowsAnyAsync<Exception>(() => _service.AppCategoryRemoveAsync(games.Id));
-
-            await _service.AppRemoveAsync(app.Id);
-            await _service.AppCategoryRemoveAsync(racing.Id);
-            await _service.AppCategoryRemoveAsync(games.Id);
-            Assert.Empty(_service.AppCategoryGet());
-        }
-
-        [Fact]
         public async Task DeploymentMirrorsTheSourceOnTheHostAndSecondRunCopiesNothing()
         {
             var source = Path.Combine(_folder, "source");

@@ -85,22 +85,22 @@ namespace Welvinex.Tests.Assets
         }
 
         [Fact]
-        public async Task LoggingOutEndsTheSessionTheLogoutsPanelFollowsUp()
+        public async Task LoggingOutLeavesTheUserReservedForTheLogoutsPanel()
         {
             var host = new HostComputer { Name = "PC-1", Number = 1 };
             await _service.HostAddAsync(host);
             var user = await AddUserAsync("player");
-            var ended = new TaskCompletionSource<UserSessionChangedEventArgs>();
+            var reserved = new TaskCompletionSource<UserSessionChangedEventArgs>();
             _service.UserSessionChangeCompleted += (sender, e) =>
             {
-                if (e.State == SessionState.Ended)
-                    ended.TrySetResult(e);
+                if (e.State == SessionState.Reserved)
+                    reserved.TrySetResult(e);
             };
 
             await _service.UserLoginAsync(user.Id, host.Id, null, false);
             await _service.UserLogoutAsync(user.Id);
 
-            var session = await WaitForAsync(ended);
+            var session = await WaitForAsync(reserved);
             Assert.Equal(new[] { user.Id, host.Id }, new[] { session.UserId, session.HostId });
         }
 

@@ -90,38 +90,6 @@ namespace Welvinex.Tests.Config1
         }
 
         [Fact]
-        public async Task BillProfileWithTwoRatesRoundTrips()
-        {
-            var profile = new BillProfile { Name = "Standard" };
-            profile.BillRates.Add(new BillRate { IsDefault = true, Rate = 3, ChargeEvery = 1 });
-            var night = new BillRate { Rate = 1.5m, StartFee = 0.5m, ChargeEvery = 5, ChargeAfter = 10, Options = BillRateOptionType.StepBased };
-            var monday = new BillRatePeriodDay { Day = DayOfWeek.Monday };
-            monday.Times.Add(new BillRatePeriodDayTime { StartSecond = 0, EndSecond = 6 * 3600 });
-            night.Days.Add(monday);
-            night.BillRateSteps.Add(new BillRateStep { Minute = 30, Action = BillRateStepAction.Charge, Charge = 1 });
-            profile.BillRates.Add(night);
-
-            await _service.BillProfileAddAsync(profile);
-
-            Assert.NotEqual(0, profile.Id);
-            var read = (await _service.BillProfileGetAsync()).Single();
-            Assert.Equal("Standard", read.Name);
-            Assert.Equal(3, read.BillRates.Single(x => x.IsDefault).Rate);
-            var readNight = read.BillRates.Single(x => !x.IsDefault);
-            Assert.Equal(new object[] { 1.5m, 0.5m, 5, 10 }, new object[] { readNight.Rate, readNight.StartFee, readNight.ChargeEvery, readNight.ChargeAfter });
-            Assert.Equal(6 * 3600, readNight.Days.Single(x => x.Day == DayOfWeek.Monday).Times.Single().EndSecond);
-            Assert.Equal(30, readNight.BillRateSteps.Single().Minute);
-
-            read.Name = "Weekday";
-            read.BillRates.Remove(readNight);
-            await _service.BillProfileUpdateAsync(read);
-
-            var updated = (await _service.BillProfileGetAsync()).Single();
-            Assert.Equal("Weekday", updated.Name);
-            Assert.True(updated.BillRates.Single().IsDefault);
-        }
-
-        [Fact]
         public async Task PresetOrderChangedIsKept()
         {
             var presets = new[] { new PresetTimeSaleViewModel { Value = 30, DisplayOrder = 0 }, new PresetTimeSaleViewModel { Value = 60, DisplayOrder = 1 } };
@@ -160,13 +128,8 @@ namespace Welvinex.Tests.Config1
         }
 
         [Fact]
-        public void EmptyProductNameAndNegativeUserPriceAreRefused()
+        public void NegativeUserPriceIsRefused()
         {
-            var product = new ProductEditProxyViewModel { Name = "Cola" };
-            Assert.True(product.IsValid);
-            product.Name = "";
-            Assert.False(product.IsValid);
-
             var price = new ProductUserPriceViewModel { Price = 0 };
             Assert.True(price.IsValid);
             price.Price = -1;

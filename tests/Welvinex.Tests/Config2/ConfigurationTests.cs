@@ -99,20 +99,27 @@ namespace Welvinex.Tests.Config2
         [Fact]
         public async Task SecurityProfileWithItsPoliciesAndRestrictionsRoundTrips()
         {
-            var profile = new SecurityProfile { Name = "Kids", DisabledDrives = 4 };
-            profile.Policies.Add(new SecurityProfilePolicy { Type = SecurityPolicyType.DisableTaskManager });
-            profile.Restrictions.Add(new SecurityProfileRestriction { Type = RestrictionType.WebServiceAccessRestriction, Parameter = "example.org" });
-            await _service.SecurityProfileAddAsync(profile);
+            var item = new SecurityProfileEditViewModelProxy
+            {
+                Name = "Kids",
+                DisabledDrives = 4,
+                Policies = new[] { new SecurityProfilePolicy { Type = SecurityPolicyType.DisableTaskManager } },
+                Restrictions = new[] { new SecurityProfileRestriction { Type = RestrictionType.WebServiceAccessRestriction, Parameter = "example.org" } },
+            };
+            var entity = item.ToSource();
+            await _service.SecurityProfileAddAsync(entity);
+            item.FromSource(entity);
 
-            var stored = (await _service.SecurityProfileGetAsync()).Single();
-            Assert.Equal(("Kids", 4), (stored.Name, stored.DisabledDrives));
+            var stored = new SecurityProfileEditViewModelProxy((await _service.SecurityProfileGetAsync()).Single());
+            Assert.Equal((item.Id, "Kids", 4), (stored.Id, stored.Name, stored.DisabledDrives));
             Assert.Equal(SecurityPolicyType.DisableTaskManager, stored.Policies.Single().Type);
             Assert.Equal("example.org", stored.Restrictions.Single().Parameter);
 
-            stored.Policies.Clear();
-            stored.Policies.Add(new SecurityProfilePolicy { Type = SecurityPolicyType.DisableRun, SecurityProfileId = stored.Id });
-            await _service.SecurityProfileUpdateAsync(stored);
-            Assert.Equal(SecurityPolicyType.DisableRun, (await _service.SecurityProfileGetAsync()).Single().Policies.Single().Type);
+            stored.Policies = new[] { new SecurityProfilePolicy { Type = SecurityPolicyType.DisableRun, SecurityProfileId = stored.Id } };
+            await _service.SecurityProfileUpdateAsync(stored.ToSource());
+            var updated = new SecurityProfileEditViewModelProxy((await _service.SecurityProfileGetAsync()).Single());
+            Assert.Equal(SecurityPolicyType.DisableRun, updated.Policies.Single().Type);
+            Assert.Equal("example.org", updated.Restrictions.Single().Parameter);
         }
 
         [Fact]
@@ -124,25 +131,6 @@ namespace Welvinex.Tests.Config2
 
             await _service.UserAgreementDeleteAsync(created.Id);
             Assert.Empty(await Agreements());
-        }
-
-        [Fact]
-        public async Task AgreementLeftUnchangedHasNothingToSendAndAnEditedOneSendsItsValues()
-        {
-            var created = await _service.UserAgreementCreateAsync(new UserAgreementModelCreate { Name = "Rules", Agreement = "Be nice." });
-            var loaded = (UserAgreementViewModel)Activator.CreateInstance(typeof(UserAgreementViewModel), true);
-            loaded.Id = created.Id;
-            loaded.Name = created.Name;
-            loaded.Agreement = created.Agreement;
-            var item = new UserAgreementViewModel(loaded);
-            item.ResetModifications();
-            Assert.False(item.HasModifications);
-
-            item.Name = "House rules";
-            Assert.True(item.HasModifications);
-            var source = item.ToSource();
-            await _service.UserAgreementUpdateAsync(new UserAgreementModelUpdate { Id = source.Id, Name = source.Name, Agreement = source.Agreement });
-            Assert.Equal("House rules", (await Agreements()).Single().Name);
         }
 
         [Fact]

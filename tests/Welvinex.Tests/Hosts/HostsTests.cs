@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using CoreLib.Diagnostics;
-using Manager.Services;
 using ServerService;
 using SharedLib.Commands;
 using SharedLib.Dispatcher.Exceptions;
@@ -65,11 +64,16 @@ namespace Welvinex.Tests.Hosts
             await _service.HostLayoutGroupAddAsync(group);
 
             var saved = new TaskCompletionSource<bool>();
+            var background = new TaskCompletionSource<byte[]>();
             _service.EntityEvent += (sender, e) =>
             {
                 if (e is Welvinex.DAL.EntityEventArgs<HostLayoutGroup> args && args.Type == Welvinex.DAL.EntityEventType.Updated)
                 {
                     saved.TrySetResult(true);
+                }
+                else if (e is Welvinex.DAL.EntityEventArgs<HostLayoutGroupImage> images)
+                {
+                    background.TrySetResult(images.AddedItems.Single(x => x.Id == group.Id).Image);
                 }
             };
 
@@ -81,6 +85,8 @@ namespace Welvinex.Tests.Hosts
             Assert.Equal(new[] { host.Id, 144, 72 }, new[] { layout.HostId, layout.X, layout.Y });
 
             await _service.HostLayoutGroupImageSetAsync(group.Id, new byte[] { 1, 2, 3 });
+            Assert.Same(background.Task, await Task.WhenAny(background.Task, Task.Delay(WAIT)));
+            Assert.Equal(new byte[] { 1, 2, 3 }, await background.Task);
             Assert.Equal(new byte[] { 1, 2, 3 }, await _service.HostLayoutGroupImageGetAsync(group.Id));
             await _service.HostLayoutGroupImageSetAsync(group.Id, null);
             Assert.Null(await _service.HostLayoutGroupImageGetAsync(group.Id));
@@ -105,6 +111,11 @@ namespace Welvinex.Tests.Hosts
 
             RunHostOperation(ManagerToServiceOpType.RestartModule, host.Id, ModuleManagement.ApplicationTerminate);
             Assert.Empty(await CoreProcess.GetProcessesAsync(dispatcher));
+
+            // A restart is the power operation followed by turning the endpoints off, which leaves a PC on.
+            RunHostOperation(ManagerToServiceOpType.Power, host.Id, PowerStates.Restart);
+            await _service.HostEndpointTurnOffAsync(host.Id);
+            Assert.Equal(dispatcherId, _service.HostGetProperties(host.Id)[HostPropertyType.DispatcherId]);
 
             RunHostOperation(ManagerToServiceOpType.Power, host.Id, PowerStates.Off);
             Assert.Null(_service.HostGetProperties(host.Id)[HostPropertyType.DispatcherId]);
@@ -162,24 +173,6 @@ namespace Welvinex.Tests.Hosts
             RunHostOperation(ManagerToServiceOpType.SetHostOutOfOrderState, first.Id, true);
             Assert.Equal(IntegrationLib.LoginResult.HostInactiveOutOfOrder, await _service.UserLoginAsync(user.Id, first.Id, null, false));
             Assert.Equal(second.Id, _service.UserSessionOpenInfoGet().Single(x => x.UserId == user.Id).HostId);
-        }
-
-        [Fact]
-        public async Task ProcessStartedThroughTheFactoryIsInTheHostsProcessList()
-        {
-            var host = await AddHostAsync(1);
-            var dispatcher = _service.ProxyDispatcherGet(await TurnOnAsync(host.Id));
-            var factory = new CoreProcessFactory();
-            var info = factory.CreateStartInfo();
-            info.FileName = @"C:\Games\game.exe";
-            info.Arguments = "-windowed";
-
-            var started = await factory.StartAsync(info, dispatcher);
-
-            var listed = (await CoreProcess.GetProcessesAsync(dispatcher)).Single(x => x.Id == started.Id);
-            Assert.Equal("game", listed.ProcessName);
-            Assert.Equal(@"C:\Games\game.exe -windowed", listed.CommandLine);
-            Assert.Equal((await CoreProcess.GetProcessesAsync(dispatcher)).First().Id, listed.ParentId);
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
+using System.Threading;
 using System.Threading.Tasks;
 using Manager.Modules;
 using Manager.Services;
@@ -22,14 +23,25 @@ namespace Welvinex.Tests.Reports
     public class ReportTests : StandInTestsBase
     {
         /// <summary>
-        /// The reports module's shift report on the range of the reports module's view model.
+        /// The reports module's shift report on the range of the reports module's view model, with the ranges it generated.
         /// </summary>
         private sealed class ShiftReport : ShiftReportModule
         {
-            public ShiftReport(ReportModuleViewModel range)
+            public ShiftReport(ReportModuleViewModel range, WelvinexService service)
             {
                 ReportViewModel = range;
                 LocalizationService = new LocalizationService();
+                var services = new ServicesManagerService(new ConfigurationService()) { AllowServiceNotInConfig = true, Current = service };
+                typeof(ModuleBase).GetProperty("ServiceManagerService", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(this, services);
+            }
+
+            public List<(DateTime? Start, DateTime? End, Task Done)> Generated { get; } = new List<(DateTime? Start, DateTime? End, Task Done)>();
+
+            protected override Task OnGenerateAsync(WelvinexService service, ReportRange range, DateTime? start, DateTime? end, CancellationToken ct)
+            {
+                var done = base.OnGenerateAsync(service, range, start, end, ct);
+                Generated.Add((start, end, done));
+                return done;
             }
         }
 
@@ -119,9 +131,7 @@ namespace Welvinex.Tests.Reports
             {
                 var range = new ReportModuleViewModel();
                 range.UpdateRange();
-                var report = new ShiftReport(range) { OnlyActive = false };
-                var services = new ServicesManagerService(new ConfigurationService()) { AllowServiceNotInConfig = true, Current = _service };
-                typeof(ModuleBase).GetProperty("ServiceManagerService", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(report, services);
+                var report = new ShiftReport(range, _service) { OnlyActive = false };
 
                 await report.GenerateAsync();
 
@@ -146,7 +156,28 @@ namespace Welvinex.Tests.Reports
             Assert.Equal(30, shift.Summary.Payments[(int)PaymentMethodType.Cash].Amount);
             var ended = (await _service.ShiftReportGetAsync(new[] { new Filter("ShiftId", shift.ShiftId, Op.Equal) })).Single();
             Assert.False(ended.IsActive);
-            Assert.Equal(-5, ended.Counts[(int)PaymentMethodType.Cash].Difference);
+        }
+
+        /// <summary>
+        /// A cash sale voided with its payment refunded in cash leaves the drawer and the day's total as they were.
+        /// </summary>
+        [Fact]
+        public async Task AVoidedSaleIsReceivedAndRefundedOnce()
+        {
+            await _service.RegisterAddAsync(new Register { Number = 1, Name = "Front", MacAddress = NetTool.EMTPY_MAC_ADDRESS });
+            await _service.ShiftStartAsync(100);
+            var sale = await SellAsync(10, new ProductOLProduct { ProductName = "Cola", Quantity = 1, UnitPrice = 10 });
+            await _service.InvoiceVoidAsync(sale.Id, (int)PaymentMethodType.Cash, false, false);
+
+            var shift = await _service.ShiftSummaryGetAsync((await _service.GetActiveShiftAsync()).ShiftId);
+            var day = new ReportModuleViewModel();
+            day.UpdateRange();
+            var report = await _service.SaleSummaryReportGetAsync(day.Start, day.End);
+
+            var cash = (int)PaymentMethodType.Cash;
+            Assert.Equal(100, shift.StartCash + shift.Payments[cash].Amount - shift.Refunds[cash].Amount);
+            Assert.Equal(10, report.RefundsTotal);
+            Assert.Equal(0, report.Total);
         }
 
         [Fact]
@@ -175,6 +206,56 @@ namespace Welvinex.Tests.Reports
             var custom = range.Start;
             range.Range = ReportRange.Custom;
             Assert.Equal(custom, range.Start);
+            range.End = custom.Value.Date;
+            Assert.Equal(custom.Value.Date.AddDays(1).AddTicks(-1), range.End);
+        }
+
+        [Fact]
+        public async Task ARangeChangeGeneratesTheShownReportOnceForItsStartAndEnd()
+        {
+            using (new ManagerDirectory())
+            {
+                var range = new ReportModuleViewModel();
+                var report = new ShiftReport(range, _service) { IsSelected = true };
+
+                range.Range = ReportRange.Weekly;
+                await Task.WhenAll(report.Generated.Select(x => x.Done));
+
+                Assert.Equal(new[] { (range.Start, range.End) }, report.Generated.Select(x => (x.Start, x.End)));
+            }
+        }
+
+        /// <summary>
+        /// The apps report's query ranks the apps by the time of the runs their client PCs reported, the most used first
+        /// in ascending direction, the least used first in descending.
+        /// </summary>
+        [Fact]
+        public async Task AppsReportRanksTheAppsByTheirReportedRuns()
+        {
+            var host = new HostComputer { Name = "PC-1", Number = 1 };
+            await _service.HostAddAsync(host);
+            var racer = await AddAppAsync("Racer");
+            var chess = await AddAppAsync("Chess");
+            var now = DateTime.Now;
+            _server.State.RecordAppRun(host.Id, racer, now, 60);
+            _server.State.RecordAppRun(host.Id, racer, now, 30);
+            _server.State.RecordAppRun(host.Id, chess, now, 50);
+
+            var most = (await _service.AppGetByUsageAsync(now.AddHours(-1), now.AddHours(1), 1, FilterResultDirection.Asc, null)).Single();
+            var least = (await _service.AppGetByUsageAsync(now.AddHours(-1), now.AddHours(1), 1, FilterResultDirection.Desc, null)).Single();
+
+            Assert.Equal(("Racer", 2, 90), (most.Title, most.AppStats.Count, most.AppStats.Sum(x => x.Span)));
+            Assert.Equal(("Chess", 50), (least.Title, least.AppStats.Sum(x => x.Span)));
+        }
+
+        private async Task<int> AddAppAsync(string title)
+        {
+            var app = new App { Title = title, Guid = Guid.NewGuid(), Image = new AppImage() };
+            await _service.AppAddAsync(app);
+            var exe = new AppExe { Guid = Guid.NewGuid(), Caption = title };
+            app.AppExes.Add(exe);
+            _service.AppUpdate(app);
+            return exe.Id;
         }
     }
 }

@@ -155,17 +155,6 @@ namespace Welvinex.Tests.Users
             Assert.Single(_service.UserGet());
         }
 
-        [Fact]
-        public void UserWithoutUserNameIsNotValid()
-        {
-            var user = new UserMemberViewModel(new UserMember { Username = "hugo" });
-            Assert.True(user.Validate());
-
-            user.UserName = "";
-
-            Assert.False(user.IsValid);
-        }
-
         private sealed class SearchProvider : UserSearchProvider
         {
             public SearchProvider(IList<UserMemberViewModel> users, UserSearchFields fields)

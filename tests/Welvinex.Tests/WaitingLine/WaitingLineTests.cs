@@ -49,6 +49,15 @@ namespace Welvinex.Tests.WaitingLine
             var left = (await _service.WaitingLineEntryInfoGetAsync()).Single();
             Assert.Equal(second.Id, left.UserId);
             Assert.Equal(1, left.Position);
+
+            var freed = new TaskCompletionSource<WaitingLineEventArgs>();
+            _service.WaitingLineChange += (sender, e) =>
+            {
+                if (e.ActiveEntries.Any(x => x.UserId == second.Id && x.EstimatedHostId == host.Id))
+                    freed.TrySetResult(e);
+            };
+            await _service.UserLogoutAsync(first.Id);
+            await WaitForAsync(freed);
         }
 
         [Fact]
@@ -136,14 +145,19 @@ namespace Welvinex.Tests.WaitingLine
             await _service.AppAddAsync(app);
 
             Assert.Empty(await _service.LicenseReservationGetAsync());
+            var reserved = new TaskCompletionSource<LicenseReservationEventArgs>();
+            var released = new TaskCompletionSource<LicenseReservationEventArgs>();
+            _service.LicenseReservationChange += (sender, e) => (e.Released ? released : reserved).TrySetResult(e);
             await _service.UserLoginAsync(user.Id, host.Id, null, false);
 
             var reservation = (await _service.LicenseReservationGetAsync()).Single();
+            Assert.Equal(reservation.Id, (await WaitForAsync(reserved)).Reservation.Id);
             Assert.Equal(new object[] { host.Id, "Game", "game.exe" }, new object[] { reservation.HostId, reservation.Application, reservation.Executable });
             var key = reservation.Licenses.Values.Single();
             Assert.Equal(new[] { "Game licenses", "AAAA-BBBB" }, new[] { key.LicenseProfileName, key.Key.KeyString });
 
             await _service.UserLogoutAsync(user.Id);
+            Assert.Equal(reservation.Id, (await WaitForAsync(released)).Reservation.Id);
             Assert.Empty(await _service.LicenseReservationGetAsync());
         }
 

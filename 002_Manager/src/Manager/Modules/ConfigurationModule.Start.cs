@@ -103,7 +103,7 @@ namespace Manager.Modules
                 flyout.DataContext = ViewModel;
                 flyout.Content = ViewModel.View;
 
-                ViewModel.AcceptCommand = new SimpleCommand<object, object>(x => OnSaveButtonClick());
+                ViewModel.AcceptCommand = new SimpleCommand<object, object>(x => ViewModel.IsValid, x => OnSaveButtonClick());
                 ViewModel.CancelCommand = new SimpleCommand<object, object>(x => ResetConfiguration(ViewModel.CurrentSection));
                 // The server offers no operation that resets the users' agreement states.
                 ViewModel.ResetUserAgreementStatesCommand = new SimpleCommand<object, object>(x => false, x => { });

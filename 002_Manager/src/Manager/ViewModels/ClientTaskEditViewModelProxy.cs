@@ -61,13 +61,13 @@ namespace Manager.ViewModels
             set => SetProperty(ref useOrder, value);
         }
         /// <summary>
-        /// Gets or sets activation of task.
-        /// </summary>
-        /// <summary>
         /// Gets the category of the client task; client tasks have none, so it is 0.
         /// </summary>
         public int TaskCategoryId { get; }
 
+        /// <summary>
+        /// Gets or sets activation of task.
+        /// </summary>
         public ClientTaskActivationType Activation
         {
             get => activation;

@@ -9,6 +9,7 @@ using SharedLib;
 using SharedLib.Deployment;
 using SharedLib.ViewModels;
 using SharedLib.Views;
+using SkinInterfaces;
 using Welvinex.DAL.Entities;
 
 namespace Manager.ViewModels
@@ -44,6 +45,11 @@ namespace Manager.ViewModels
         private cyStructure sourceStructure;
         private DeploymentState currentActivity;
         private long totalSize, currentTotalSize, currentFileSize, currentFileProgress, currentFileTotalSize, totalProgress;
+
+        public DeploymentViewModel()
+        {
+            IsItemsPropertyChangeTracking = true;
+        }
 
         #region Commands
 
@@ -148,6 +154,13 @@ namespace Manager.ViewModels
         public long TotalProgress { get => totalProgress; set => SetProperty(ref totalProgress, value); }
 
         #endregion
+
+        protected override void OnResetCommands()
+        {
+            base.OnResetCommands();
+            foreach (var command in new[] { browseSourceCommand, registryCommand, inclusionsCommand, startCommand, stopCommand })
+                (command as IExecutionChangedAwareCommand)?.RaiseCanExecuteChanged();
+        }
     }
 
     /// <summary>

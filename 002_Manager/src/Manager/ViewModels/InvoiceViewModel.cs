@@ -53,9 +53,6 @@ namespace Manager.ViewModels
         private IViewModelLocator<IUserMemberViewModel> UserLocator { get; set; }
 
         [Import]
-        private IViewModelLocator<IUserOperatorViewModel> UserOperatorLocator { get; set; }
-
-        [Import]
         private IViewModelLocator<PaymentMethodViewModel> PaymentMethodLocator { get; set; }
 
         [Import]
@@ -77,17 +74,9 @@ namespace Manager.ViewModels
 
         public IUserMemberViewModel User => UserLocator.TryGetViewModel(UserId);
 
-        public IUserOperatorViewModel Operator { get; private set; }
-
         public string RegisterName { get; private set; }
 
         public DateTime CreatedTime { get; private set; }
-
-        public DateTime? VoidTime { get; private set; }
-
-        public decimal SubTotal { get; private set; }
-
-        public decimal TaxTotal { get; private set; }
 
         public decimal Total
         {
@@ -142,13 +131,9 @@ namespace Manager.ViewModels
             InvoiceId = source.Id;
             UserId = source.UserId;
             CreatedTime = source.CreatedTime;
-            Operator = source.CreatedById.HasValue ? UserOperatorLocator.TryGetViewModel(source.CreatedById.Value) : null;
             RegisterName = source.Register?.Name;
-            SubTotal = source.SubTotal;
-            TaxTotal = source.TaxTotal;
             Total = source.Total;
             IsVoided = source.IsVoided;
-            VoidTime = source.Voids.Select(x => (DateTime?)x.CreatedTime).FirstOrDefault();
             InvoiceStatus = source.Status;
             Outstanding = source.IsVoided ? 0 : source.Total - source.InvoicePayments.Sum(x => x.Amount);
             InvoiceLines = source.InvoiceLines.Where(x => !x.IsDeleted).ToList();

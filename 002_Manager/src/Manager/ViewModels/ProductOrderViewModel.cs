@@ -264,7 +264,7 @@ namespace Manager.ViewModels
             var line = (ProductOrderLineViewModel)param;
             try
             {
-                if (await HasStockAsync(line.ProductId, line.Quantity + 1))
+                if (await HasStockAsync(line.ProductId, 1))
                 {
                     line.Quantity++;
                     Recalculate(line);
@@ -460,7 +460,7 @@ namespace Manager.ViewModels
             }
 
             var line = Items.FirstOrDefault(x => x.ProductId == productId && !x.CustomPrice && x.RawData == null && rawData == null);
-            if (!await HasStockAsync(productId, (line?.Quantity ?? 0) + 1))
+            if (!await HasStockAsync(productId, 1))
                 return;
 
             if (line != null)
@@ -473,7 +473,7 @@ namespace Manager.ViewModels
             var service = ServiceManager.Current;
             var entity = await service.ProductGetAsync(productId);
             var taxes = (await service.TaxGetAsync()).ToDictionary(x => x.Id);
-            var groupId = UserFilterViewModel.UserGroupId;
+            var groupId = MultipleUsersMode ? MultipleUsersUserGroupId : UserFilterViewModel.UserGroupId;
             var groupPrice = entity.UserGroupPrices.FirstOrDefault(x => x.IsEnabled && x.UserGroupId == groupId);
 
             line = new ProductOrderLineViewModel
@@ -502,10 +502,12 @@ namespace Manager.ViewModels
         }
 
         /// <summary>
-        /// Gets a value indicating whether the stock of a stock controlled product covers the quantity; warns when not.
+        /// Gets a value indicating whether the stock of a stock controlled product covers the quantity added to what the
+        /// order's lines already hold of it; warns when not.
         /// </summary>
         private async Task<bool> HasStockAsync(int productId, decimal quantity)
         {
+            quantity += Items.Where(x => x.ProductId == productId).Sum(x => x.Quantity);
             var product = ProductLocator.TryGetViewModel(productId);
             if (product == null || !product.StockOptions.HasFlag(StockOptionType.IsStockControlled))
                 return true;

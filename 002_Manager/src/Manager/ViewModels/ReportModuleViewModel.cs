@@ -101,7 +101,10 @@ namespace Manager.ViewModels
 
         public DateTime? Start { get => start; set => SetProperty(ref start, value); }
 
-        public DateTime? End { get => end; set => SetProperty(ref end, value); }
+        /// <summary>
+        /// Gets or sets the end of the range; the date chosen for a custom range ends with its day.
+        /// </summary>
+        public DateTime? End { get => end; set => SetProperty(ref end, Range == ReportRange.Custom ? value?.Date.AddDays(1).AddTicks(-1) : value); }
 
         public TimeSpan? BusinessDayStart { get => businessDayStart; set => SetProperty(ref businessDayStart, value); }
 
@@ -150,8 +153,10 @@ namespace Manager.ViewModels
                 days = DateTime.DaysInMonth(day.Year, day.Month);
             }
 
+            // The end is announced even when it stays: the report generates on it, once the start is set too.
             Start = first + startTime;
-            End = first.AddDays(overnight ? days : days - 1) + endTime;
+            end = first.AddDays(overnight ? days : days - 1) + endTime;
+            RaisePropertyChanged(nameof(End));
         }
 
         #endregion

@@ -65,7 +65,7 @@ namespace CoreLib.Counters
     }
 
     /// <summary>
-    /// Counts the bytes read and written and their rates per second.
+    /// Counts the bytes read and written, and the rate per second of those written.
     /// </summary>
     public class BandWidthCounter : CounterBase
     {
@@ -76,11 +76,7 @@ namespace CoreLib.Counters
         {
         }
 
-        public long TotalRead => Interlocked.Read(ref read);
-
         public long TotalWritten => Interlocked.Read(ref written);
-
-        public double ReadPerSecond => Elapsed.TotalSeconds > 0 ? TotalRead / Elapsed.TotalSeconds : 0;
 
         public double WrittenPerSecond => Elapsed.TotalSeconds > 0 ? TotalWritten / Elapsed.TotalSeconds : 0;
 
@@ -91,7 +87,6 @@ namespace CoreLib.Counters
         protected override void OnTick()
         {
             base.OnTick();
-            RaisePropertyChanged(nameof(ReadPerSecond));
             RaisePropertyChanged(nameof(WrittenPerSecond));
         }
     }

@@ -125,7 +125,8 @@ namespace Manager.Modules
 
         private void OnRangeChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == nameof(ReportModuleViewModel.Start) || e.PropertyName == nameof(ReportModuleViewModel.End))
+            // A range generates on its end, which it sets last; only a custom range's start generates on its own.
+            if (e.PropertyName == nameof(ReportModuleViewModel.End) || (e.PropertyName == nameof(ReportModuleViewModel.Start) && ReportViewModel.Range == ReportRange.Custom))
                 Regenerate();
         }
 

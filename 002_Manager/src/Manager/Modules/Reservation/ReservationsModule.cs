@@ -153,9 +153,9 @@ namespace Manager.Modules
         }
 
         /// <summary>
-        /// Gets the reservations of the period from the server.
+        /// Gets the reservations of the period from the server; with no end, all from the start on.
         /// </summary>
-        public async Task<List<ReservationDetailsViewModel>> ServiceLoadReservationsAsync(DateTime start, DateTime end)
+        public async Task<List<ReservationDetailsViewModel>> ServiceLoadReservationsAsync(DateTime start, DateTime? end)
         {
             var reservations = await CurrentService.ReservationInfoGetAsync(new ReservationFilter { Start = start, End = end });
             return reservations.Select(info => new ReservationDetailsViewModel
@@ -176,7 +176,8 @@ namespace Manager.Modules
         }
 
         /// <summary>
-        /// Loads the reservations of the shown day into the scheduler, one appointment a reserved host.
+        /// Loads the reservations from the day before the current day on into the scheduler, where its days are moved through, one
+        /// appointment a reserved host.
         /// </summary>
         private async Task LoadAsync()
         {
@@ -187,7 +188,7 @@ namespace Manager.Modules
             try
             {
                 var hosts = HostLocator.EnumerableSource.OrderBy(host => host.Number).ToList();
-                var reservations = await ServiceLoadReservationsAsync(Common.CurrentDayStart.AddDays(-1), Common.CurrentDayEnd.AddDays(1));
+                var reservations = await ServiceLoadReservationsAsync(Common.CurrentDayStart.AddDays(-1), null);
                 Common.CurrentDayReservations = reservations.Where(x => x.EndDate > Common.CurrentDayStart && x.Date < Common.CurrentDayEnd).ToList();
 
                 await Application.Current.Dispatcher.InvokeAsync(() =>

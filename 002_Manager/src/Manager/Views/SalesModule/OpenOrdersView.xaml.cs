@@ -1,6 +1,7 @@
 using SharedLib.Views;
 using System.ComponentModel.Composition;
 using System.Windows.Controls;
+using System.Windows.Input;
 
 namespace Manager.Views
 {
@@ -11,6 +12,12 @@ namespace Manager.Views
         public OpenOrdersView()
         {
             InitializeComponent();
+        }
+
+        private void OnItemPreviewGotKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
+        {
+            // A button of the item selects the item, whose order the order dialog's actions then take.
+            ((ListBoxItem)sender).IsSelected = true;
         }
     }
 }

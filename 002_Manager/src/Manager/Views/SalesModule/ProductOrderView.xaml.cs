@@ -10,6 +10,7 @@ namespace Manager.Views
     /// Interaction logic for ProductOrderView.xaml
     /// </summary>
     [Export]
+    [PartCreationPolicy(CreationPolicy.NonShared)]
     public partial class ProductOrderView : UserControl, IView
     {
         public ProductOrderView()

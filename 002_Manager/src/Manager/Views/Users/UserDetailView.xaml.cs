@@ -10,6 +10,9 @@ namespace Manager.Views
         public UserDetailView()
         {
             InitializeComponent();
+
+            // The sections' views are shared: the next user's window shows them again.
+            Unloaded += (sender, e) => _section_presenter.Content = null;
         }
     }
 }

@@ -349,11 +349,11 @@ namespace Manager.Modules
         {
             base.OnUserSessionChangeCompleted(sender, e);
 
-            if (e.State.HasFlag(SessionState.Active))
+            if (e.State.HasFlag(SessionState.End))
             {
                 RemoveUser(e.UserId);
             }
-            else if (e.State == SessionState.Ended)
+            else if (e.State == SessionState.Reserved)
             {
                 if (IsSupressed(e.UserId))
                 {

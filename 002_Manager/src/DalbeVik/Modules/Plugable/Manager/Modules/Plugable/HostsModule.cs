@@ -454,6 +454,16 @@ namespace Manager.Modules
                 execute: OnSetModuleState,
                 commandParameter: ModuleManagement.Restart);
 
+            MenuService.CreateMenu(
+                area: "HOSTS-MODULE",
+                key: Guid.NewGuid().ToString(),
+                header: Loc("TERMINATE"),
+                checkable: false,
+                icon: "icon-computer",
+                canExecute: OnCanSetModuleState,
+                execute: OnSetModuleState,
+                commandParameter: ModuleManagement.ApplicationTerminate);
+
             IManagerMenuItemViewModel system = MenuService.CreateMenu(
                area: KnownMenuArea.HostsModule,
                key: "HOSTS-SYSTEM",
