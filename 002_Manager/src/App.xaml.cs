@@ -1,5 +1,11 @@
+using System;
+using System.Collections.Generic;
 using System.ComponentModel.Composition.Hosting;
 using System.IdentityModel.Services;
+using System.Linq;
+using System.Security.Claims;
+using System.Security.Principal;
+using System.Threading;
 using System.Windows;
 using IntegrationLib;
 using Manager.Modules;
@@ -29,6 +35,11 @@ namespace Manager
                 new AssemblyCatalog(typeof(POSDeviceGenericService).Assembly));
             ImportComposer.Container = new CompositionContainer(catalog);
 
+            // every thread, the UI thread and the pool's, asks the logged-in operator's principal
+            var principal = new OperatorPrincipal();
+            AppDomain.CurrentDomain.SetThreadPrincipal(principal);
+            Thread.CurrentPrincipal = principal;
+
             // the [ClaimsPrincipalPermission] checks of the modules ask this manager
             FederatedAuthentication.FederationConfiguration.IdentityConfiguration.ClaimsAuthorizationManager = new AuthorizationManager();
 
@@ -37,6 +48,17 @@ namespace Manager
             MainWindow.Show();
 
             ImportComposer.Container.GetExportedValue<MainModule>().Start();
+        }
+
+        /// <summary>
+        /// The principal of every thread: hands each question on to <see cref="Principal"/>, and holds no identity while
+        /// nobody is logged in.
+        /// </summary>
+        private sealed class OperatorPrincipal : ClaimsPrincipal
+        {
+            public override IEnumerable<ClaimsIdentity> Identities => Principal?.Identities ?? Enumerable.Empty<ClaimsIdentity>();
+
+            public override IIdentity Identity => Principal?.Identity;
         }
     }
 }

@@ -121,6 +121,7 @@ namespace Manager.Modules
             LoginViewModel.PropertyChanged += (sender, e) => LoginViewModel.ResetCommands();
             LoginViewModel.ViewCore._password_box.PasswordChanged += (sender, e) => LoginViewModel.Password = ((PasswordBox)sender).Password;
 
+            MenuService.CreateMenuArea(KnownMenuArea.MainModule);
             MenuService.CreateMenu(KnownMenuArea.MainModule, KnownMenuItem.Main_Tools, Loc("TOOLS"));
             MenuService.CreateMenu(KnownMenuItem.Main_Tools, KnownMenuItem.Main_Settings, Loc("SETTINGS"), executing: x => !isBusy, execute: x => ShowServicesEdit());
             MenuService.CreateMenu(KnownMenuItem.Main_Tools, KnownMenuItem.Main_Apps, Loc("APPS"), executing: x => App.Principal != null && !isBusy, execute: async x => await GetExportedValue<AppsModule>().Start());
@@ -195,11 +196,18 @@ namespace Manager.Modules
         }
 
         /// <summary>
-        /// Loads the data of the modules, starts the shift module and the devices and shows the first module.
+        /// Initializes the pluggable modules, loads the data of the modules, starts the shift module, the devices and the
+        /// modules, and shows the first module.
         /// </summary>
         private async Task OnLoggedInAsync()
         {
             ShellViewModel.CurrentService = CurrentService;
+            var plugableModules = PlugableModules.Where(x => !x.Value.IsHidden).OrderBy(x => x.Metadata.DisplayOrder).ToList();
+            foreach (var module in plugableModules.Select(x => x.Value))
+            {
+                if (initializedModules.Add(module))
+                    module.Initialize();
+            }
             foreach (var enumerator in GetInitEnumerators())
                 await enumerator.EnumerateAsync();
             foreach (var locator in LocatorModules)
@@ -232,7 +240,9 @@ namespace Manager.Modules
             }
             ShellViewModel.SideModules.SetItemSource(sideModules);
 
-            ShellViewModel.SetItemSource(PlugableModules.Where(x => !x.Value.IsHidden).OrderBy(x => x.Metadata.DisplayOrder).ToList());
+            foreach (var module in plugableModules.Select(x => x.Value))
+                module.Start();
+            ShellViewModel.SetItemSource(plugableModules);
             ShellViewModel.SelectFirstOrDefault();
             if (ShellViewModel.SelectedItem == null)
                 ShellViewModel.CurrentView = null;
@@ -247,6 +257,8 @@ namespace Manager.Modules
             try
             {
                 ShellViewModel.SelectedItem = null;
+                foreach (var module in ShellViewModel.Items.Select(x => x.Value))
+                    module.Stop();
                 ShellViewModel.SetItemSource(new List<Lazy<IManagerPlugableModule, IPluginMetaDataView>>());
                 foreach (var sideModule in ShellViewModel.SideModules.Items.Select(x => x.Value))
                     sideModule.Stop();
@@ -256,13 +268,11 @@ namespace Manager.Modules
                     await enumerator.ClearAsync();
                 await DeviceManager.DeInitDevicesAsync();
 
-                var service = CurrentService;
+                CurrentService?.Logout();
                 ServiceManagerService.Current = null;
-                service?.Logout();
                 ShellViewModel.CurrentService = null;
                 ShellViewModel.ShiftManager = null;
                 App.Principal = null;
-                Thread.CurrentPrincipal = null;
             }
             finally
             {
@@ -361,7 +371,7 @@ namespace Manager.Modules
         #region Module switching
 
         /// <summary>
-        /// Makes the module the current one: initializes it the first time, lets the current module go and shows the module.
+        /// Makes the module the current one: lets the current module go and shows the module; both keep their data.
         /// </summary>
         private void SwitchTo(IManagerPlugableModule module)
         {
@@ -369,19 +379,10 @@ namespace Manager.Modules
             if (module == previous)
                 return;
 
-            if (module != null && initializedModules.Add(module))
-                module.Initialize();
-
-            if (previous != null)
-            {
-                previous.OnSwitchingOut(module);
-                previous.Stop();
-            }
-
+            previous?.OnSwitchingOut(module);
             module?.OnSwitchingIn(previous);
             CurrentModule = module;
             ShellViewModel.CurrentView = module?.MainView;
-            module?.Start();
         }
 
         #endregion

@@ -17,6 +17,8 @@ namespace Manager.Modules
     {
         private Flyout flyout;
 
+        private bool isLoaded;
+
         private Dictionary<int, News> news;
 
         private Dictionary<int, Feed> feeds;
@@ -246,9 +248,9 @@ namespace Manager.Modules
 
         public async Task Start()
         {
-            if (this.flyout == null)
+            if (!this.isLoaded)
             {
-                this.flyout = this.MainModule.RegisterFlyout();
+                this.flyout = this.flyout ?? this.MainModule.RegisterFlyout();
 
                 this.flyout.Header = this.LocUpper("MODULE_NEWS_HEADER");
 
@@ -261,6 +263,8 @@ namespace Manager.Modules
                 var source = await this.CurrentService.NewsGetAsync();
                 this.News = source.ToDictionary(x => x.Id, y => y);
 
+                this.Model.News.Reset();
+                this.Model.Feeds.Reset();
                 this.Model.News.AddRange(this.News.Values.Select(x => new NewsItemViewModel(x)));
                 this.Model.Feeds.AddRange(this.Feeds.Values.Select(x => new FeedItemViewModel(x)));
 
@@ -271,9 +275,19 @@ namespace Manager.Modules
                 this.Model.Feeds.AddCommand = new ClaimAwareCommand<object, object>(this.OnCanFeedAdd, this.OnFeedAdd);
                 this.Model.Feeds.RemoveCommand = new ClaimAwareCommand<object, object>(this.OnCanFeedRemove, this.OnFeedRemove);
                 this.Model.Feeds.EditCommand = new ClaimAwareCommand<object, object>(this.OnCanFeedEdit, this.OnFeedEdit);
+                this.isLoaded = true;
             }
 
             this.flyout.IsOpen = true;
+        }
+
+        protected override void OnServiceConnectionStateChanged(object sender, SharedLib.Dispatcher.DispatcherStateEventArgs e)
+        {
+            base.OnServiceConnectionStateChanged(sender, e);
+            if (!e.IsConnected)
+            {
+                this.isLoaded = false;
+            }
         }
     }
 }

@@ -181,11 +181,14 @@ namespace Manager.Services
         }
 
         /// <summary>
-        /// Logs the operator out by closing the connection to the server.
+        /// Logs the operator out by closing the connection to the server; whoever listens hears the lost connection before
+        /// this returns.
         /// </summary>
         public void Logout()
         {
-            Dispatcher.Connection?.Close();
+            var connection = Dispatcher.Connection;
+            Dispatcher.Connection = null;
+            connection?.Close();
             IsAuthenticated = false;
         }
 

@@ -87,7 +87,7 @@ namespace Manager.Modules
         {
             get
             {
-                var ids = App.Principal.UserIdentity;
+                var ids = App.Principal?.UserIdentity;
                 if (ids == null)
                     return null;
                 Claim shiftOptionClaim = ids.Claims.FirstOrDefault(claim => claim.Type == "ShiftOption");
@@ -293,7 +293,7 @@ namespace Manager.Modules
 
         private bool OnCanPrintXReportCommand(object param)
         {
-            ConfigurationRoot config = CurrentService.ConfigurationGet();
+            ConfigurationRoot config = CurrentService?.ConfigurationGet();
             if (
                 config?.Global?.Financial?.EnableFiscalPrinter == true &&
                 config?.Global?.Financial?.GlobalTaxSystem != GlobalTaxSystems.None

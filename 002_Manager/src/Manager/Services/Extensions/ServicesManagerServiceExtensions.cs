@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Security.Claims;
-using System.Threading;
 using System.Threading.Tasks;
 using IntegrationLib;
 
@@ -19,7 +18,7 @@ namespace Manager.Services.Extensions
 
         /// <summary>
         /// Makes the service the current one, so that the modules hear its authentication, connects it, authenticates
-        /// the operator and makes the operator's principal the thread's principal; a refused log in leaves no current service.
+        /// the operator and makes the operator's principal; a refused log in leaves no current service.
         /// </summary>
         /// <returns>The principal of the operator, with the claims the server grants and the operator's id.</returns>
         /// <exception cref="SharedLib.Dispatcher.Exceptions.AccessDeniedException">The server refused the credentials.</exception>
@@ -47,8 +46,6 @@ namespace Manager.Services.Extensions
                         new Claim(SHIFT_OPTION_CLAIM, user.ShiftOptions.ToString())
                     });
                 var principal = new ClaimsUserPrincipal(new ClaimsUserIdentity(user.Id, claims, nameof(WelvinexService)));
-
-                Thread.CurrentPrincipal = principal;
                 return principal;
             }
             catch

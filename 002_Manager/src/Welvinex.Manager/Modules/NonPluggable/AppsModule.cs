@@ -167,7 +167,7 @@ namespace Manager.Modules
                 catMenuBinders.Add(moveMenuToBinder);
                 appMenuBinders.Add(moveMenuToBinder);
 
-                flyout = MainModule.RegisterFlyout();
+                flyout = flyout ?? MainModule.RegisterFlyout();
                 flyout.Header = LocUpper("APPS");
                 flyout.Theme = FlyoutTheme.Adapt;
                 flyout.Content = ViewModel.View;
