@@ -69,16 +69,19 @@ namespace Welvinex.Tests.Config2
         }
 
         [Fact]
-        public async Task OperatorCreatedWithAListedPermissionLogsInWithThatClaimAndItsNewPassword()
+        public async Task OperatorAddedInTheOperatorsSectionWithAListedPermissionKeepsItsNameAndLogsInWithThatClaimAndItsNewPassword()
         {
             var container = new CompositionContainer(new TypeCatalog(typeof(ManagerClaimTypeInfoProvider), typeof(BasicClaimsInfoProvider)));
             container.ComposeExportedValue(new LocalizationService());
             var claim = container.GetExportedValue<IClaimTypeInfoProvider>().Get().Single(x => (WelvinexClaimTypes)x.Type == WelvinexClaimTypes.WELVINEX_SALE);
 
             var salt = PasswordHasher.GetNewSalt();
-            var user = new UserOperator { Username = "cashier", UserCredential = new UserCredential { Salt = salt, Password = PasswordHasher.GetHashedPassword("till", salt) } };
-            user.Permissions.Add(new UserPermission { Type = claim.Resource, Value = claim.Operation });
+            var edited = new UserOperator { Username = "cashier", FirstName = "Ann", UserCredential = new UserCredential { Salt = salt, Password = PasswordHasher.GetHashedPassword("till", salt) } };
+            edited.Permissions.Add(new UserPermission { Type = claim.Resource, Value = claim.Operation });
+            // The section saves the source of the proxy that holds what the edit dialog made.
+            var user = new UserOperatorViewModelProxy(edited).ToSource();
             await _service.UserOperatorCreateAsync(user);
+            Assert.Equal("Ann", (await _service.UserOperatorGetAsync(user.Id)).FirstName);
 
             using (new ManagerDirectory())
             {

@@ -67,6 +67,8 @@ namespace Manager.ViewModels
             {
                 var source = editViewModel.ToSource();
                 selectedItem.FromSource(source);
+                ModifiedItems.GetOrAdd(selectedItem, x => new HashSet<string>()).Add(nameof(UserOperatorViewModelProxy.Entity));
+                ResetCommands();
             }
         }
 
@@ -99,6 +101,8 @@ namespace Manager.ViewModels
             base.FromSource(entity);
             Entity = entity;
         }
+
+        public override Welvinex.DAL.Entities.UserOperator ToSource() => Entity;
     }
 
     [Export]
