@@ -50,19 +50,23 @@ namespace Welvinex.Tests.Apps
             var app = new App { Title = "Racer", AppCategoryId = games.Id, Guid = Guid.NewGuid(), Image = new AppImage() };
             await _service.AppAddAsync(app);
 
-            // The editor's accept: the app's graph with a new executable that uses a new license with a key.
-            var license = new License { Guid = Guid.NewGuid(), Name = "Racer keys" };
-            license.LicenseKeys.Add(new LicenseKey { Guid = Guid.NewGuid(), Comment = "AAAA-BBBB" });
-            var exe = new AppExe { Guid = Guid.NewGuid(), Caption = "Racer", ExecutablePath = @"C:\Games\Racer\racer.exe" };
+            // The editor's accept: the app's graph with two new executables, one using a new license with a key, made as
+            // the editor makes them (their Guids are their own), then accepted again.
+            var license = new License { Name = "Racer keys" };
+            license.LicenseKeys.Add(new LicenseKey { Comment = "AAAA-BBBB" });
+            var exe = new AppExe { Caption = "Racer", ExecutablePath = @"C:\Games\Racer\racer.exe" };
             exe.Licenses.Add(new AppExeLicense { License = license });
             app.AppExes.Add(exe);
+            app.AppExes.Add(new AppExe { Caption = "Setup", ExecutablePath = @"C:\Games\Racer\setup.exe" });
+            _service.AppUpdate(app);
             _service.AppUpdate(app);
 
             Assert.NotEqual(0, exe.Id);
             Assert.NotEqual(0, license.Id);
             Assert.NotEqual(0, license.LicenseKeys.Single().Id);
             var graph = await _service.AppGetGraphAsync(app.Id);
-            var exeLicense = graph.AppExes.Single().Licenses.Single();
+            Assert.Equal(app.AppExes.Select(x => x.Id).OrderBy(x => x), graph.AppExes.Select(x => x.Id).OrderBy(x => x));
+            var exeLicense = graph.AppExes.Single(x => x.Id == exe.Id).Licenses.Single();
             Assert.Equal(license.Id, exeLicense.LicenseId);
             Assert.Equal("AAAA-BBBB", exeLicense.License.LicenseKeys.Single().Comment);
             Assert.Equal(license.Id, (await _service.LicenseGetAsync()).Single().Id);

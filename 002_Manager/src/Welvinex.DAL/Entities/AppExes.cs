@@ -9,7 +9,7 @@ namespace Welvinex.DAL.Entities
     [Serializable]
     public class AppExe : EntityBase
     {
-        public Guid Guid { get; set; }
+        public Guid Guid { get; set; } = Guid.NewGuid();
         public int AppId { get; set; }
         public App App { get; set; }
         public string Caption { get; set; }
@@ -62,7 +62,7 @@ namespace Welvinex.DAL.Entities
     [Serializable]
     public class AppExeCdImage : EntityBase
     {
-        public Guid Guid { get; set; }
+        public Guid Guid { get; set; } = Guid.NewGuid();
         public int AppExeId { get; set; }
         public AppExe AppExe { get; set; }
         public string Path { get; set; }

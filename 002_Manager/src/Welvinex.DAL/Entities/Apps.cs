@@ -9,7 +9,7 @@ namespace Welvinex.DAL.Entities
     [Serializable]
     public class App : EntityBase
     {
-        public Guid Guid { get; set; }
+        public Guid Guid { get; set; } = Guid.NewGuid();
         public string Title { get; set; }
         public string Description { get; set; }
         public string Version { get; set; }
@@ -45,7 +45,7 @@ namespace Welvinex.DAL.Entities
     [Serializable]
     public class AppEnterprise : EntityBase
     {
-        public Guid Guid { get; set; }
+        public Guid Guid { get; set; } = Guid.NewGuid();
         public string Name { get; set; }
     }
 
@@ -65,7 +65,7 @@ namespace Welvinex.DAL.Entities
     [Serializable]
     public class AppLink : EntityBase
     {
-        public Guid Guid { get; set; }
+        public Guid Guid { get; set; } = Guid.NewGuid();
         public int AppId { get; set; }
         public App App { get; set; }
         public string Caption { get; set; }

@@ -9,7 +9,7 @@ namespace Welvinex.DAL.Entities
     [Serializable]
     public class Deployment : EntityBase
     {
-        public Guid Guid { get; set; }
+        public Guid Guid { get; set; } = Guid.NewGuid();
         public string Name { get; set; }
         public string Source { get; set; }
         public string Destination { get; set; }
@@ -28,7 +28,7 @@ namespace Welvinex.DAL.Entities
     [Serializable]
     public class PersonalFile : EntityBase
     {
-        public Guid Guid { get; set; }
+        public Guid Guid { get; set; } = Guid.NewGuid();
         public string Name { get; set; }
         public string Caption { get; set; }
         public string Description { get; set; }
@@ -52,7 +52,7 @@ namespace Welvinex.DAL.Entities
     [Serializable]
     public class License : EntityBase
     {
-        public Guid Guid { get; set; }
+        public Guid Guid { get; set; } = Guid.NewGuid();
         public string Name { get; set; }
         public string Assembly { get; set; }
         public string Plugin { get; set; }
@@ -66,7 +66,7 @@ namespace Welvinex.DAL.Entities
     [Serializable]
     public class LicenseKey : EntityBase
     {
-        public Guid Guid { get; set; }
+        public Guid Guid { get; set; } = Guid.NewGuid();
         public int LicenseId { get; set; }
         public License License { get; set; }
         public byte[] Value { get; set; }

@@ -8,7 +8,7 @@ namespace Welvinex.DAL.Entities
     [Serializable]
     public abstract class TaskBase : EntityBase
     {
-        public Guid Guid { get; set; }
+        public Guid Guid { get; set; } = Guid.NewGuid();
         public string Name { get; set; }
     }
 
