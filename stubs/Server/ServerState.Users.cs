@@ -224,7 +224,7 @@ namespace Welvinex.Server.StandIn
                 var session = sessions.FirstOrDefault(x => x.UserId == (int)args[0] && !x.End.HasValue) ?? throw new InvalidOperationException("The user is not logged in.");
                 return Login(session.UserId, (int)args[1], session.Slot);
             });
-            On(ManagerToServiceOpType.UserGuestLogin, (manager, args) => Login(AddGuest(new UserGuest { UserGroupId = Arg<int?>(args, 1) ?? 0 }).Id, (int)args[0], Arg<int?>(args, 2)));
+            On(ManagerToServiceOpType.UserGuestLogin, (manager, args) => Login(AddGuest(new UserGuest { UserGroupId = Arg<int?>(args, 1) ?? GuestGroupOf((int)args[0]) }).Id, (int)args[0], Arg<int?>(args, 2)));
             On(ManagerToServiceOpType.UserGuestReserve, (manager, args) =>
             {
                 var guest = AddGuest(new UserGuest { UserGroupId = Arg<int?>(args, 2) ?? 0, IsReserved = true, ReservedHostId = Arg<int?>(args, 0), ReservedSlot = Arg<int?>(args, 1) });
@@ -294,6 +294,16 @@ namespace Welvinex.Server.StandIn
             }
 
             return (UserGuest)AddUser(guest);
+        }
+
+        /// <summary>
+        /// The default guest group of the host's group, else a group with the guest option.
+        /// </summary>
+        private int GuestGroupOf(int hostId)
+        {
+            var hostGroupId = Get<Host>(hostId).HostGroupId;
+            return All<HostGroup>().FirstOrDefault(x => x.Id == hostGroupId)?.DefaultGuestGroupId
+                ?? All<UserGroup>().FirstOrDefault(x => x.Options.HasFlag(UserGroupOptionType.GuestGroup))?.Id ?? 0;
         }
 
         /// <summary>

@@ -115,20 +115,26 @@ namespace Welvinex.Tests.WaitingLine
         }
 
         [Fact]
-        public async Task TwoGuestsAreLoggedInAtOnceOnTwoHosts()
+        public async Task TwoGuestsAreLoggedInAtOnceOnTwoHostsTheOneWithoutAGroupInItsHostGroupsGuestGroup()
         {
             var guests = await AddUserGroupAsync(new UserGroup { Name = "Guests", Options = UserGroupOptionType.GuestGroup });
+            var hallGuests = await AddUserGroupAsync(new UserGroup { Name = "Hall guests", Options = UserGroupOptionType.GuestGroup });
+            var hall = new HostGroup { Name = "Hall", DefaultGuestGroupId = hallGuests.Id };
+            await _service.HostGroupAddAsync(hall);
             var reservedHost = await AddHostAsync(1, null);
-            var freeHost = await AddHostAsync(2, null);
+            var freeHost = await AddHostAsync(2, hall.Id);
 
             var reserved = await _service.UserGuestReserveAsync(reservedHost.Id, null, guests.Id);
             Assert.Equal(UserReserveResult.Success, reserved.Result);
             Assert.Equal(LoginResult.Success, await _service.UserLoginAsync(reserved.UserId.Value, reservedHost.Id, null, false));
-            Assert.Equal(LoginResult.Success, await _service.UserGuestLoginAsync(freeHost.Id, guests.Id, null, true, false));
+            // The hosts' guest menu sends no user group.
+            Assert.Equal(LoginResult.Success, await _service.UserGuestLoginAsync(freeHost.Id, null, null, true, false));
 
             var sessions = _service.UserSessionOpenInfoGet().ToList();
             Assert.Equal(new[] { reservedHost.Id, freeHost.Id }, sessions.Select(x => x.HostId).OrderBy(x => x));
             Assert.Equal(2, sessions.Select(x => x.UserId).Distinct().Count());
+            var guest = sessions.Single(x => x.HostId == freeHost.Id).UserId;
+            Assert.Equal(hallGuests.Id, _service.UserGet().Single(x => x.Id == guest).UserGroupId);
         }
 
         [Fact]
