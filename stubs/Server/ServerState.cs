@@ -210,6 +210,8 @@ namespace Welvinex.Server.StandIn
         {
             if (typeof(EntityBase).IsAssignableFrom(type))
             {
+                // The users list reads the addition or change of a user group as its replacement.
+                eventType = type == typeof(UserGroup) && eventType != EntityEventType.Removed ? EntityEventType.Replaced : eventType;
                 Record(LogCategories.General, SharedLib.EventTypes.Information, $"{type.Name} {eventType}.");
                 var removed = eventType == EntityEventType.Removed ? items : new object[0];
                 var added = eventType == EntityEventType.Removed ? new object[0] : items;
