@@ -191,6 +191,7 @@ namespace Welvinex.Server.StandIn
             {
                 var userId = Get<UserMember>((int)args[0]).Id;
                 var invoices = ((IEnumerable<int>)args[2]).Select(Get<Invoice>).ToList();
+                CheckDeposits(userId, (IEnumerable<Payment>)args[1]);
                 foreach (var payment in (IEnumerable<Payment>)args[1])
                 {
                     var left = payment.Amount;

@@ -115,12 +115,17 @@ namespace Welvinex.Tests.Sales
         }
 
         [Fact]
-        public async Task ClosingABalanceSettlesTheOpenInvoicesFromTheDeposits()
+        public async Task ClosingABalanceSettlesTheOpenInvoicesFromTheDepositsOrIsRefusedWholeWhenTheyDoNotCoverIt()
         {
-            await _service.DepositAddAsync(_user.Id, 20m, CASH, true);
+            await _service.DepositAddAsync(_user.Id, 5m, CASH, true);
             var first = await _service.ProductOrderInvoiceAsync(Order((_chips, 1)), new Payment[0], true);
             var second = await _service.ProductOrderInvoiceAsync(Order((_cola, 2)), new Payment[0], true);
 
+            await Assert.ThrowsAsync<DepositException>(() => _service.UserCloseBalanceAsync(_user.Id, Pay(9m, (int)PaymentMethodType.Deposit), new[] { first.Id, second.Id }));
+            Assert.Equal(5m, await _service.DepositBalanceGetAsync(_user.Id));
+            Assert.Equal(InvoiceStatus.UnPaid, (await InvoiceAsync(first.Id)).Status);
+
+            await _service.DepositAddAsync(_user.Id, 15m, CASH, true);
             await _service.UserCloseBalanceAsync(_user.Id, Pay(9m, (int)PaymentMethodType.Deposit), new[] { first.Id, second.Id });
 
             Assert.Equal(InvoiceStatus.Paid, (await InvoiceAsync(first.Id)).Status);
