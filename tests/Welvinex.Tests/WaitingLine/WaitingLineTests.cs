@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using System.Threading.Tasks;
 using IntegrationLib;
+using Manager.ViewModels;
 using ServerService;
 using SharedLib;
+using TransformLib;
 using Welvinex.DAL.Entities;
 using Welvinex.Server.Exceptions;
 using Welvinex.Tests.Service;
@@ -143,7 +143,7 @@ namespace Welvinex.Tests.WaitingLine
             var host = await AddHostAsync(1, null);
             var user = await AddUserAsync("player", 0);
             var license = new License { Name = "Game licenses" };
-            license.LicenseKeys.Add(new LicenseKey { IsEnabled = true, AssignedHostId = host.Id, Value = Serialize(new TestKey { KeyString = "AAAA-BBBB" }) });
+            license.LicenseKeys.Add(new LicenseKey { IsEnabled = true, AssignedHostId = host.Id, Value = new TextLicenseKey("AAAA-BBBB").Serialize() });
             var exe = new AppExe { Caption = "game.exe" };
             exe.Licenses.Add(new AppExeLicense { License = license });
             var app = new App { Title = "Game" };
@@ -165,23 +165,6 @@ namespace Welvinex.Tests.WaitingLine
             await _service.UserLogoutAsync(user.Id);
             Assert.Equal(reservation.Id, (await WaitForAsync(released)).Reservation.Id);
             Assert.Empty(await _service.LicenseReservationGetAsync());
-        }
-
-        [Serializable]
-        private class TestKey : IApplicationLicenseKey
-        {
-            public bool IsValid => true;
-
-            public string KeyString { get; set; }
-        }
-
-        private static byte[] Serialize(object value)
-        {
-            using (var stream = new MemoryStream())
-            {
-                new BinaryFormatter().Serialize(stream, value);
-                return stream.ToArray();
-            }
         }
 
         private static ReservationInfo Reservation(DateTime date, int duration, int hostId, int? userId)
