@@ -188,6 +188,6 @@ namespace Welvinex.DAL.Entities
         LicenseManagement = PreLicenseManagment,
         PreLaunch,
         PostTermination,
-        PostSessionTermination,
+        PostSessionTermination = PostTermination,
     }
 }
