@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using System.Threading.Tasks;
 using IntegrationLib;
+using Manager.ViewModels;
 using ServerService;
 using SharedLib;
+using TransformLib;
 using Welvinex.DAL.Entities;
 using Welvinex.Server.Exceptions;
 using Welvinex.Tests.Service;
@@ -115,20 +115,26 @@ namespace Welvinex.Tests.WaitingLine
         }
 
         [Fact]
-        public async Task TwoGuestsAreLoggedInAtOnceOnTwoHosts()
+        public async Task TwoGuestsAreLoggedInAtOnceOnTwoHostsTheOneWithoutAGroupInItsHostGroupsGuestGroup()
         {
             var guests = await AddUserGroupAsync(new UserGroup { Name = "Guests", Options = UserGroupOptionType.GuestGroup });
+            var hallGuests = await AddUserGroupAsync(new UserGroup { Name = "Hall guests", Options = UserGroupOptionType.GuestGroup });
+            var hall = new HostGroup { Name = "Hall", DefaultGuestGroupId = hallGuests.Id };
+            await _service.HostGroupAddAsync(hall);
             var reservedHost = await AddHostAsync(1, null);
-            var freeHost = await AddHostAsync(2, null);
+            var freeHost = await AddHostAsync(2, hall.Id);
 
             var reserved = await _service.UserGuestReserveAsync(reservedHost.Id, null, guests.Id);
             Assert.Equal(UserReserveResult.Success, reserved.Result);
             Assert.Equal(LoginResult.Success, await _service.UserLoginAsync(reserved.UserId.Value, reservedHost.Id, null, false));
-            Assert.Equal(LoginResult.Success, await _service.UserGuestLoginAsync(freeHost.Id, guests.Id, null, true, false));
+            // The hosts' guest menu sends no user group.
+            Assert.Equal(LoginResult.Success, await _service.UserGuestLoginAsync(freeHost.Id, null, null, true, false));
 
             var sessions = _service.UserSessionOpenInfoGet().ToList();
             Assert.Equal(new[] { reservedHost.Id, freeHost.Id }, sessions.Select(x => x.HostId).OrderBy(x => x));
             Assert.Equal(2, sessions.Select(x => x.UserId).Distinct().Count());
+            var guest = sessions.Single(x => x.HostId == freeHost.Id).UserId;
+            Assert.Equal(hallGuests.Id, _service.UserGet().Single(x => x.Id == guest).UserGroupId);
         }
 
         [Fact]
@@ -137,7 +143,7 @@ namespace Welvinex.Tests.WaitingLine
             var host = await AddHostAsync(1, null);
             var user = await AddUserAsync("player", 0);
             var license = new License { Name = "Game licenses" };
-            license.LicenseKeys.Add(new LicenseKey { IsEnabled = true, AssignedHostId = host.Id, Value = Serialize(new TestKey { KeyString = "AAAA-BBBB" }) });
+            license.LicenseKeys.Add(new LicenseKey { IsEnabled = true, AssignedHostId = host.Id, Value = new TextLicenseKey("AAAA-BBBB").Serialize() });
             var exe = new AppExe { Caption = "game.exe" };
             exe.Licenses.Add(new AppExeLicense { License = license });
             var app = new App { Title = "Game" };
@@ -159,23 +165,6 @@ namespace Welvinex.Tests.WaitingLine
             await _service.UserLogoutAsync(user.Id);
             Assert.Equal(reservation.Id, (await WaitForAsync(released)).Reservation.Id);
             Assert.Empty(await _service.LicenseReservationGetAsync());
-        }
-
-        [Serializable]
-        private class TestKey : IApplicationLicenseKey
-        {
-            public bool IsValid => true;
-
-            public string KeyString { get; set; }
-        }
-
-        private static byte[] Serialize(object value)
-        {
-            using (var stream = new MemoryStream())
-            {
-                new BinaryFormatter().Serialize(stream, value);
-                return stream.ToArray();
-            }
         }
 
         private static ReservationInfo Reservation(DateTime date, int duration, int hostId, int? userId)
