@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.ComponentModel.Composition;
 using System.Linq;
+using Newtonsoft.Json;
 using SharedLib;
 using SharedLib.Configuration;
 
@@ -288,6 +289,8 @@ namespace Manager.Services
             lock (OP_LOCK)
             {
                 io = ConfigurationMap[confg];
+                if (JsonConvert.SerializeObject(confg) != JsonConvert.SerializeObject(newConfig))
+                    io = new WelvinexService(newConfig);
                 ConfigurationMap.Remove(confg);
                 ConfigurationMap.Add(newConfig, io);                
             }
