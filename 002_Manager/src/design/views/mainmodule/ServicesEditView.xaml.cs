@@ -13,6 +13,12 @@ namespace Manager.Views
         public ServicesEditView()
         {
             this.InitializeComponent();
+            // The options and devices views are shared parts: the next window shows them again.
+            Closed += (sender, e) =>
+            {
+                _options.Content = null;
+                _devices.Content = null;
+            };
         }
     }
 }
