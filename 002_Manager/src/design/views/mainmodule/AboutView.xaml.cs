@@ -6,6 +6,7 @@ namespace Manager.Views
     using SharedLib.Views;
 
     [Export]
+    [PartCreationPolicy(CreationPolicy.NonShared)]
     public partial class AboutView : UserControl, IView
     {
         public AboutView()
