@@ -4,6 +4,7 @@ namespace Manager.Views {
 	using SharedLib.Views;
 
 	[Export]
+	[PartCreationPolicy(CreationPolicy.NonShared)]
 	public partial class ShiftManageView : UserControl, IView {
 		public ShiftManageView() {
 			InitializeComponent();
