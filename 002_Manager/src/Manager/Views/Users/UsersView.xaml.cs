@@ -1,5 +1,6 @@
 using System.ComponentModel.Composition;
 using System.Windows.Controls;
+using Manager.ViewModels;
 using SharedLib.Views;
 
 namespace Manager.Views
@@ -20,6 +21,14 @@ namespace Manager.Views
         public UsersView()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// Hands the selected users to the view model.
+        /// </summary>
+        private void OnSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            (DataContext as UsersViewModel)?.OnSelectionChanged(sender, e);
         }
     }
 }
