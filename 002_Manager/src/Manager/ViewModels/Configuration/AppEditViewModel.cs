@@ -164,6 +164,7 @@ namespace Manager.ViewModels
                 Binders = null
             };
             viewModel.AppExes.Binders = appExeListMenuBinders;
+            viewModel.AppExes.AddCommand = AddCommand;
 
             var appExeEntities = source.AppExes.ToList();
 
@@ -198,6 +199,7 @@ namespace Manager.ViewModels
                 appExeViewModel.Tasks.Items = TaskBaseProxies;
 
                 appExeViewModel.CdImages.Binders = cdImageListMenuBinders;
+                appExeViewModel.CdImages.AddCommand = AddCommand;
                 appExeViewModel.CdImages.ItemsOfType<AppExeCdImageProxy>().ToList().ForEach(x => x.Binders = cdImageMenuBinders);
 
                 foreach (var maxUseEntity in appExeEntity.MaxUsers)
@@ -373,6 +375,7 @@ namespace Manager.ViewModels
                 newExec.Licenses.RemoveCommand = ProxyRemoveCommand;
 
                 newExec.CdImages.Binders = cdImageListMenuBinders;
+                newExec.CdImages.AddCommand = AddCommand;
 
                 newExec.Tasks.Items = TaskBaseProxies;
 
@@ -545,6 +548,7 @@ namespace Manager.ViewModels
                     execViewModel.Licenses.RemoveCommand = ProxyRemoveCommand;
 
                     execViewModel.CdImages.Binders = cdImageListMenuBinders;
+                    execViewModel.CdImages.AddCommand = AddCommand;
 
                     execViewModel.Tasks.Items = TaskBaseProxies;
 
