@@ -213,7 +213,7 @@ namespace Manager.Modules
         }
     }
 
-    [Export]
+    [Export, PartCreationPolicy(CreationPolicy.NonShared)]
     public class ShiftManageViewModel : ItemsListViewModelBaseOfType<ShiftEntryViewModel, ShiftManageView>
     {
         [ImportingConstructor]
