@@ -723,11 +723,15 @@ namespace Manager.Modules
             catch (FiscalPrinterException fex)
             {
                 await UserFriendlyErrors.ShowFiscalPrinterError(this.MessageService, this.LocalizationService, fex);
+                CTS?.Cancel();
+                return;
             }
             catch (Server.Exceptions.ShiftException sex)
             {
                 string message = LocalizationService.Loc(sex.ErrorCode);
                 await MessageService.ShowErrorMessageAsync(message);
+                CTS?.Cancel();
+                return;
             }
             finally
             {
