@@ -184,7 +184,7 @@ namespace Manager.ViewModels
         }
         private Boolean isDefault;
 
-        public Boolean IsGuestUseAllowed => Options.HasFlag(UserGroupOptionType.DisabledGuest);
+        public Boolean IsGuestUseAllowed => !Options.HasFlag(UserGroupOptionType.DisabledGuest);
 
 
         public Boolean IsPersonalStorageEnabled => !Options.HasFlag(UserGroupOptionType.DisabledGuest) || !Options.HasFlag(UserGroupOptionType.GuestStorage) ? Options.HasFlag(UserGroupOptionType.PersonalStorage) : false;
