@@ -123,6 +123,7 @@ namespace Manager.Modules
             if (result == true)
             {
                 userId = export.ResultUserId;
+                user = UserLocator.TryGetViewModel(userId);
                 var depositAmount = export.ResultAmount;
                 int depositMethodId = export.ResultPaymentMethod;
                 bool isCash = this.PaymentMethodLocator.TryGetViewModel(depositMethodId).Options.HasFlag(PaymentMethodOptionType.Cash);
@@ -415,12 +416,18 @@ namespace Manager.Modules
                 var invoices = await CurrentService.InvoiceGetAsync(filter, true);
                 var invoice = invoices.SingleOrDefault();
                 if (invoice == null)
+                {
+                    await export.CloseAsync();
                     return false;
+                }
 
                 var user = UserLocator.TryGetViewModel(invoice.UserId);
 
                 if (user == null)
+                {
+                    await export.CloseAsync();
                     return false;
+                }
 
                 export.Model.UserViewModel.SelectedItem = user;
                 export.Model.UserViewModel.CurrentUserId = user.UserId;
@@ -474,6 +481,7 @@ namespace Manager.Modules
                         {
                             throw;
                         }
+                        return true;
                     }
                 }
                 return false;
@@ -714,7 +722,7 @@ namespace Manager.Modules
 
                         bool multiAllowedNegative = module.SelectedGuestGroup.IsNegativeBalanceAllowed == false && (module.SelectedGuestGroup.CreditLimitOptions.HasFlag(CreditLimitOptionType.Unlimited) || module.SelectedGuestGroup.CreditLimitOptions.HasFlag(CreditLimitOptionType.Limited));
 
-                        var slotsAllowedToContinueAnyway = slotsWithNegativeBalance.Where(a => slotsToConfirmToGoBelowZero.Contains(a) == false && slotsNotAllowedToGoBelowZero.Contains(a) == false).ToList();
+                        var slotsAllowedToContinueAnyway = slotsWithUser.Where(a => slotsToConfirmToGoBelowZero.Contains(a) == false && slotsNotAllowedToGoBelowZero.Contains(a) == false).ToList();
 
                         bool continueWithNegative = true;
                         if (slotsToConfirmToGoBelowZero.Count > 0 || (multiAllowedNegative && newGuests.Count > 0))
@@ -1276,8 +1284,8 @@ namespace Manager.Modules
             {
                 var tcs = new System.Threading.Tasks.TaskCompletionSource<bool>();
 
-                var closeCommand = new SimpleCommand<object, object>(o => true, o => { tcs.SetResult(false); });
-                var acceptCommand = new SimpleCommand<object, object>(o => true, o => { tcs.SetResult(true); });
+                var closeCommand = new SimpleCommand<object, object>(o => true, o => { tcs.TrySetResult(false); });
+                var acceptCommand = new SimpleCommand<object, object>(o => true, o => { tcs.TrySetResult(true); });
                 dialogModel.Order = model;
                 dialogModel.AcceptCommand = acceptCommand;
                 dialogModel.Dialog.Title = Loc("VOID");
@@ -1362,8 +1370,8 @@ namespace Manager.Modules
 
                 var tcs = new System.Threading.Tasks.TaskCompletionSource<bool>();
 
-                var closeCommand = new SimpleCommand<object, object>(o => true, o => { tcs.SetResult(false); });
-                var acceptCommand = new SimpleCommand<object, object>(o => dialogModel.RefundTotal > 0, o => { tcs.SetResult(true); });
+                var closeCommand = new SimpleCommand<object, object>(o => true, o => { tcs.TrySetResult(false); });
+                var acceptCommand = new SimpleCommand<object, object>(o => dialogModel.RefundTotal > 0, o => { tcs.TrySetResult(true); });
                 dialogModel.DepositTransaction = model;
                 dialogModel.AcceptCommand = acceptCommand;
                 dialogModel.Dialog.Title = Loc("VOID");
