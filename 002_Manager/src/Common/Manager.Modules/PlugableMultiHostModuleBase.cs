@@ -127,6 +127,7 @@ namespace Manager.Modules
 
                             foreach (var hostGroup in hg.AddedItems)
                             {
+                                HostGroups[hostGroup.Id] = hostGroup;
                                 var group = Enumerable.Empty<THost>();
                                 lock (DEFAULT_OP_LOCK)
                                     group = ViewModelCache.Values.Where(x => x.HostGroupId == hostGroup.Id).ToList();
