@@ -827,7 +827,7 @@ namespace Manager.Modules
             if (!LayoutImageCache.TryGetValue(layoutGroup.Id, out byte[] imageData))
             {
                 imageData = await CurrentService.HostLayoutGroupImageGetAsync(layoutGroup.Id);
-                LayoutImageCache.Add(layoutGroup.Id, imageData);
+                LayoutImageCache[layoutGroup.Id] = imageData;
             }
             await SetLayoutImageAsync(imageData);
 
