@@ -277,7 +277,7 @@ namespace Manager.ViewModels
                     if (this.Locator.EnumerableSource
                         .Where(x => x.Id != this.UserId)
                         .Where(x => !string.IsNullOrWhiteSpace(x.Email))
-                        .Where(x => string.Compare(x.Email, this.Email, true) == 0).SingleOrDefault() is IUserMemberViewModel same2)
+                        .Where(x => string.Compare(x.Email, this.Email, true) == 0).FirstOrDefault() is IUserMemberViewModel same2)
                     {
                         var msg = LocalizationService.Loc("VE_EMAIL_USED_BY");
                         msg = string.Format(msg, same2.UserName);
@@ -293,7 +293,7 @@ namespace Manager.ViewModels
                     if (this.Locator.EnumerableSource
                         .Where(x => x.Id != this.UserId)
                         .Where(x => !string.IsNullOrWhiteSpace(x.Identification))
-                        .Where(x => string.Compare(x.Identification, this.Identification, true) == 0).SingleOrDefault() is IUserMemberViewModel same3)
+                        .Where(x => string.Compare(x.Identification, this.Identification, true) == 0).FirstOrDefault() is IUserMemberViewModel same3)
                     {
                         var msg = LocalizationService.Loc("VE_IDENTIFICATION_USED_BY");
                         msg = string.Format(msg, same3.UserName);
