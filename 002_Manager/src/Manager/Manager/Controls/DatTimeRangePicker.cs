@@ -566,8 +566,8 @@ namespace Manager.Controls
                 {
                     var column = i + 1;     // +1 week day column
 
-                    var startSecond = i * secondsPerHour;
-                    var endSecond = startSecond + secondsPerHour;
+                    var startSecond = i * MINUTES_PER_HOUR * 60 / hoursMeasures;
+                    var endSecond = (i + 1) * MINUTES_PER_HOUR * 60 / hoursMeasures;
 
                     var item = new RangeItem
                     {
