@@ -650,7 +650,7 @@ namespace Manager.ViewModels
                     }
                 }
             }
-            catch (COMException ex)
+            catch (Exception ex)
             {
                 TraceWriter.TraceException(ex);
             }
