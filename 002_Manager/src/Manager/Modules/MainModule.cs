@@ -186,6 +186,8 @@ namespace Manager.Modules
             catch (Exception ex)
             {
                 TraceException(ex);
+                if (App.Principal != null)
+                    await LogoutAsync();
                 LoginViewModel.ConnectionStatus = ServerConnectionStates.Disconnected;
                 LoginViewModel.Status = ex.Message;
             }
@@ -266,7 +268,14 @@ namespace Manager.Modules
 
                 foreach (var enumerator in GetInitEnumerators())
                     await enumerator.ClearAsync();
-                await DeviceManager.DeInitDevicesAsync();
+                try
+                {
+                    await DeviceManager.DeInitDevicesAsync();
+                }
+                catch (Exception ex)
+                {
+                    LogService.AddError(ex.Message, ex);
+                }
 
                 CurrentService?.Logout();
                 ServiceManagerService.Current = null;
