@@ -81,7 +81,7 @@ namespace Manager.ViewModels
             }
         }
 
-        void OnFiltersPropertyChanged(object sender, PropertyChangedEventArgs e)
+        async void OnFiltersPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if (e.PropertyName == PropertyComparer<ReservationFilterViewModel>.Instance.GetPropertyName(f => f.DateFrom)
                 || e.PropertyName == PropertyComparer<ReservationFilterViewModel>.Instance.GetPropertyName(f => f.DateTo))
@@ -94,7 +94,14 @@ namespace Manager.ViewModels
                 }
                 else
                 {
-                    Task.Run(() => this.LoadReservations());
+                    try
+                    {
+                        await this.LoadReservations();
+                    }
+                    catch (Exception ex)
+                    {
+                        this.Module.TraceException(ex);
+                    }
                 }
             }
             else
