@@ -34,5 +34,19 @@ namespace Welvinex.Tests.Start
                 Assert.False(reloaded.IsInitial);
             }
         }
+
+        [Fact]
+        public void AnEmptyManagerJsonLoadsAsANewConfiguration()
+        {
+            using (var directory = new ManagerDirectory())
+            {
+                File.WriteAllText(Path.Combine(directory.Path, "Manager.json"), string.Empty);
+
+                var config = new ConfigurationService().GetConfiguration();
+
+                Assert.NotNull(config.Devices);
+                Assert.Empty(config.Services);
+            }
+        }
     }
 }

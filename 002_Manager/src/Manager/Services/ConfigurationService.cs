@@ -76,7 +76,7 @@ namespace Manager.Services
 
                                     using (var reader = new JsonTextReader(sr))
                                     {
-                                        config = serializer.Deserialize<ManagerConfig>(reader);
+                                        config = serializer.Deserialize<ManagerConfig>(reader) ?? new ManagerConfig();
                                     }
                                 }
 
