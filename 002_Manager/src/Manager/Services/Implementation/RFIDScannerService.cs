@@ -143,6 +143,11 @@ namespace Manager.Services
                             if (ret != SCardError.Success)
                                 return null;
 
+                            for (int i = 0; i < readers.Length; i++)
+                            {
+                                states[i].CurrentStateValue = states[i].EventStateValue;
+                            }
+
                             var state = states.FirstOrDefault(s => s.EventState.HasFlag(SCRState.Present));
                             if (state != null)
                             {                                
