@@ -201,7 +201,7 @@ namespace Manager.Services
         public WelvinexService GetCurrentAndValid()
         {
             var curr = Current;
-            return curr != null ? curr.IsConnected ? curr.IsAuthenticated ? curr : curr : curr : curr;
+            return curr != null ? curr.IsConnected ? curr.IsAuthenticated ? curr : null : null : null;
         }
         #endregion Private
 
