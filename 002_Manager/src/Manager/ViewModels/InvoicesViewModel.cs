@@ -221,10 +221,11 @@ namespace Manager.ViewModels
                     var service = ServiceManager.Current;
                     if (service != null && service.IsConnected)
                     {
-                        var result = await service.InvoiceRefundGetAsync(this.SelectedItem.InvoiceId);
+                        var invoice = this.SelectedItem;
+                        var result = await service.InvoiceRefundGetAsync(invoice.InvoiceId);
                         foreach (var item in result)
                         {
-                            SelectedItem.AddRefund(item);
+                            invoice.AddRefund(item);
                         }
                     }
                 }
