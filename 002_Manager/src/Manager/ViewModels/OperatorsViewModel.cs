@@ -273,8 +273,13 @@ namespace Manager.ViewModels
         public string Password
         {
             get => password;
-            set => SetPropertyAndValidate(ref password, value);
+            set
+            {
+                SetPropertyAndValidate(ref password, value);
+                ValidateProperty(RepeatPassword, nameof(RepeatPassword));
+            }
         }
+        [Compare(nameof(Password))]
         public string RepeatPassword
         {
             get => repeatPassword;
