@@ -40,6 +40,6 @@ namespace Manager.ViewModels
 			PaymentProviderPresets.ResetModifications();
 		}
 
-		public override bool HasModifications => base.HasModifications || Time.HasModifications || Money.HasModifications || PaymentProviderPresets.HasModifications;
+		public override bool HasModifications => base.HasModifications || Time.HasModifications || Money.HasModifications || PaymentProvidersConfig.HasModifications || PaymentProviderPresets.HasModifications;
 	}
 }
