@@ -45,6 +45,7 @@ namespace Manager.ViewModels
         private IExecutionChangedAwareCommand customPriceCommand;
         private IExecutionChangedAwareCommand payWithPointsCommand;
         private IExecutionChangedAwareCommand openCashDrawerCommand;
+        private readonly HashSet<int> invoicedUserIds = new HashSet<int>();
 
         #endregion
 
@@ -346,7 +347,7 @@ namespace Manager.ViewModels
 
                 var method = PaymentMethodsViewModel.SelectedItem;
                 var userIds = !MultipleUsersMode ? new[] { UserFilterViewModel.CurrentUserId ?? 0 }
-                    : SelectedUser.HostId < 0 ? Users.Where(x => x.UserId.HasValue).Select(x => x.UserId.Value).ToArray()
+                    : SelectedUser.HostId < 0 ? Users.Where(x => x.UserId.HasValue && !invoicedUserIds.Contains(x.UserId.Value)).Select(x => x.UserId.Value).ToArray()
                     : new[] { SelectedUser.UserId ?? 0 };
 
                 ProductOrder order = null;
@@ -365,10 +366,12 @@ namespace Manager.ViewModels
                         payments.Add(new Payment { PaymentMethodId = method.Id, Amount = Total, AmountReceived = Total });
 
                     var invoice = await OnOrderInvoice(order, payments, method?.Options.HasFlag(PaymentMethodOptionType.Cash) == true);
+                    invoicedUserIds.Add(userId);
                     if (invoice != null && PrintReceipts && HasReceiptPrinter)
                         await PrintService.PrintInvoiceReceiptAsync(invoice.Id);
                 }
 
+                invoicedUserIds.Clear();
                 if (method?.Id == (int)PaymentMethodType.Cash && DeviceService.HasAnyCashDrawer)
                     await DeviceService.OpenAllCashDrawersAsync();
 
@@ -396,6 +399,7 @@ namespace Manager.ViewModels
         protected override void OnClearCommand(object parameter)
         {
             base.OnClearCommand(parameter);
+            invoicedUserIds.Clear();
             Recalculate(null);
         }
 
