@@ -50,7 +50,7 @@ namespace Manager.ViewModels
                 if (value)
                     Period |= ReportPeriodTypes.Daily;
                 else
-                    Period ^= ReportPeriodTypes.Daily;
+                    Period &= ~ReportPeriodTypes.Daily;
 
                 RaisePropertyChanged();
             }
@@ -64,7 +64,7 @@ namespace Manager.ViewModels
                 if (value)
                     Period |= ReportPeriodTypes.Weekly;
                 else
-                    Period ^= ReportPeriodTypes.Weekly;
+                    Period &= ~ReportPeriodTypes.Weekly;
 
                 RaisePropertyChanged();
             }
@@ -78,7 +78,7 @@ namespace Manager.ViewModels
                 if (value)
                     Period |= ReportPeriodTypes.Monthly;
                 else
-                    Period ^= ReportPeriodTypes.Monthly;
+                    Period &= ~ReportPeriodTypes.Monthly;
 
                 RaisePropertyChanged();
             }
