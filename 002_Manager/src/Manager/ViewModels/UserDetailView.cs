@@ -468,6 +468,10 @@ namespace Manager.ViewModels
 				}
 			}
 			catch (OperationCanceledException) { }
+			catch (Exception error)
+			{
+				await ShowErrorMessageAsync(error);
+			}
 		}
 
 		private async Task GetInvoices()
