@@ -29,8 +29,10 @@ namespace Manager.Views
 				if (element != null)
 				{
 					element.Measure(constraint);
-					bottom = Math.Max(bottom, Canvas.GetTop(element) + element.DesiredSize.Height);
-					right = Math.Max(right, Canvas.GetLeft(element) + element.DesiredSize.Width);
+					double top = Canvas.GetTop(element);
+					double left = Canvas.GetLeft(element);
+					bottom = Math.Max(bottom, (double.IsNaN(top) ? 0 : top) + element.DesiredSize.Height);
+					right = Math.Max(right, (double.IsNaN(left) ? 0 : left) + element.DesiredSize.Width);
 				}
 			}
 
