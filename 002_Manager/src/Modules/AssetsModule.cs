@@ -38,12 +38,12 @@ namespace Manager.Modules
             Model.CancelCommand = new SimpleCommand<object, object>
             (
                 p => true,
-                p => tcs.SetResult(false)
+                p => tcs.TrySetResult(false)
             );
             Model.AcceptCommand = new SimpleCommand<object, object>
             (
                 p => Model.AddedAssets.Count > 0,
-                p => tcs.SetResult(true)
+                p => tcs.TrySetResult(true)
             );
         }
 
