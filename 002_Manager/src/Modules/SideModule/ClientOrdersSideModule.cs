@@ -296,7 +296,7 @@ namespace Manager.Modules
                         break;
                     case DialogCloseResult.Cancel:
                         await CurrentService.ProductOrderCancelAsync(model.ProductOrderId);
-                        model.Status = OrderStatus.ACCEPTED;
+                        model.Status = OrderStatus.CANCELED;
                         break;
                     case DialogCloseResult.Complete:
                         await CurrentService.ProductOrderCompleAsync(model.ProductOrderId);
@@ -397,7 +397,7 @@ namespace Manager.Modules
         }
         private void RemoveOrder(int orderId)
         {
-            if (OPEN_ORDER_LOOKUP.TryGetValue(orderId, out var model))
+            if (OPEN_ORDER_LOOKUP.TryRemove(orderId, out var model))
             {
                 BindingOperations.AccessCollection(OPEN_ORDER_STORE, () =>
                 {
