@@ -83,12 +83,19 @@ namespace Manager.Modules
 
         public override async void OnSwitchingIn(IManagerPlugableModule previous)
         {
-            if (CanCallCurrentService)
+            try
             {
-                WelvinexService service = CurrentService;
-                ViewModel.BusinessDayStart = await service.SettingGetAsync<TimeSpan?>("BUSINESS_DAY_START", "BUSINESS");
-                ViewModel.BusinessDayEnd = await service.SettingGetAsync<TimeSpan?>("BUSINESS_DAY_END", "BUSINESS");
-                ViewModel.FirstDayOfWeek = await service.SettingGetAsync<DayOfWeek>("BUSINESS_START_WEEK_DAY", "BUSINESS");
+                if (CanCallCurrentService)
+                {
+                    WelvinexService service = CurrentService;
+                    ViewModel.BusinessDayStart = await service.SettingGetAsync<TimeSpan?>("BUSINESS_DAY_START", "BUSINESS");
+                    ViewModel.BusinessDayEnd = await service.SettingGetAsync<TimeSpan?>("BUSINESS_DAY_END", "BUSINESS");
+                    ViewModel.FirstDayOfWeek = await service.SettingGetAsync<DayOfWeek>("BUSINESS_START_WEEK_DAY", "BUSINESS");
+                }
+            }
+            catch (Exception ex)
+            {
+                await ShowErrorMessageAsync(ex);
             }
 
             // Set default start and end date
