@@ -537,6 +537,9 @@ namespace Manager.Services
             return bottomLine;
         }
 
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
+
         PageContent GeneratePageContent(Bitmap bmp, int top, int bottom, double pageWidth, double PageHeight, PrintCapabilities capabilities, int horzBorder = 0, int vertBorder = 0)
         {
 
@@ -552,7 +555,15 @@ namespace Manager.Services
             using (var cropped = bmp.Clone(new Rectangle(0, top, bmp.Width, height), bmp.PixelFormat))
             {
                 image = new Image();
-                imageSource = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(cropped.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromWidthAndHeight(cropped.Width, cropped.Height));
+                var hBitmap = cropped.GetHbitmap();
+                try
+                {
+                    imageSource = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromWidthAndHeight(cropped.Width, cropped.Height));
+                }
+                finally
+                {
+                    DeleteObject(hBitmap);
+                }
             }
             image.Source = imageSource;
             image.VerticalAlignment = VerticalAlignment.Top;
