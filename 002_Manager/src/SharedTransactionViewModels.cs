@@ -276,6 +276,11 @@ namespace Manager.ViewModels
     public virtual void OnImportsSatisfied()
     {
       BindingOperations.EnableCollectionSynchronization(_users, new object());
+      foreach (var item in UserLocator.EnumerableSource.ToList())
+      {
+        if (!(item is UserGuestViewModel))
+          _users.Add(item);
+      }
       if (UserLocator.EnumerableSource is ObservableCollection<UserMemberViewModel> obs)
       {
         obs.CollectionChanged += OnUsersCollectionChanged;
@@ -583,7 +588,7 @@ namespace Manager.ViewModels
     protected override void OnPropertyChanged(object sender, PropertyChangedEventArgsEx args)
     {
       base.OnPropertyChanged(sender, args);
-      if (args.PropertyName == nameof(Host) || args.PropertyName == "Slot")
+      if (args.PropertyName == nameof(Host) || args.PropertyName == "Slot" || args.PropertyName == nameof(ReservedHost) || args.PropertyName == nameof(ReservedSlot) || args.PropertyName == nameof(IsReserved))
       {
             RaisePropertyChanged("GuestUserName");
       }
