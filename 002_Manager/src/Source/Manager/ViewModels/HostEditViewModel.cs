@@ -333,6 +333,8 @@ namespace Manager.ViewModels
                 .Where(x => x.Icon == currentIcon)
                 .ToList()
                 .ForEach(h => h.Icon = null);
+
+            Icon = null;
         }
 
         public Host ToSource()
