@@ -142,6 +142,11 @@ namespace Welvinex.Tests.Reports
                 var cash = shown.Counts.Single();
                 Assert.Equal(140, cash.Actual);
                 Assert.Equal(100, cash.StartCash);
+
+                // Once its run is canceled, as when another report is picked, the report still shows the same shifts.
+                report.EnsureCanceled();
+                Assert.Same(shown, report.Shifts.Single());
+                Assert.Same(cash, shown.Counts.Single());
             }
         }
 

@@ -202,9 +202,9 @@ namespace Manager.Modules
 
 					shift.Expected = expected;
 					shift.Difference = difference;
-					shift.Counts = shiftCounts;
+					shift.Counts = shiftCounts.ToList();
 					return shift;
-				});
+				}).ToList();
 		}
 	}
 }
