@@ -654,7 +654,8 @@ namespace Manager.Modules
 
                         UpdateSlot(slot);
 
-                        slotModel.SlotMode = preferUserSlotSearch == true ? SlotMode.User : SlotMode.Guest;
+                        if (slotModel.SelectedItem?.SessionState.HasFlag(SessionState.Active) != true)
+                            slotModel.SlotMode = preferUserSlotSearch == true ? SlotMode.User : SlotMode.Guest;
 
                     });
 
