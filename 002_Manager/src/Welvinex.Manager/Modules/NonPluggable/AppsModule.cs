@@ -175,6 +175,8 @@ namespace Manager.Modules
 
                 var task = await MessageService.ShowGettingConfigurationAsync();
                 task.SetIndeterminate();
+                try
+                {
 
                 this.appCategoryEntities = await Task.Run(() =>
                     CurrentService.AppCategoryGet()
@@ -257,6 +259,13 @@ namespace Manager.Modules
 
                 AppCategoryViewModels.Values.ToList()
                     .ForEach(x => { x.Initialize(); });
+                }
+                catch (Exception ex)
+                {
+                    await task.CloseAsync();
+                    await ShowErrorMessageAsync(ex);
+                    return;
+                }
                 await task.CloseAsync();
                 this.IsInitialized = true;
                     
@@ -954,7 +963,7 @@ namespace Manager.Modules
             }
 
             // Select
-            parentModel.ExpandAndSelect(AppCategoryViewModels.Values);
+            parentModel?.ExpandAndSelect(AppCategoryViewModels.Values);
         }
 
         void OnAppRemoveInternal(int appId)
