@@ -49,8 +49,9 @@ namespace Manager.Modules
             var TCSS = new TaskCompletionSource<bool>();
 
             waitHandle?.Reset();
-            waitHandle = new AsyncManualResetEvent(false);
-            ct.Register(() => waitHandle.Set());
+            var handle = new AsyncManualResetEvent(false);
+            waitHandle = handle;
+            ct.Register(() => handle.Set());
             await waitHandle.WaitAsync();
 
             TCSS.SetResult(!ct.IsCancellationRequested);
@@ -101,8 +102,9 @@ namespace Manager.Modules
             var TCSS = new TaskCompletionSource<bool>();
 
             WAIT_HANDLE?.Reset();
-            WAIT_HANDLE = new AsyncManualResetEvent(false);
-            ct.Register(() => WAIT_HANDLE.Set());
+            var handle = new AsyncManualResetEvent(false);
+            WAIT_HANDLE = handle;
+            ct.Register(() => handle.Set());
             await WAIT_HANDLE.WaitAsync();
 
             TCSS.SetResult(!ct.IsCancellationRequested);
@@ -146,8 +148,9 @@ namespace Manager.Modules
             var TCSS = new TaskCompletionSource<bool>();
 
             WAIT_HANDLE?.Reset();
-            WAIT_HANDLE = new AsyncManualResetEvent(false);
-            ct.Register(() => WAIT_HANDLE.Set());
+            var handle = new AsyncManualResetEvent(false);
+            WAIT_HANDLE = handle;
+            ct.Register(() => handle.Set());
             await WAIT_HANDLE.WaitAsync();
 
             TCSS.SetResult(!ct.IsCancellationRequested);
