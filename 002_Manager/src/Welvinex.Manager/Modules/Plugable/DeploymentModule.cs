@@ -564,6 +564,7 @@ namespace Manager.Modules
                         }
                         catch (OperationCanceledException)
                         {
+                            throw;
                         }
                         finally
                         {
@@ -833,7 +834,7 @@ namespace Manager.Modules
                                 while (current_read > 0)
                                 {
                                     cancelToken.ThrowIfCancellationRequested();
-                                    if (flatDestinationHosts.Count == 0) return;
+                                    if (flatDestinationHosts.Count == 0) break;
                                     #region counter update
                                     bandWidthCounter.UpdateRead(current_read);
                                     currentFileTotalSize += current_read;
