@@ -255,7 +255,7 @@ namespace Manager.Modules
 
     private void RemoveAssistanceRequest(int id)
     {
-      if (this.OPEN_ASSISTANCE_REQUEST_LOOKUP.TryGetValue(
+      if (this.OPEN_ASSISTANCE_REQUEST_LOOKUP.TryRemove(
         id,
         out var model))
       {
