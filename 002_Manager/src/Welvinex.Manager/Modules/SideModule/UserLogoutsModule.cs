@@ -130,10 +130,8 @@ namespace Manager.Modules
 
         void RemoveUser(int userId)
         {
-            UserLogoutViewModel user = ViewModel.Items
-                .Where(x => x.UserId == userId).SingleOrDefault();
-
-            if (user != null)
+            foreach (UserLogoutViewModel user in ViewModel.Items
+                .Where(x => x.UserId == userId).ToList())
             {
                 ViewModel.Remove(user);
             }
