@@ -58,6 +58,8 @@ namespace Manager.ViewModels
             {
                 // Insert children
                 Children = new ObservableCollection<ITreeItemViewModelObservable>(children);
+                childrenCollectionView = CollectionViewSource.GetDefaultView(Children) as ListCollectionView;
+                childrenCollectionView.Filter = OnChildFilter;
             }
         }
 
