@@ -275,7 +275,11 @@ namespace Manager.ViewModels
         }
         async void OnUnassignRfidCardCommand(object param)
         {
-            await CurrentService?.UserSmartCardUIDSetAsync(User.Id, null);
+            try
+            {
+                await CurrentService?.UserSmartCardUIDSetAsync(User.Id, null);
+            }
+            catch (Exception ex) { await DetailMessageService.ShowExceptionMessageAsync(ex); }
         }
 
         bool OnCanAssetCheckOutCommand(object param) => true;
@@ -409,7 +413,8 @@ namespace Manager.ViewModels
         [ClaimsPrincipalPermission(System.Security.Permissions.SecurityAction.Demand, Operation = "Deposit", Resource = "Sale")]
         async void OnDepositCommand(object param)
         {
-
+            try
+            {
             if (!await ShiftManager.PreFinancalCheckAsync(DetailMessageService))
                 return;
 
@@ -427,8 +432,6 @@ namespace Manager.ViewModels
             flyout.SetBinding(MahApps.Metro.Controls.Flyout.IsOpenProperty, binding);
             depositModel.IsOpen = true;
 
-            try
-            {
                 await depositModel.WaitEvent.WaitAsync();
                 if (depositModel.IsAccepted)
                 {
@@ -459,6 +462,8 @@ namespace Manager.ViewModels
         [ClaimsPrincipalPermission(System.Security.Permissions.SecurityAction.Demand, Operation = "Withdraw", Resource = "Sale")]
         async void OnWithdrawCommand(object param)
         {
+            try
+            {
             if (!await ShiftManager.PreFinancalCheckAsync(DetailMessageService))
                 return;
 
@@ -477,8 +482,6 @@ namespace Manager.ViewModels
             flyout.SetBinding(MahApps.Metro.Controls.Flyout.IsOpenProperty, binding);
             withdrawModel.IsOpen = true;
 
-            try
-            {
                 await withdrawModel.WaitEvent.WaitAsync();
                 if (withdrawModel.IsAccepted)
                 {
