@@ -446,8 +446,8 @@ namespace Manager.Modules
 
             lock (USER_COLLECTION_LOCK)
             {
+                UsersLookup.TryGetValue(itemId, out user);
                 UsersLookup.Remove(itemId);
-                user = TryGetViewModel(itemId);
 
                 if (user == null)
                 {
@@ -1315,7 +1315,7 @@ namespace Manager.Modules
             }
 
             var selectedUser = SelectedItem;
-            if (selectedUser != null && !selectedUser.IsGuest && !HasClaim(WelvinexClaimTypes.ManageGuests))
+            if (selectedUser != null && selectedUser.IsGuest && !HasClaim(WelvinexClaimTypes.ManageGuests))
             {
                 return false;
             }
@@ -2041,7 +2041,14 @@ namespace Manager.Modules
 
         private async void OnCheckInCommand(object param)
         {
-            await UserHelper.AssetCheckIn(SelectedUserId.Value);
+            try
+            {
+                await UserHelper.AssetCheckIn(SelectedUserId.Value);
+            }
+            catch (Exception ex)
+            {
+                await ShowErrorMessageAsync(ex);
+            }
         }
 
         private bool OnCanCheckOutCommand(object param)
