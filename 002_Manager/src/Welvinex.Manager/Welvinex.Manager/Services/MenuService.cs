@@ -255,6 +255,13 @@ namespace Manager.Services
                 {
                     this.MenuAreaStore[binder.ParentKey].Remove(binder);
                 }
+                else
+                {
+                    MenuItemViewModel parentBinder = this.GetMenuItem(binder.ParentKey) as MenuItemViewModel;
+                    parentBinder.Children.Remove(binder as ManagerMenuItemViewModel);
+                }
+
+                this.MenuStore.Remove(menuKey);
             }
         }
     }
