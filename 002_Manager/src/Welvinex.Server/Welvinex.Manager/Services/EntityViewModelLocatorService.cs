@@ -410,6 +410,7 @@ namespace Manager.Services
             BindingOperations.EnableCollectionSynchronization(registerBindable, DEFAULT_OP_LOCK);
             BindingOperations.EnableCollectionSynchronization(assetTypeBindable, DEFAULT_OP_LOCK);
             BindingOperations.EnableCollectionSynchronization(assistanceRequestTypeBindable, DEFAULT_OP_LOCK);
+            BindingOperations.EnableCollectionSynchronization(stockLevelsBindable, DEFAULT_OP_LOCK);
         }
 
 
@@ -636,26 +637,29 @@ namespace Manager.Services
                 }
                 if (e is EntityEventArgs<ProductGroup> pe)
                 {
-                    foreach (var item in pe.AddedItems)
+                    lock (DEFAULT_OP_LOCK)
                     {
-                        if (productGroupsStore.TryGetValue(item.Id, out KeyValuePair<ProductGroup, ProductGroupDisplayViewModel> vm))
+                        foreach (var item in pe.AddedItems)
                         {
-                            vm.Value.FromSource(item);
+                            if (productGroupsStore.TryGetValue(item.Id, out KeyValuePair<ProductGroup, ProductGroupDisplayViewModel> vm))
+                            {
+                                vm.Value.FromSource(item);
+                            }
+                            else
+                            {
+                                var value = new ProductGroupDisplayViewModel(item);
+                                productGroupsStore.Add(item.Id, new KeyValuePair<ProductGroup, ProductGroupDisplayViewModel>(item, value));
+                                productGroupBindable.Add(value);
+                            }
                         }
-                        else
-                        {
-                            var value = new ProductGroupDisplayViewModel(item);
-                            productGroupsStore.Add(item.Id, new KeyValuePair<ProductGroup, ProductGroupDisplayViewModel>(item, value));
-                            productGroupBindable.Add(value);
-                        }
-                    }
 
-                    foreach (var item in pe.RemovedItems)
-                    {
-                        if (productGroupsStore.TryGetValue(item.Id, out KeyValuePair<ProductGroup, ProductGroupDisplayViewModel> vm))
+                        foreach (var item in pe.RemovedItems)
                         {
-                            productGroupsStore.Remove(item.Id);
-                            productGroupBindable.Remove(vm.Value);
+                            if (productGroupsStore.TryGetValue(item.Id, out KeyValuePair<ProductGroup, ProductGroupDisplayViewModel> vm))
+                            {
+                                productGroupsStore.Remove(item.Id);
+                                productGroupBindable.Remove(vm.Value);
+                            }
                         }
                     }
                     return;
