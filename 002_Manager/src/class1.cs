@@ -226,7 +226,7 @@ namespace Manager.Modules
 
 		protected override void OnUserBalanceChangeCompleted(object sender, UserBalanceEventArgs e)
 		{
-			base.OnUserBalanceChange(sender, e);
+			base.OnUserBalanceChangeCompleted(sender, e);
 
 			if (this.ViewModel.ProductOrderViewModel.UserFilterViewModel.CurrentUserId == e.UserId)
 			{
@@ -813,7 +813,7 @@ namespace Manager.Modules
 				}
 				else
 				{
-					var levelItem = stockLevels.SingleOrDefault(x => x.ProductId == product.Value);
+					var levelItem = stockLevels.SingleOrDefault(x => x.ProductId == product.Id);
 					if (levelItem != null)
 					{
 						model.OnHand = levelItem.OnHand;
