@@ -378,8 +378,6 @@ namespace Manager.ViewModels
                             return true;
                         }
                     }
-
-                    return false;
                 }
             }
 
