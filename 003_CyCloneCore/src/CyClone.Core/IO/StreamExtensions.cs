@@ -118,7 +118,7 @@ namespace CyClone.Streams
             var buffer = new byte[hashBlockSize];
 
             int bytesRead;
-            var offset = 0;
+            long offset = 0;
 
             while ((bytesRead = ReadExact(stream, buffer, hashBlockSize, cToken)) > 0)
             {
@@ -132,7 +132,7 @@ namespace CyClone.Streams
                     case HashType.Crc32:
                         {
                             checksum.Reset();
-                            checksum.Update(buffer);
+                            for (var i = 0; i < bytesRead; i++) checksum.Update(buffer[i]);
 
                             hash = BitConverter.GetBytes(checksum.Value);
                             break;
