@@ -113,7 +113,7 @@ namespace CyClone.Security
             lock (OP_LOCK)
             {
                 //find all path by sharepath
-                foreach (var shareId in GetShareIds(sharePath))
+                foreach (var shareId in GetShareIds(sharePath).ToList())
                 {
                     this.Remove(shareId);
                 }
@@ -144,9 +144,10 @@ namespace CyClone.Security
             }
             var uncExPath = NormalizePath(Environment.ExpandEnvironmentVariables(cyPath.GetUNCExtendedPath(fileName)));
 
-            if (!Path.IsPathRooted(uncExPath) && !uncExPath.StartsWith(@"UNC\", StringComparison.OrdinalIgnoreCase))
+            if (!Path.IsPathRooted(Environment.ExpandEnvironmentVariables(fileName)) && !uncExPath.StartsWith(@"UNC\", StringComparison.OrdinalIgnoreCase))
             {
                 fileName = Path.Combine(Environment.CurrentDirectory, fileName);
+                uncExPath = NormalizePath(Environment.ExpandEnvironmentVariables(cyPath.GetUNCExtendedPath(fileName)));
             }
             lock (OP_LOCK)
             {
