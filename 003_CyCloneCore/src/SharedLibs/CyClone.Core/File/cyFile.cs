@@ -398,6 +398,14 @@ namespace CyClone.Core
                     throw new Win32Exception();
                 }
             }
+            else
+            {
+                if (flags.HasFlag(Win32API.Headers.Winbase.Defenitions.MOVE_FILE_FLAGS.MOVEFILE_REPLACE_EXISTING) && File.Exists(destinationFileName))
+                {
+                    File.Delete(destinationFileName);
+                }
+                File.Move(sourceFileName, destinationFileName);
+            }
         }
 
         public static bool Exists(string fullPath)
