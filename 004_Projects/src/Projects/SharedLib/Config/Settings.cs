@@ -616,6 +616,8 @@ namespace SharedLib.Configuration
             ResolveHostnames = false;
             RegisteredOnly = false;
 
+            AutoUpdateClient = true;
+            TerminatePendingSessions = true;
             PendingSessionTimeout = 180;
         }
 
