@@ -57,7 +57,9 @@ namespace Win32API.Modules
 
             try
             {
-                var access = (FileAccess)(dwDesiredAccess & (uint)FileAccess.ReadWrite);
+                var access = (FileAccess)((dwDesiredAccess & (uint)FileAccess.ReadWrite)
+                    | ((dwDesiredAccess & 0x80000000u) != 0 ? (uint)FileAccess.Read : 0u)
+                    | ((dwDesiredAccess & 0x40000000u) != 0 ? (uint)FileAccess.Write : 0u));
 
                 // The handle is shared freely: under Mono a stream made over a handle does not close it, so the handle
                 // stays open until it is finalized and a stricter sharing mode would lock the file out until then.
@@ -128,7 +130,8 @@ namespace Win32API.Modules
             lpFindFileData = default(WIN32_FIND_DATA);
             try
             {
-                var directory = new DirectoryInfo(Path.GetDirectoryName(lpFileName));
+                var directoryName = Path.GetDirectoryName(lpFileName);
+                var directory = new DirectoryInfo(directoryName == "" ? "." : directoryName);
                 var pattern = Path.GetFileName(lpFileName);
                 var entries = directory.EnumerateFileSystemInfos(pattern).Select(info => new KeyValuePair<string, FileSystemInfo>(info.Name, info));
 
