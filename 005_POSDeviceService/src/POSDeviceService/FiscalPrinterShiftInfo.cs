@@ -33,7 +33,7 @@ namespace POSDeviceService
         /// Смена открыта.
         /// </summary>
         [DataMember]
-        public bool IsOpen => Status != FiscalPrinterShiftStatus.Closed;
+        public bool IsOpen { get => Status != FiscalPrinterShiftStatus.Closed; private set { } }
 
         /// <summary>
         /// Время окончания смены.
