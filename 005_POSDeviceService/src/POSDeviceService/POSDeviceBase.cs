@@ -16,6 +16,7 @@ namespace POSDeviceService
                 throw new ArgumentNullException(nameof(discoveryService));
             }
 
+            DiscoveryService = discoveryService;
             DiscoveryServiceTypeName = discoveryService.GetType().FullName;
         }
 
@@ -154,12 +155,12 @@ namespace POSDeviceService
 
             if (string.Compare(Name, other.Name, true) != 0)
             {
-                return -1;
+                return string.Compare(Name, other.Name, true);
             }
 
             if (string.Compare(DiscoveryServiceTypeName, other.DiscoveryServiceTypeName, true) != 0)
             {
-                return -1;
+                return string.Compare(DiscoveryServiceTypeName, other.DiscoveryServiceTypeName, true);
             }
 
             return 0;
