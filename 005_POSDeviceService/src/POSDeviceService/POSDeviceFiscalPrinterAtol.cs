@@ -261,11 +261,11 @@ namespace POSDeviceService
                         Device.setParam(Definitions.LIBFPTR_PARAM_MEASUREMENT_UNIT, s.UnitName);
                     }
 
-                    Device.registration();
+                    ThrowPosException(Device.registration(), Device, true);
                 }
 
                 Device.setParam(Definitions.LIBFPTR_PARAM_SUM, (double)receipt.Total);
-                Device.receiptTotal();
+                ThrowPosException(Device.receiptTotal(), Device, true);
 
                 decimal cardAmounts = receipt.Payments.Where(a=>a.PaymentMethod == FiscalPrinterPaymentMethods.CreditCard).Sum(a => a.Amount);
                 
@@ -273,7 +273,7 @@ namespace POSDeviceService
                 {
                     Device.setParam(Definitions.LIBFPTR_PARAM_PAYMENT_TYPE, Definitions.LIBFPTR_PT_ELECTRONICALLY);
                     Device.setParam(Definitions.LIBFPTR_PARAM_PAYMENT_SUM, (double)cardAmounts);
-                    Device.payment();
+                    ThrowPosException(Device.payment(), Device, true);
                 }
 
                 decimal cashAmounts = receipt.Total - cardAmounts;
@@ -282,7 +282,7 @@ namespace POSDeviceService
                 {
                     Device.setParam(Definitions.LIBFPTR_PARAM_PAYMENT_TYPE, Definitions.LIBFPTR_PT_CASH);
                     Device.setParam(Definitions.LIBFPTR_PARAM_PAYMENT_SUM, (double)cashAmounts);
-                    Device.payment();
+                    ThrowPosException(Device.payment(), Device, true);
                 }
 
                 ThrowPosException(Device.closeReceipt(), Device, true);
@@ -429,9 +429,12 @@ namespace POSDeviceService
 
             try
             {
-                Device.setParam(Definitions.LIBFPTR_PARAM_DATA_TYPE, Definitions.LIBFPTR_PARAM_SHIFT_NUMBER);
+                Device.setParam(Definitions.LIBFPTR_PARAM_DATA_TYPE, Definitions.LIBFPTR_DT_SHIFT_STATE);
                 ThrowPosException(Device.queryData(), Device, true);
-                shiftNumber = (int)Device.getParamInt(Definitions.LIBFPTR_PARAM_SHIFT_NUMBER);
+                if (shiftStatus != FiscalPrinterShiftStatus.Closed)
+                {
+                    shiftNumber = (int)Device.getParamInt(Definitions.LIBFPTR_PARAM_SHIFT_NUMBER);
+                }
             }
             catch (POSException e) when (e.NativeErrorCode == 11)
             {
