@@ -19,7 +19,7 @@ namespace POSDeviceService
         /// </summary>
         public void Print(string data)
         {
-            Device.PrintNormal(PrinterStation.None, data);
+            Device.PrintNormal(PrinterStation.Receipt, data);
         }
 
         #endregion

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.IO;
@@ -95,6 +96,20 @@ namespace Welvinex.Tests.POS
             drawer.WaitForDrawerClose();
             Assert.False(drawer.IsDrawerOpen);
             Assert.False(reported);
+        }
+
+        [Fact]
+        public void PrinterPrintsOnTheReceiptStation()
+        {
+            var device = new PosPrinter();
+            var printer = new POSNETDevicePrinter(device, new POSNETDiscoveryService());
+            printer.Open();
+            printer.Claim();
+            printer.DeviceEnabled = true;
+
+            printer.Print("Receipt 1");
+
+            Assert.Equal(new[] { new KeyValuePair<PrinterStation, string>(PrinterStation.Receipt, "Receipt 1") }, device.Printed);
         }
 
         [Fact]
