@@ -120,9 +120,9 @@ namespace POSDeviceService
             // Assume that the printer is expecting ANSI text, and then convert
             // the string to ANSI text.
             pBytes = System.Runtime.InteropServices.Marshal.StringToCoTaskMemAnsi(szString);
-            SendBytesToPrinter(szPrinterName, pBytes, dwCount);
+            bool bSuccess = SendBytesToPrinter(szPrinterName, pBytes, dwCount);
             System.Runtime.InteropServices.Marshal.FreeCoTaskMem(pBytes);
-            return true;
+            return bSuccess;
         }
     }
 }
