@@ -14,7 +14,11 @@ namespace POSDeviceService
         /// Итого к оплате.
         /// </summary>
         [DataMember]
-        public decimal Total => Entries?.Select(entry => entry.Total).Sum() ?? decimal.Zero;
+        public decimal Total
+        {
+            get { return Entries?.Select(entry => entry.Total).Sum() ?? decimal.Zero; }
+            private set { }
+        }
 
         /// <summary>
         /// Список оплат.
