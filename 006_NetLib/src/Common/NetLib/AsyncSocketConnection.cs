@@ -93,7 +93,11 @@ namespace NetLib
         private void ProcessReceive(SocketAsyncEventArgs eventArgs)
         {
             bool releaseReceiveArgs = false;
+            bool completedSynchronously;
 
+            do
+            {
+            completedSynchronously = false;
             try
             {
                 if (eventArgs.SocketError == SocketError.Success)
@@ -169,7 +173,7 @@ namespace NetLib
 
                         if (!Socket.ReceiveAsync(eventArgs))
                         {
-                            ProcessReceive(eventArgs);
+                            completedSynchronously = true;
                         }
                     }
                     else
@@ -200,6 +204,7 @@ namespace NetLib
                     ReleaseReceiveArgs();
                 }
             }
+            } while (completedSynchronously);
         }
 
 
