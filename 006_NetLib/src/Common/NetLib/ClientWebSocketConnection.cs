@@ -23,15 +23,22 @@ namespace NetLib
 
         private static readonly PropertyInfo SYSTEM_NET_CONNECTION_SOCKET_PROPERTY = SYSTEM_NET_CONNECTION_TYPE.GetProperty("Socket", BindingFlags.Instance | BindingFlags.NonPublic);
 
+        private static readonly System.Collections.Concurrent.ConcurrentDictionary<string, bool> SERVER_AUTHORITIES = new System.Collections.Concurrent.ConcurrentDictionary<string, bool>(StringComparer.OrdinalIgnoreCase);
+
+        static ClientWebSocketConnection()
+        {
+            // To allow self-signed certificates of the servers these connections connect to, and of no other host
+            System.Net.ServicePointManager.ServerCertificateValidationCallback += (sender, cert, chain, sslPolicyErrors) =>
+            {
+                if (sender is System.Net.WebRequest request && SERVER_AUTHORITIES.ContainsKey(request.RequestUri.Authority))
+                    sslPolicyErrors &= ~System.Net.Security.SslPolicyErrors.RemoteCertificateChainErrors;
+                return sslPolicyErrors == System.Net.Security.SslPolicyErrors.None;
+            };
+        }
+
         public ClientWebSocketConnection() : base(new System.Net.WebSockets.ClientWebSocket())
         {
             var options = ((System.Net.WebSockets.ClientWebSocket)_webSocket).Options;
-
-            // To allow self-signed certificates
-            System.Net.ServicePointManager.ServerCertificateValidationCallback += (sender, cert, chain, sslPolicyErrors) =>
-            {
-                return (sslPolicyErrors & ~System.Net.Security.SslPolicyErrors.RemoteCertificateChainErrors) == System.Net.Security.SslPolicyErrors.None;
-            };
         }
 
         public static Socket GetSocket(System.Net.WebSockets.ClientWebSocket webSocket)
@@ -53,6 +60,7 @@ namespace NetLib
 
         public async Task ConnectAsync(Uri uri, CancellationToken ct)
         {
+            SERVER_AUTHORITIES.TryAdd(uri.Authority, true);
             await ((System.Net.WebSockets.ClientWebSocket)_webSocket).ConnectAsync(uri, ct);
             IsConnected = true;
         }
