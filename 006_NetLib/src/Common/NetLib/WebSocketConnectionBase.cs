@@ -199,7 +199,7 @@ namespace NetLib
             {
                 try
                 {
-                    if (_webSocket.State == WebSocketState.Open)
+                    if (_webSocket.State == WebSocketState.Open || _webSocket.State == WebSocketState.CloseReceived)
                     {
                         await _webSocket.CloseAsync(WebSocketCloseStatus.NormalClosure, statusDescription: null, cancellationToken).ConfigureAwait(false);
                     }
