@@ -167,6 +167,7 @@ namespace NetLib
                 if(IsNetworkInitialized == false)
                 {
                     Deinitialize();
+                    IsNetworkInitialized = false;
                 }                
             }
         }
