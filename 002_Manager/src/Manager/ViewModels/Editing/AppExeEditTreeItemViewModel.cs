@@ -314,7 +314,7 @@ namespace Manager.ViewModels
                     Image = Imaging.GetEncodedImageData(source, ".jpg");
                 }
             }
-            catch (System.Runtime.InteropServices.COMException ex)
+            catch (Exception ex)
             {
                 TraceWriter.TraceException(ex);
             }

@@ -372,7 +372,7 @@ namespace Manager.ViewModels
                     }
                 }
             }
-            catch (System.Runtime.InteropServices.COMException ex)
+            catch (Exception ex)
             {
                 TraceWriter.TraceException(ex);
             }
