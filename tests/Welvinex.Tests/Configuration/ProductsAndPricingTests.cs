@@ -7,7 +7,7 @@ using Welvinex.DAL.Entities;
 using Welvinex.Tests.Service;
 using Xunit;
 
-namespace Welvinex.Tests.Config1
+namespace Welvinex.Tests.Configuration
 {
     /// <summary>
     /// The products, pricing and payment sections of the configuration: what their view models make, saved through the

@@ -18,7 +18,7 @@ using Welvinex.Tests.Start;
 using Welvinex.Web.Api.Models;
 using Xunit;
 
-namespace Welvinex.Tests.Config2
+namespace Welvinex.Tests.Configuration
 {
     /// <summary>
     /// The configuration's sections, through the service calls the configuration module makes, against the stand-in.
