@@ -38,7 +38,6 @@ namespace NetLib
 
         public ClientWebSocketConnection() : base(new System.Net.WebSockets.ClientWebSocket())
         {
-            var options = ((System.Net.WebSockets.ClientWebSocket)_webSocket).Options;
         }
 
         public static Socket GetSocket(System.Net.WebSockets.ClientWebSocket webSocket)

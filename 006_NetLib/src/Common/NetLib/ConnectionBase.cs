@@ -263,7 +263,7 @@ namespace NetLib
 
                 try
                 {
-                    ParallelEx.ParallelInvoke((object)this, (EventHandler<ConnectDisconnectEventArgs>)eventHandler, (ConnectDisconnectEventArgs)eventArgs);
+                    ParallelEx.ParallelInvoke(this, eventHandler, eventArgs);
                 }
                 catch (AggregateException ex)
                 {
@@ -282,7 +282,7 @@ namespace NetLib
 
                 try
                 {
-                    ParallelEx.ParallelInvoke((object)this, (EventHandler<ConnectDisconnectEventArgs>)eventHandler, eventArgs);
+                    ParallelEx.ParallelInvoke(this, eventHandler, eventArgs);
                 }
                 catch (AggregateException ex)
                 {
@@ -307,7 +307,7 @@ namespace NetLib
                 ExceptionEventArgs eventArgs = new ExceptionEventArgs(ex);
                 try
                 {
-                    ParallelEx.ParallelInvoke((object)this, (EventHandler<ExceptionEventArgs>)eventHandler, (ExceptionEventArgs)eventArgs);
+                    ParallelEx.ParallelInvoke(this, eventHandler, eventArgs);
                 }
                 catch (AggregateException ex2)
                 {
