@@ -313,9 +313,8 @@ namespace NetLib
         public static IEnumerable<NetworkInterface> GetInterface(IPAddress address, NetworkInterfaceComponent component = NetworkInterfaceComponent.IPv4,
             NetworkInterfaceType type = NetworkInterfaceType.Ethernet, OperationalStatus status = OperationalStatus.Up)
         {
-            var interfaces = NetworkInterface.GetAllNetworkInterfaces().Where(x => x.Supports(component) && x.NetworkInterfaceType == type && x.OperationalStatus == status)
+            return NetworkInterface.GetAllNetworkInterfaces().Where(x => x.Supports(component) && x.NetworkInterfaceType == type && x.OperationalStatus == status)
                 .Where(x => x.GetIPProperties().UnicastAddresses.Where(uadd => IPComparer.AreEqual(uadd.Address.ToString(), address.ToString())).Count() > 0).ToList();
-            return interfaces;
         }
 
         public static IEnumerable<IPAddress> GetOperationalAddresses(NetworkInterfaceType networkInterfaceType = NetworkInterfaceType.Ethernet, OperationalStatus operationalStatus = OperationalStatus.Up, AddressFamily addressFamily = AddressFamily.InterNetwork)
@@ -358,8 +357,7 @@ namespace NetLib
 
         public static IPAddress CreateByHostBitLength(int hostpartLength)
         {
-            int hostPartLength = hostpartLength;
-            int netPartLength = 32 - hostPartLength; if (netPartLength < 2)
+            int netPartLength = 32 - hostpartLength; if (netPartLength < 2)
                 throw new ArgumentException("Number of hosts is to large for IPv4");
 
             Byte[] binaryMask = new byte[4];

@@ -137,7 +137,7 @@ namespace NetLib
                             var totalMessageSize = token.TotalMessageSize;
                             var currentTransferred = token.TotalTransferred;
                             var totalTransferred = token.TotalTransferred = token.TotalTransferred + bytesTransferred;
-                            var bytesLeft = token.DateLeft;
+                            var bytesLeft = token.DataLeft;
                             var buffer = token.Buffer;
 
                             RaiseDataReceivingEvent(Socket.RemoteEndPoint, buffer, currentTransferred, totalTransferred, totalMessageSize, bytesLeft, DataFlags.None);
@@ -218,7 +218,7 @@ namespace NetLib
 
             public bool IsSizeReceived { get; set; }
 
-            public int DateLeft => TotalMessageSize - TotalTransferred;
+            public int DataLeft => TotalMessageSize - TotalTransferred;
 
             public byte[] Buffer { get; set; }
         }

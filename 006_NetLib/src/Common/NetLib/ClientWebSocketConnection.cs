@@ -15,7 +15,7 @@ namespace NetLib
         private static readonly Type WEB_SOCKET_STREAM_TYPE = SYSTEM_NET_ASSEMBLY.GetType("System.Net.WebSockets.WebSocketConnectionStream", throwOnError: true);
         private static readonly Type WEB_SOCKET_CONNECTION_TYPE = SYSTEM_NET_ASSEMBLY.GetType("System.Net.WebSockets.WebSocketConnectionStream+WebSocketConnection", throwOnError: true);
         private static readonly Type SYSTEM_NET_CONNECTION_TYPE = SYSTEM_NET_ASSEMBLY.GetType("System.Net.Connection", throwOnError: true);
-        private static readonly FieldInfo WEB_SOCKET_CLIENT_INNER_WEB_SCOCKET_FIELD_INFO = WEB_SOCKET_CLIENT_TYPE.GetField("innerWebSocket", BindingFlags.Instance | BindingFlags.NonPublic);
+        private static readonly FieldInfo WEB_SOCKET_CLIENT_INNER_WEB_SOCKET_FIELD_INFO = WEB_SOCKET_CLIENT_TYPE.GetField("innerWebSocket", BindingFlags.Instance | BindingFlags.NonPublic);
 
         private static readonly FieldInfo WEB_SOCKET_INNER_STREAM_FIELD_INFO = WEB_SOCKET_BASE_TYPE.GetField("m_InnerStream", BindingFlags.Instance | BindingFlags.NonPublic);
         private static readonly FieldInfo WEB_SOCKET_CONNECTION_FIELD = WEB_SOCKET_STREAM_TYPE.GetField("m_WebSocketConnection", BindingFlags.Instance | BindingFlags.NonPublic);
@@ -42,7 +42,7 @@ namespace NetLib
 
         public static Socket GetSocket(System.Net.WebSockets.ClientWebSocket webSocket)
         {
-            object innerWebSocket = WEB_SOCKET_CLIENT_INNER_WEB_SCOCKET_FIELD_INFO.GetValue(webSocket);
+            object innerWebSocket = WEB_SOCKET_CLIENT_INNER_WEB_SOCKET_FIELD_INFO.GetValue(webSocket);
             object inner = WEB_SOCKET_INNER_STREAM_FIELD_INFO.GetValue(innerWebSocket);
             object connection = WEB_SOCKET_CONNECTION_FIELD.GetValue(inner);
             object baseStream = WEB_SOCKET_CONNECTION_BASE_STREAM_PROPERTY.GetValue(connection);

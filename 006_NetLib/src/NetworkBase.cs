@@ -42,9 +42,9 @@ namespace NetLib
             }
             protected set
             {
-                var ConnectionTemp = streamConnection;
+                var oldConnection = streamConnection;
                 SetProperty(ref streamConnection, value);
-                RaiseConnectionChanged(ConnectionTemp, value);
+                RaiseConnectionChanged(oldConnection, value);
             }
         }
 
@@ -62,9 +62,9 @@ namespace NetLib
             }
             protected set
             {
-                var ConnectionTemp = dataGramConnection;
+                var oldConnection = dataGramConnection;
                 SetProperty(ref dataGramConnection, value);
-                RaiseConnectionChanged(ConnectionTemp, value);
+                RaiseConnectionChanged(oldConnection, value);
             }
         }
 
@@ -80,8 +80,7 @@ namespace NetLib
         {
             get
             {                
-                var availability = NetworkInterface.GetIsNetworkAvailable();
-                return availability;
+                return NetworkInterface.GetIsNetworkAvailable();
             }
         }
 
