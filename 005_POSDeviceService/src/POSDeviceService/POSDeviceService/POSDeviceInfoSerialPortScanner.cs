@@ -4,9 +4,9 @@ namespace POSDeviceService
 {
     public sealed class POSDeviceInfoSerialPortScanner : POSDeviceInfoBase
     {
-        public POSDeviceInfoSerialPortScanner(string name, IPOSDeviceDiscoveryService pOSDeviceDiscoveryService) : base(name)
+        public POSDeviceInfoSerialPortScanner(string name, IPOSDeviceDiscoveryService discoveryService) : base(name)
         {
-            DiscoveryService = pOSDeviceDiscoveryService;
+            DiscoveryService = discoveryService;
         }
 
         public override POSDeviceType Type => POSDeviceType.Scanner;

@@ -10,7 +10,7 @@ namespace POSDeviceService
 {
     public sealed class POSDeviceSerialPortScanner : POSDeviceBase, IPOSDeviceScanner
     {
-        private const int SERIAL_PORT_MINUM_READ = 256;
+        private const int SERIAL_PORT_MINIMUM_READ = 256;
         private readonly int CONNECTION_POLL_PERIOD = 1000;
         private readonly object _lock = new object();
 
@@ -106,15 +106,15 @@ namespace POSDeviceService
             {
                 while (_serialPort != null)
                 {
-                    var buffer = _pipe.Writer.GetMemory(SERIAL_PORT_MINUM_READ);
+                    var buffer = _pipe.Writer.GetMemory(SERIAL_PORT_MINIMUM_READ);
 
-                    var tempBuffer = _pool.Rent(SERIAL_PORT_MINUM_READ);
+                    var tempBuffer = _pool.Rent(SERIAL_PORT_MINIMUM_READ);
                     try
                     {
-                        var x = await _serialPort.BaseStream.ReadAsync(tempBuffer, 0, SERIAL_PORT_MINUM_READ, cancellationToken);
+                        var bytesRead = await _serialPort.BaseStream.ReadAsync(tempBuffer, 0, SERIAL_PORT_MINIMUM_READ, cancellationToken);
                         tempBuffer.CopyTo(buffer.Span);
 
-                        _pipe.Writer.Advance(x);
+                        _pipe.Writer.Advance(bytesRead);
                     }
                     catch
                     {
@@ -190,15 +190,15 @@ namespace POSDeviceService
                 }
             }
 
-            var rawData = new Byte[data.Length];
-            data.CopyTo(rawData);
+            var decodedData = new Byte[data.Length];
+            data.CopyTo(decodedData);
 
             var scanData = new Byte[(int)barcode.Length];
             barcode.CopyTo(scanData);
 
             try
             {
-                ScanDataEvent?.Invoke(this, new ScannerDataEventArgs(scanData, rawData, symbology));
+                ScanDataEvent?.Invoke(this, new ScannerDataEventArgs(scanData, decodedData, symbology));
             }
             catch (Exception e)
             {
