@@ -357,7 +357,7 @@ namespace POSDeviceService
 
                 if (!Device.getParamBool(Definitions.LIBFPTR_PARAM_DOCUMENT_CLOSED))
                 {
-                    if (GetLastReceipt().Type != 0)
+                    if (GetLastReceipt().Type != (uint)FiscalPrinterAtolReceiptTypes.LIBFPTR_RT_CLOSED)
                     {
                         // This receipt what has not been printed will be canceled.
                         ThrowPosException(Device.cancelReceipt(), Device, true);
