@@ -346,9 +346,9 @@ namespace CyClone.Operations
             {
                 RaiseStarted();
 
-                List<IcyDriveInfo> disk = cyDrive.GetDrives<cyRemoteDriveInfo>();
+                List<IcyDriveInfo> drives = cyDrive.GetDrives<cyRemoteDriveInfo>();
 
-                RaiseCompleted(disk);
+                RaiseCompleted(drives);
             }
             catch (Exception ex)
             {
@@ -738,9 +738,9 @@ namespace CyClone.Operations
                     }
 
                     // retrieve ip address
-                    if (Dispatcher.Connection is ISocketConnection socket)
+                    if (Dispatcher.Connection is ISocketConnection socketConnection)
                     {
-                        BindIPAddress = ((System.Net.IPEndPoint)socket.Socket.LocalEndPoint).Address;
+                        BindIPAddress = ((System.Net.IPEndPoint)socketConnection.Socket.LocalEndPoint).Address;
 
                         Socket = new System.Net.Sockets.Socket(System.Net.Sockets.AddressFamily.InterNetwork, System.Net.Sockets.SocketType.Dgram, System.Net.Sockets.ProtocolType.Udp);
                         Socket.SetSocketOption(System.Net.Sockets.SocketOptionLevel.Socket, System.Net.Sockets.SocketOptionName.ReuseAddress, false);

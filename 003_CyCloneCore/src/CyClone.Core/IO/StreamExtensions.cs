@@ -202,12 +202,12 @@ namespace CyClone.Streams
 
                 if (destination.ContainsKey(offset))
                 {
-                    var m1 = source[offset];
-                    var m2 = destination[offset];
+                    var sourceHash = source[offset];
+                    var destinationHash = destination[offset];
 
-                    var mR = m1.UnSafeEquals(m2);
+                    var hashesEqual = sourceHash.UnSafeEquals(destinationHash);
 
-                    if (!mR)
+                    if (!hashesEqual)
                     {
                         changeMap.Add(offset, source[offset]);
                     }

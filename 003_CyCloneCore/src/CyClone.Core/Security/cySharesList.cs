@@ -46,7 +46,7 @@ namespace CyClone.Security
                 return _shares;
             }
         }
-        Dictionary<int, cyAccessList> Mapings
+        Dictionary<int, cyAccessList> Mappings
         {
             get
             {
@@ -69,7 +69,7 @@ namespace CyClone.Security
                 // add record
                 InternalShares.Add(shareId, path);
                 // add mapping
-                Mapings.Add(shareId, accessList);
+                Mappings.Add(shareId, accessList);
                 return shareId;
             }
         }
@@ -100,7 +100,7 @@ namespace CyClone.Security
                 if (HasShareId(shareId))
                 {
                     InternalShares.Remove(shareId);
-                    Mapings.Remove(shareId);
+                    Mappings.Remove(shareId);
                 }
                 else
                 {
@@ -124,7 +124,7 @@ namespace CyClone.Security
             lock (OP_LOCK)
             {
                 InternalShares.Clear();
-                Mapings.Clear();
+                Mappings.Clear();
             }
         }
         public void VerifyAccess(string fileName, FileAccess access, IMessageDispatcher dispatcher, FileMode mode = FileMode.Open)
@@ -154,7 +154,7 @@ namespace CyClone.Security
                 foreach (var kv_share in this.InternalShares)
                 {
                     var uncExSharePath = NormalizePath(Environment.ExpandEnvironmentVariables(cyPath.GetUNCExtendedPath(kv_share.Value)));
-                    var share_access = this.Mapings[kv_share.Key];
+                    var share_access = this.Mappings[kv_share.Key];
 
                     if (IsWithinShare(uncExPath, uncExSharePath) || kv_share.Value == "*")
                     {
@@ -179,14 +179,14 @@ namespace CyClone.Security
         {
             lock (OP_LOCK)
             {
-                return Mapings[shareId];
+                return Mappings[shareId];
             }
         }
         public void SetAccessList(int shareId, cyAccessList accessList)
         {
             lock (OP_LOCK)
             {
-                Mapings[shareId] = accessList;
+                Mappings[shareId] = accessList;
             }
         }
         public bool HasShareId(int shareId)
@@ -287,12 +287,12 @@ namespace CyClone.Security
                 return InternalShares.Where((sh) => { return string.Compare(sh.Value, sharePath, true) == 0; }).Select((sh) => { return sh.Key; });
             }
         }
-        void RaiseVerifyAccessRequestEvent(string path, FileAccess access, FileMode mode, IMessageDispatcher dispatcher, bool sucess = true)
+        void RaiseVerifyAccessRequestEvent(string path, FileAccess access, FileMode mode, IMessageDispatcher dispatcher, bool success = true)
         {
             var handler = OnVerifyAccess;
             if (handler != null)
             {
-                var eventArgs = new VerifyAccessEventArgs(path, dispatcher, access, mode, sucess);
+                var eventArgs = new VerifyAccessEventArgs(path, dispatcher, access, mode, success);
 
                 foreach (VerifyAccessDelegate listener in handler.GetInvocationList())
                 {

@@ -35,7 +35,7 @@ namespace CyClone.Core
         private int writeBufferSize = BufferedSize;
         private int retryWait = 5000;
         private bool resumeOnFileErrors = true;
-        private bool delteIncomplete = true;
+        private bool deleteIncomplete = true;
 
         #endregion
 
@@ -45,8 +45,8 @@ namespace CyClone.Core
 
         public bool DeleteIncompleteFiles
         {
-            get { return delteIncomplete; }
-            set { SetProperty(ref delteIncomplete, value); }
+            get { return deleteIncomplete; }
+            set { SetProperty(ref deleteIncomplete, value); }
         }
 
         public IcyFileSystemInfo CurrentFile

@@ -20,7 +20,7 @@ namespace CyClone.Core
         private long totalWritten;
         private int retryCount;
         private bool resumeOnFileErrors = true;
-        private bool delteIncomplete = true;
+        private bool deleteIncomplete = true;
         private bool useAsync;
         protected IcyFileSystemInfo currentFile;
 
@@ -100,10 +100,10 @@ namespace CyClone.Core
         /// </summary>
         public bool DeleteIncompleteFiles
         {
-            get { return delteIncomplete; }
+            get { return deleteIncomplete; }
             set
             {
-                delteIncomplete = value;
+                deleteIncomplete = value;
                 RaisePropertyChanged("DeleteIncompleteFiles");
             }
         }

@@ -180,11 +180,11 @@ namespace CyClone.Core
         }
 
         [NonSerialized]
-        private bool isVritual;
+        private bool isVirtual;
         /// <summary>
         /// Indicates whether the file is a virtual file. 
         /// </summary>
-        public bool IsVirtual { get {return this.isVritual; } set { this.isVritual =value; } }
+        public bool IsVirtual { get {return this.isVirtual; } set { this.isVirtual =value; } }
 
         public abstract void Delete();
 

@@ -24,7 +24,7 @@ namespace CyClone.Core
     public class cyRemoteFileInfo : cyFileInfo, IcyRemoteFileInfo
     {
         [NonSerialized]
-        private IMessageDispatcher dispathcer;
+        private IMessageDispatcher dispatcher;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="cyRemoteFileInfo" /> class.
@@ -63,11 +63,11 @@ namespace CyClone.Core
         {
             get
             {
-                return dispathcer;
+                return dispatcher;
             }
             private set
             {
-                dispathcer = value;
+                dispatcher = value;
             }
         }
 
@@ -77,7 +77,7 @@ namespace CyClone.Core
         /// <value>
         /// The dispatcher.
         /// </value>
-        IMessageDispatcher IcyRemoteFileSystemInfo.Dispatcher => dispathcer;
+        IMessageDispatcher IcyRemoteFileSystemInfo.Dispatcher => dispatcher;
 
         /// <summary>
         /// Gets the file information.

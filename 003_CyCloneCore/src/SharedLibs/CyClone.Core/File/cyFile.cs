@@ -123,9 +123,9 @@ namespace CyClone.Core
             fileName = cyPath.GetUNCExtendedPath(fileName);
             using (var file = OpenHandle(fileName, FileMode.Open, FileWriteAttributes, FileShare.ReadWrite, BackupSemantics, 0))
             {
-                var bytesReturned = new NativeOverlapped();
-                int br;
-                if (!Kernel32.DeviceIoControl(file.DangerousGetHandle(), (uint)Win32API.Headers.Winbase.Defenitions.FSC.FSCTL_SET_SPARSE, IntPtr.Zero, 0, IntPtr.Zero, 0, out br, ref bytesReturned))
+                var overlapped = new NativeOverlapped();
+                int bytesReturned;
+                if (!Kernel32.DeviceIoControl(file.DangerousGetHandle(), (uint)Win32API.Headers.Winbase.Defenitions.FSC.FSCTL_SET_SPARSE, IntPtr.Zero, 0, IntPtr.Zero, 0, out bytesReturned, ref overlapped))
                 {
                     throw new Win32Exception();
                 }
