@@ -87,8 +87,7 @@ namespace CyClone.Core
         {
             try
             {
-                WIN32_FILE_ATTRIBUTE_DATA FILE_INFO = new WIN32_FILE_ATTRIBUTE_DATA();
-                FILE_INFO = cyFile.GetRemoteFileAttributes(this.UNCFileName, this.Dispatcher);
+                WIN32_FILE_ATTRIBUTE_DATA FILE_INFO = cyFile.GetRemoteFileAttributes(this.UNCFileName, this.Dispatcher);
                 this.FromData(ref FILE_INFO);
                 return true;
             }
