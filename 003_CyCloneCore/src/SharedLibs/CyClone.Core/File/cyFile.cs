@@ -597,7 +597,7 @@ namespace CyClone.Core
                 }
                 else if (_dataInitialised == 0)
                 {
-                    return (_data.fileAttributes & 0x10) == 0;
+                    return (_data.fileAttributes & (uint)FileAttributes.Directory) == 0;
                 }
                 return false;
             }
