@@ -18,7 +18,7 @@ namespace SharedLib.Configuration
 
         private static readonly string PROCESS_FULL_FILE_NAME = Process.GetCurrentProcess().MainModule.FileName;
 
-        private static readonly string PRCOESS_FILE_NAME_WITHOUT_EXTENSION = Path.GetFileNameWithoutExtension(PROCESS_FULL_FILE_NAME).ToLower();
+        private static readonly string PROCESS_FILE_NAME_WITHOUT_EXTENSION = Path.GetFileNameWithoutExtension(PROCESS_FULL_FILE_NAME).ToLower();
 
         private static readonly string ASSEMBLY_VERSION = Assembly.GetEntryAssembly().GetName().Version.ToString();
 
@@ -95,15 +95,15 @@ namespace SharedLib.Configuration
 
         private void GetInfo()
         {
-            if (PRCOESS_FILE_NAME_WITHOUT_EXTENSION == "gizmoclient")
+            if (PROCESS_FILE_NAME_WITHOUT_EXTENSION == "gizmoclient")
             {
                 ModuleType = ModuleEnum.Client;
             }
-            else if (PRCOESS_FILE_NAME_WITHOUT_EXTENSION == "serverservice" || PRCOESS_FILE_NAME_WITHOUT_EXTENSION == "gizmoservice")
+            else if (PROCESS_FILE_NAME_WITHOUT_EXTENSION == "serverservice" || PROCESS_FILE_NAME_WITHOUT_EXTENSION == "gizmoservice")
             {
                 ModuleType = ModuleEnum.Service;
             }
-            else if (PRCOESS_FILE_NAME_WITHOUT_EXTENSION == "manager")
+            else if (PROCESS_FILE_NAME_WITHOUT_EXTENSION == "manager")
             {
                 ModuleType = ModuleEnum.Manager;
             }

@@ -1471,8 +1471,7 @@ namespace SharedLib.Configuration
         {
             using (var subkey = Registry.LocalMachine.OpenSubKey(@"Software\CyreLia\Welvinex\", false))
             {
-                var path = subkey?.GetValue("DataPath") as string;
-                return path;
+                return subkey?.GetValue("DataPath") as string;
             }
         }
 
