@@ -38,16 +38,16 @@ namespace Manager.Services
         /// <summary>
         /// Creates the service
         /// </summary>
-        /// <param name="cService">The configuration service</param>
+        /// <param name="configurationService">The configuration service</param>
         [ImportingConstructor]
-        public ServicesManagerService(IManagerConfigurationService cService)
+        public ServicesManagerService(IManagerConfigurationService configurationService)
         {
-            ConfigurationService = cService;
+            ConfigurationService = configurationService;
             ConfigurationService.ConfigurationChanged += OnConfigurationChanged;
-            var c = ConfigurationService.GetConfiguration();
-            foreach (var s in c.Services)
+            var config = ConfigurationService.GetConfiguration();
+            foreach (var serviceConfig in config.Services)
             {
-                OnAddConfig(s);
+                OnAddConfig(serviceConfig);
             }
         }
 
@@ -156,13 +156,13 @@ namespace Manager.Services
         /// <param name="config">The connection configuration to store in the service collection</param>
         private void OnAddConfig(ServiceConnectionConfig config)
         {
-            IRemoteWelvinexService o;   //io: external service for the configuration
+            IRemoteWelvinexService service;
             lock (OP_LOCK)
             {
-                o = new WelvinexService(config);
-                ConfigurationMap.Add(config, o);
+                service = new WelvinexService(config);
+                ConfigurationMap.Add(config, service);
             }
-            Changed?.Invoke(this, new CollectionChangeEventArgs(CollectionChangeAction.Add, o));
+            Changed?.Invoke(this, new CollectionChangeEventArgs(CollectionChangeAction.Add, service));
         }
 
         /// <summary>
@@ -171,13 +171,13 @@ namespace Manager.Services
         /// <param name="config">The connection configuration to store in the service collection</param>
         private void OnRemoveConfig(ServiceConnectionConfig config)
         {
-            IRemoteWelvinexService io = null;  //io: external service for the configuration
+            IRemoteWelvinexService service = null;
             lock (OP_LOCK)
             {
-                io = ConfigurationMap[config];
+                service = ConfigurationMap[config];
                 ConfigurationMap.Remove(config);
             }
-            Changed?.Invoke(this, new CollectionChangeEventArgs(CollectionChangeAction.Remove, io));
+            Changed?.Invoke(this, new CollectionChangeEventArgs(CollectionChangeAction.Remove, service));
         }
 
         /// <summary>
@@ -283,18 +283,18 @@ namespace Manager.Services
 
         #region Helpers
 
-        private void OnReplaceConfig(ServiceConnectionConfig confg, ServiceConnectionConfig newConfig)
+        private void OnReplaceConfig(ServiceConnectionConfig oldConfig, ServiceConnectionConfig newConfig)
         {
-            IRemoteWelvinexService io = null;  //io: external service for the configuration
+            IRemoteWelvinexService service = null;
             lock (OP_LOCK)
             {
-                io = ConfigurationMap[confg];
-                if (JsonConvert.SerializeObject(confg) != JsonConvert.SerializeObject(newConfig))
-                    io = new WelvinexService(newConfig);
-                ConfigurationMap.Remove(confg);
-                ConfigurationMap.Add(newConfig, io);                
+                service = ConfigurationMap[oldConfig];
+                if (JsonConvert.SerializeObject(oldConfig) != JsonConvert.SerializeObject(newConfig))
+                    service = new WelvinexService(newConfig);
+                ConfigurationMap.Remove(oldConfig);
+                ConfigurationMap.Add(newConfig, service);                
             }
-            Changed?.Invoke(this, new CollectionChangeEventArgs(CollectionChangeAction.Refresh, io));
+            Changed?.Invoke(this, new CollectionChangeEventArgs(CollectionChangeAction.Refresh, service));
         }
 
         #endregion Helpers
