@@ -46,7 +46,7 @@ namespace Manager.Modules
 
         public async Task<bool> WaitForAccept(CancellationToken ct)
         {
-            var TCSS = new TaskCompletionSource<bool>();
+            var tcs = new TaskCompletionSource<bool>();
 
             waitHandle?.Reset();
             var handle = new AsyncManualResetEvent(false);
@@ -54,9 +54,9 @@ namespace Manager.Modules
             ct.Register(() => handle.Set());
             await waitHandle.WaitAsync();
 
-            TCSS.SetResult(!ct.IsCancellationRequested);
+            tcs.SetResult(!ct.IsCancellationRequested);
 
-            return await TCSS.Task;
+            return await tcs.Task;
         }
 
         public void OnImportsSatisfied()
@@ -99,7 +99,7 @@ namespace Manager.Modules
 
         public async Task<bool> WaitForAccept(CancellationToken ct)
         {
-            var TCSS = new TaskCompletionSource<bool>();
+            var tcs = new TaskCompletionSource<bool>();
 
             WAIT_HANDLE?.Reset();
             var handle = new AsyncManualResetEvent(false);
@@ -107,9 +107,9 @@ namespace Manager.Modules
             ct.Register(() => handle.Set());
             await WAIT_HANDLE.WaitAsync();
 
-            TCSS.SetResult(!ct.IsCancellationRequested);
+            tcs.SetResult(!ct.IsCancellationRequested);
 
-            return await TCSS.Task;
+            return await tcs.Task;
         }
 
         ShiftEntryViewModel closeEntry;
@@ -145,7 +145,7 @@ namespace Manager.Modules
 
         public async Task<bool> WaitForAccept(CancellationToken ct)
         {
-            var TCSS = new TaskCompletionSource<bool>();
+            var tcs = new TaskCompletionSource<bool>();
 
             WAIT_HANDLE?.Reset();
             var handle = new AsyncManualResetEvent(false);
@@ -153,9 +153,9 @@ namespace Manager.Modules
             ct.Register(() => handle.Set());
             await WAIT_HANDLE.WaitAsync();
 
-            TCSS.SetResult(!ct.IsCancellationRequested);
+            tcs.SetResult(!ct.IsCancellationRequested);
 
-            return await TCSS.Task;
+            return await tcs.Task;
         }
     }
 
