@@ -87,10 +87,10 @@ namespace Manager.Modules
         {
             get
             {
-                var ids = App.Principal?.UserIdentity;
-                if (ids == null)
+                var identity = App.Principal?.UserIdentity;
+                if (identity == null)
                     return null;
-                Claim shiftOptionClaim = ids.Claims.FirstOrDefault(claim => claim.Type == "ShiftOption");
+                Claim shiftOptionClaim = identity.Claims.FirstOrDefault(claim => claim.Type == "ShiftOption");
                 ShiftOption shiftOption = ShiftOption.Disabled;
                 if (shiftOptionClaim != null)
                 {
@@ -176,10 +176,10 @@ namespace Manager.Modules
                 dialog.DialogSettings.AnimateHide = false;
                 dialog.DialogSettings.AnimateShow = false;
 
-                var ccts = new TaskCompletionSource<bool>();
+                var tcs = new TaskCompletionSource<bool>();
                 SimpleCommand<object, object> cancelCommand = new SimpleCommand<object, object>(obj => true, obj =>
                 {
-                    ccts.TrySetResult(false);
+                    tcs.TrySetResult(false);
                 });
                 SimpleCommand<ShiftEntryViewModel, ShiftEntryViewModel> shiftCloseCommand = new SimpleCommand<ShiftEntryViewModel, ShiftEntryViewModel>(shiftEntry => true, async entryModel =>
                 {
@@ -199,7 +199,7 @@ namespace Manager.Modules
                         }
                         else
                         {
-                            ccts.TrySetResult(true);
+                            tcs.TrySetResult(true);
                         }
                     }
                     catch (Server.Exceptions.ShiftException)
@@ -207,21 +207,21 @@ namespace Manager.Modules
                     }
                     catch (Exception ex)
                     {
-                        ccts.SetException(ex);
+                        tcs.SetException(ex);
                     }
                     finally
                     {
                         HideOverlay();
                     }
                 });
-                IEnumerable<ShiftEntryViewModel> item = activeShifts.Select(x =>
+                IEnumerable<ShiftEntryViewModel> entries = activeShifts.Select(x =>
                     {
                         var shiftEntry = new ShiftEntryViewModel();
                         shiftEntry.FromSource(x);
                         shiftEntry.CloseCommand = shiftCloseCommand;
                         return shiftEntry;
                     });
-                model.InitFrom(item);
+                model.InitFrom(entries);
                 model.CancelCommand = cancelCommand;
                 dialog.CloseCommand = cancelCommand;
                 dialog.Content = model.View;
@@ -229,7 +229,7 @@ namespace Manager.Modules
                 {
                     await this.MessageService.ShowMetroDialogAsync(dialog);
                 }
-                await dialog.WaitForCloseAsync(ccts);
+                await dialog.WaitForCloseAsync(tcs);
                 if (dialog.IsVisible)
                 {
                     await this.MessageService.HideMetroDialogAsync(dialog);
@@ -269,15 +269,15 @@ namespace Manager.Modules
                     var amount = model.ResultAmount;
                     var notes = model.ResultNotes;
 
-                    var task = await this.MessageService.ShowWorkingAsync();
-                    task.SetIndeterminate();
+                    var progress = await this.MessageService.ShowWorkingAsync();
+                    progress.SetIndeterminate();
                     try
                     {
                         await CurrentService.RegisterTransactionAddAsync(type, amount, notes);
                     }
                     finally
                     {
-                        await task.CloseAsync();
+                        await progress.CloseAsync();
                     }
                 }
             }
@@ -468,14 +468,14 @@ namespace Manager.Modules
                                 ViewModel.CurrentView = ShiftCloseViewModel.View;
                         });
 
-                        IEnumerable<ShiftEntryViewModel> item = activeShiftsList.Select(s =>
+                        IEnumerable<ShiftEntryViewModel> entries = activeShiftsList.Select(s =>
                         {
                             var shiftEntry = new ShiftEntryViewModel();
                             shiftEntry.FromSource(s);
                             shiftEntry.CloseCommand = closeCommand;
                             return shiftEntry;
                         });
-                        ShiftCloseViewModel.InitFrom(item);
+                        ShiftCloseViewModel.InitFrom(entries);
                         CTS.Token.Register(() => END_RESET_EVENT.Set());
                         ViewModel.CurrentView = ShiftCloseViewModel.View;
                         await END_RESET_EVENT.WaitAsync();
@@ -499,8 +499,8 @@ namespace Manager.Modules
                     string cashInput = ShiftStartCashViewModel.StartCash;
                     decimal startCash = String.IsNullOrWhiteSpace(cashInput) ? Decimal.Zero : Decimal.Parse(cashInput, NumberStyles.Currency, CultureInfo.CurrentCulture);
 
-                    var task = await this.MessageService.ShowWorkingAsync();
-                    task.SetIndeterminate();
+                    var progress = await this.MessageService.ShowWorkingAsync();
+                    progress.SetIndeterminate();
                     try
                     {
                         await CurrentService.ShiftStartAsync(startCash);
@@ -508,7 +508,7 @@ namespace Manager.Modules
                     }
                     finally
                     {
-                        await task.CloseAsync();
+                        await progress.CloseAsync();
                     }
                 }
                 finally
@@ -714,8 +714,8 @@ namespace Manager.Modules
                 return entity;
             }).ToList();
 
-            var task = await this.MessageService.ShowWorkingAsync();
-            task.SetIndeterminate();
+            var progress = await this.MessageService.ShowWorkingAsync();
+            progress.SetIndeterminate();
             try
             {
                 await CurrentService.ShiftEndAsync(shiftEntry.ShiftId, shiftCounts);
@@ -735,7 +735,7 @@ namespace Manager.Modules
             }
             finally
             {
-                await task.CloseAsync();
+                await progress.CloseAsync();
             }
 
             var shiftId = shiftEntry.ShiftId;
@@ -749,8 +749,8 @@ namespace Manager.Modules
 
         public async Task<bool> PreFinancalCheckAsync(IManagerMessageService messageService = null)
         {
-            var ids = App.Principal.UserIdentity;
-            if (ids == null)
+            var identity = App.Principal.UserIdentity;
+            if (identity == null)
                 return false;
 
             var shiftOption = UserShiftOption;
@@ -760,7 +760,7 @@ namespace Manager.Modules
             if (shiftOption == ShiftOption.Required)
             {
                 WelvinexService service = this.CurrentService;
-                int operatorId = ids.UserId;
+                int operatorId = identity.UserId;
                 bool canProceed = (Shift ?? await service.GetActiveRegisterShiftAsync())?.OperatorId == operatorId;
                 if (!canProceed)
                 {
