@@ -569,8 +569,8 @@ namespace Manager.Modules
                 .EnumerableSource
                 .Where(x => x.Id != NO_REFUND_ID)
                 .Where(x => x.Id != 0)
-                .Where(x => x.Id != -3)
-                .Where(x => x.Id != -4);
+                .Where(x => x.Id != (int)PaymentMethodType.Deposit)
+                .Where(x => x.Id != (int)PaymentMethodType.Points);
 
             List<ShiftCountEntryViewModel> countModels = new List<ShiftCountEntryViewModel>();
             foreach (var paymentMethod in paymentMethods)
