@@ -494,11 +494,11 @@ namespace Manager.Modules
 		{
 			try
 			{
-				if (param is DepositTransactionViewModel invoice)
+				if (param is DepositTransactionViewModel transaction)
 				{
 					var TARGET_MODEL = this.ViewModel;
 
-					await this.Helper.DepositVoidAsync(invoice);
+					await this.Helper.DepositVoidAsync(transaction);
 
 					TARGET_MODEL.ResetCommands();
 				}
@@ -860,13 +860,13 @@ namespace Manager.Modules
 			filters.Includes.Add(nameof(Invoice.ProductOrder));
 			filters.Includes.Add(nameof(Invoice.Shift));
 
-			var egFilteredInvoices = await this.CurrentService.InvoiceGetAsync(filters, false);
+			var filteredInvoices = await this.CurrentService.InvoiceGetAsync(filters, false);
 
 			cToken.ThrowIfCancellationRequested();
 
 			var view = this.ViewModel.InvoicesViewModel;
 
-			var FILTERED_INVOICES = egFilteredInvoices.ToDictionary(INVOICE => INVOICE.Id, INVOICE => INVOICE);
+			var FILTERED_INVOICES = filteredInvoices.ToDictionary(INVOICE => INVOICE.Id, INVOICE => INVOICE);
 
 			var CURRENT_INVOICES = view.Items.ToDictionary(INVOICE => INVOICE.InvoiceId, INVOICE => INVOICE);
 
@@ -903,9 +903,9 @@ namespace Manager.Modules
 
 			foreach(var INVOICE in updateOrderInvoices)
 			{
-				var egINVOICE = FILTERED_INVOICES[INVOICE.InvoiceId];
+				var source = FILTERED_INVOICES[INVOICE.InvoiceId];
 
-				INVOICE.FromSource(egINVOICE);
+				INVOICE.FromSource(source);
 			}
 
 			view.RemoveRange(removeOrderInvoices);
@@ -1005,11 +1005,11 @@ namespace Manager.Modules
 
 			var filters = this.ViewModel.RegisterTransactionsViewModel.Filter.GetExtenedFilter();
 
-			var stock = await this.CurrentService.RegisterTransactionGetAsync(filters);
+			var transactions = await this.CurrentService.RegisterTransactionGetAsync(filters);
 
 			cToken.ThrowIfCancellationRequested();
 
-			var viewModel = stock.Select(x =>
+			var viewModel = transactions.Select(x =>
 			{
 				cToken.ThrowIfCancellationRequested();
 				var itemViewModel = this.CompositionService.GetExportedValue<RegisterTransactionViewModel>();
