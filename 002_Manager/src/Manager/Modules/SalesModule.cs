@@ -106,7 +106,7 @@ namespace Manager.Modules
 
 			this.MainView.DataContext = this.ViewModel;
 
-			this.ViewModel.ProductOrderViewModel.PaymentMethodsViewModel.DisallowMethod(-4);
+			this.ViewModel.ProductOrderViewModel.PaymentMethodsViewModel.DisallowMethod((int)PaymentMethodType.Points);
 
 			this.ViewModel.StockManagementViewModel.Filter.FilterPropertyChange += OnFilterPropertyChange;
 			this.ViewModel.DepositTransactionsViewModel.Filter.FilterPropertyChange += OnFilterPropertyChange;
