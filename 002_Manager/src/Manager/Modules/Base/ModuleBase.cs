@@ -83,26 +83,26 @@ namespace Manager.Modules
                 throw new ArgumentNullException(nameof(service));
 
             this.DetachAttachedIfRequired();
-            var stService = service as Services.WelvinexService;
+            var welvinexService = service as Services.WelvinexService;
             service.ConnectionStateChange += this.OnServiceConnectionStateChanged;
             service.HostEvent += this.OnHostEvent;
             service.HostPropertiesChange += this.OnHostPropertiesChange;
             service.UserProfileChange += this.OnUserProfileChange;
-            stService.UserProfileChangeCompleted += this.OnUserProfileChangeCompleted;
+            welvinexService.UserProfileChangeCompleted += this.OnUserProfileChangeCompleted;
             service.UserStateChange += this.OnUserStateChange;
             service.UserBalanceChange += this.OnUserBalanceChange;
             service.UserBalanceChangeCompleted += this.OnUserBalanceChangeCompleted;
             service.UserSessionChange += this.OnUserSessionChange;
-            stService.UsageSessionChanged += this.OnUsageSessionChange;
-            stService.WaitingLineChange += this.OnWaitingLineChange;
-            stService.OrderEvent += this.OnOrderEvent;
-            stService.UserSessionChangeCompleted += this.OnUserSessionChangeCompleted;
+            welvinexService.UsageSessionChanged += this.OnUsageSessionChange;
+            welvinexService.WaitingLineChange += this.OnWaitingLineChange;
+            welvinexService.OrderEvent += this.OnOrderEvent;
+            welvinexService.UserSessionChangeCompleted += this.OnUserSessionChangeCompleted;
             service.UserBalanceClose += this.OnUserBalanceClose;
             service.UserStateChangeCompleted += this.OnUserStateChangeCompleted;
             service.Authenticated += this.OnCurrentServiceAuthenticated;
             service.EntityEvent += this.OnEntityEventInternal;
             service.ReservationChange += this.OnReservationChange;
-            stService.LicenseReservationChange += this.OnLicenseReservationChange;
+            welvinexService.LicenseReservationChange += this.OnLicenseReservationChange;
             this.AttachedService = service;
         }
 
@@ -110,26 +110,26 @@ namespace Manager.Modules
             if (service == null)
                 throw new ArgumentNullException(nameof(service));
 
-            var stService = service as Services.WelvinexService;
+            var welvinexService = service as Services.WelvinexService;
             service.ConnectionStateChange -= this.OnServiceConnectionStateChanged;
             service.HostEvent -= this.OnHostEvent;
             service.HostPropertiesChange -= this.OnHostPropertiesChange;
             service.UserProfileChange -= this.OnUserProfileChange;
-            stService.UserProfileChangeCompleted -= this.OnUserProfileChangeCompleted;
+            welvinexService.UserProfileChangeCompleted -= this.OnUserProfileChangeCompleted;
             service.UserStateChange -= this.OnUserStateChange;
             service.UserStateChangeCompleted -= this.OnUserStateChangeCompleted;
             service.UserBalanceChange -= this.OnUserBalanceChange;
             service.UserBalanceChangeCompleted -= this.OnUserBalanceChangeCompleted;
             service.UserBalanceClose -= this.OnUserBalanceClose;
             service.UserSessionChange -= this.OnUserSessionChange;
-            stService.UsageSessionChanged -= this.OnUsageSessionChange;
-            stService.UserSessionChangeCompleted -= this.OnUserSessionChangeCompleted;
-            stService.WaitingLineChange -= this.OnWaitingLineChange;
-            stService.OrderEvent -= this.OnOrderEvent;
+            welvinexService.UsageSessionChanged -= this.OnUsageSessionChange;
+            welvinexService.UserSessionChangeCompleted -= this.OnUserSessionChangeCompleted;
+            welvinexService.WaitingLineChange -= this.OnWaitingLineChange;
+            welvinexService.OrderEvent -= this.OnOrderEvent;
             service.Authenticated -= this.OnCurrentServiceAuthenticated;
             service.EntityEvent -= this.OnEntityEventInternal;
             service.ReservationChange -= this.OnReservationChange;
-            stService.LicenseReservationChange -= this.OnLicenseReservationChange;
+            welvinexService.LicenseReservationChange -= this.OnLicenseReservationChange;
         }
 
         protected void AttachCurrentService()
