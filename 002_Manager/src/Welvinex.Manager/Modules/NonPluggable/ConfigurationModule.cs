@@ -101,13 +101,13 @@ namespace Manager.Modules
             }
             var smsProvidersMetadata = await service.SmsProviderMetadataGetAsync(default(CancellationToken));
             smsProviders = new List<SmsProviderViewModel>();
-            foreach (var paymentProvider in smsProvidersMetadata)
+            foreach (var smsProvider in smsProvidersMetadata)
             {
-                if (!string.IsNullOrEmpty(paymentProvider.OptionsType))
+                if (!string.IsNullOrEmpty(smsProvider.OptionsType))
                 {
-                    var stov = await service.StoreOptionsReadAsync(paymentProvider.OptionsType, default(CancellationToken));
+                    var stov = await service.StoreOptionsReadAsync(smsProvider.OptionsType, default(CancellationToken));
                     var ppwp = new SmsProviderViewModel();
-                    ppwp.SmsProvider = paymentProvider;
+                    ppwp.SmsProvider = smsProvider;
                     var ppoVms = new List<SmsProviderOptionViewModel>();
                     foreach (var item in stov.ValueStore)
                     {
