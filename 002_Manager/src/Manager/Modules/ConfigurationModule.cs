@@ -49,22 +49,22 @@ namespace Manager.Modules
                             var enumerator = addedItems.GetEnumerator();
                             while (enumerator.MoveNext())
                             {
-                                var startentityModel = enumerator.Current;
+                                var agreement = enumerator.Current;
 
                                 var result = await service.UserAgreementCreateAsync
                                     (
                                         new Welvinex.Web.Api.Models.UserAgreementModelCreate()
                                         {
-                                            Name = startentityModel.Name,
-                                            Agreement = startentityModel.Agreement,
-                                            IsEnabled = startentityModel.IsEnabled,
-                                            IgnoreState = startentityModel.IgnoreState,
-                                            IsRejectable = startentityModel.IsRejectable,
-                                            DisplayOrder = startentityModel.DisplayOrder,
+                                            Name = agreement.Name,
+                                            Agreement = agreement.Agreement,
+                                            IsEnabled = agreement.IsEnabled,
+                                            IgnoreState = agreement.IgnoreState,
+                                            IsRejectable = agreement.IsRejectable,
+                                            DisplayOrder = agreement.DisplayOrder,
                                         }
                                     );
 
-                                startentityModel.Id = result.Id;
+                                agreement.Id = result.Id;
                             }
                         }
 
@@ -76,19 +76,19 @@ namespace Manager.Modules
                             var enumerator = modifiedItemsNonAdded.GetEnumerator();
                             while (enumerator.MoveNext())
                             {
-                                var startentityController = enumerator.Current;
+                                var agreement = enumerator.Current;
 
                                 await service.UserAgreementUpdateAsync
                                      (
                                          new Welvinex.Web.Api.Models.UserAgreementModelUpdate()
                                          {
-                                             Id = startentityController.Id,
-                                             Name = startentityController.Name,
-                                             Agreement = startentityController.Agreement,
-                                             IsEnabled = startentityController.IsEnabled,
-                                             IgnoreState = startentityController.IgnoreState,
-                                             IsRejectable = startentityController.IsRejectable,
-                                             DisplayOrder = startentityController.DisplayOrder,
+                                             Id = agreement.Id,
+                                             Name = agreement.Name,
+                                             Agreement = agreement.Agreement,
+                                             IsEnabled = agreement.IsEnabled,
+                                             IgnoreState = agreement.IgnoreState,
+                                             IsRejectable = agreement.IsRejectable,
+                                             DisplayOrder = agreement.DisplayOrder,
                                          }
                                      );
                             }
@@ -102,9 +102,9 @@ namespace Manager.Modules
                             var enumerator = removedItems.GetEnumerator();
                             while (enumerator.MoveNext())
                             {
-                                var result = enumerator.Current;
+                                var agreement = enumerator.Current;
 
-                                await service.UserAgreementDeleteAsync(result.Id);
+                                await service.UserAgreementDeleteAsync(agreement.Id);
                             }
                         }
 
