@@ -1498,13 +1498,13 @@ namespace Manager.Modules
 
                     if (foundProvider != null)
                     {
-                        var moldProviderOptions = new List<SmsProviderOptionViewModel>();
+                        var providerOptions = new List<SmsProviderOptionViewModel>();
                         foreach (var x in this.ViewModel.SMSGateWayProviders!.SelectedItem.Items)
                         {
-                            moldProviderOptions.Add(new SmsProviderOptionViewModel() { Key = x.Key, Name = x.Name, Value = x.Value, AllowedValues = x.AllowedValues });
+                            providerOptions.Add(new SmsProviderOptionViewModel() { Key = x.Key, Name = x.Name, Value = x.Value, AllowedValues = x.AllowedValues });
                         }
 
-                        foundProvider.InitFrom(moldProviderOptions);
+                        foundProvider.InitFrom(providerOptions);
                     }
                 }
 
