@@ -328,12 +328,12 @@ namespace Manager.Modules
         }
         private void OnInclusionsCommand(object param)
         {
-            var ditlog = ImportComposer.Container.GetExportedValue<DeploymentFileFilterViewModel>();
-            ditlog.Title = Loc("DEPLOYMENT_INCLUSIONS_EXCLUSIONS");
-            ditlog.FileList = ObjectCopier.Clone(ViewModel.FileList);
-            if (ditlog.ShowDialog() == true)
+            var dialog = ImportComposer.Container.GetExportedValue<DeploymentFileFilterViewModel>();
+            dialog.Title = Loc("DEPLOYMENT_INCLUSIONS_EXCLUSIONS");
+            dialog.FileList = ObjectCopier.Clone(ViewModel.FileList);
+            if (dialog.ShowDialog() == true)
             {
-                ViewModel.FileList = SharedLib.Deployment.FileList.FromFileList(ditlog.FileList);
+                ViewModel.FileList = SharedLib.Deployment.FileList.FromFileList(dialog.FileList);
             }
         }
         private bool OnCanStartCommand(object param)
@@ -641,7 +641,7 @@ namespace Manager.Modules
                          */
                         taskHostMap = new Dictionary<int, int>();
                         hostMcasOp = new Dictionary<int, ISyncOperation>();
-                        var tasks2 = allHosts.Values.Select(host =>
+                        var destinationAddTasks = allHosts.Values.Select(host =>
                         {
                             var op = CurrentService.ProxyDispatcherGet(host.DispatcherId.GetValueOrDefault())
                                 .CreateSyncOperation(CommandType.DeviceOperation, FileOperations.DestinationAdd, multicastIp, multicastPort, host.IPAddress);
@@ -652,7 +652,7 @@ namespace Manager.Modules
                         }).ToArray();
                         try
                         {
-                            Task.WaitAll(tasks2);
+                            Task.WaitAll(destinationAddTasks);
                         }
                         catch (OperationCanceledException)
                         {
@@ -660,7 +660,7 @@ namespace Manager.Modules
                         }
                         catch
                         {
-                            ProcessFailed(allHosts, tasks2, taskHostMap, HostDeployState.Failed);
+                            ProcessFailed(allHosts, destinationAddTasks, taskHostMap, HostDeployState.Failed);
                         }
                     }
                     #endregion
@@ -800,7 +800,7 @@ namespace Manager.Modules
                                 if (transportMode == TransportMode.Multicast)
                                 {
                                     taskHostMap = new Dictionary<int, int>();
-                                    var tasks4 = flatDestinationHosts.Values.Select(host =>
+                                    var selectStreamTasks = flatDestinationHosts.Values.Select(host =>
                                     {
                                         var op = hostMcasOp[host.Id];
                                         var hostStream = hostToStreamMap[host.Id];
@@ -810,7 +810,7 @@ namespace Manager.Modules
                                     }).ToArray();
                                     try
                                     {
-                                        await Task.WhenAll(tasks4);
+                                        await Task.WhenAll(selectStreamTasks);
                                     }
                                     catch (OperationCanceledException)
                                     {
@@ -818,8 +818,8 @@ namespace Manager.Modules
                                     }
                                     catch
                                     {
-                                        ProcessFailed(allHosts, tasks4, taskHostMap, HostDeployState.Failed);
-                                        ProcessFailedForFile(flatDestinationHosts, tasks4, taskHostMap);
+                                        ProcessFailed(allHosts, selectStreamTasks, taskHostMap, HostDeployState.Failed);
+                                        ProcessFailedForFile(flatDestinationHosts, selectStreamTasks, taskHostMap);
                                     }
                                 }
                                 #endregion
@@ -845,7 +845,7 @@ namespace Manager.Modules
                                     {
                                         #region write passthrough
                                         taskHostMap = new Dictionary<int, int>();
-                                        var wtasks = flatDestinationHosts.Values.SelectMany(host =>
+                                        var writeTasks = flatDestinationHosts.Values.SelectMany(host =>
                                         {
                                             var hostStream = hostToStreamMap[host.Id];
                                             return buffers.Select(blockBuffer =>
@@ -857,7 +857,7 @@ namespace Manager.Modules
                                         }).ToArray();
                                         try
                                         {
-                                            await Task.WhenAll(wtasks);
+                                            await Task.WhenAll(writeTasks);
                                         }
                                         catch (OperationCanceledException)
                                         {
@@ -865,8 +865,8 @@ namespace Manager.Modules
                                         }
                                         catch
                                         {
-                                            ProcessFailed(allHosts, wtasks, taskHostMap, HostDeployState.Failed);
-                                            ProcessFailedForFile(flatDestinationHosts, wtasks, taskHostMap);
+                                            ProcessFailed(allHosts, writeTasks, taskHostMap, HostDeployState.Failed);
+                                            ProcessFailedForFile(flatDestinationHosts, writeTasks, taskHostMap);
                                         }
                                         bandWidthCounter.UpdateWritten(current_read);
                                         #endregion
@@ -877,7 +877,7 @@ namespace Manager.Modules
                                         foreach (var blockBuffer in buffers)
                                         {
                                             taskHostMap = new Dictionary<int, int>();
-                                            var tasks1 = flatDestinationHosts.Values.Select(host =>
+                                            var multicastWriteTasks = flatDestinationHosts.Values.Select(host =>
                                             {
                                                 var op = hostMcasOp[host.Id];
                                                 var task = MulticastWriteAsync(op, blockBuffer.Length, 10000, cancelToken);
@@ -886,7 +886,7 @@ namespace Manager.Modules
                                             }).ToArray();
                                             try
                                             {
-                                                await Task.WhenAll(tasks1);
+                                                await Task.WhenAll(multicastWriteTasks);
                                             }
                                             catch (OperationCanceledException)
                                             {
@@ -894,12 +894,12 @@ namespace Manager.Modules
                                             }
                                             catch
                                             {
-                                                ProcessFailed(allHosts, tasks1, taskHostMap, HostDeployState.Failed);
-                                                ProcessFailedForFile(flatDestinationHosts, tasks1, taskHostMap);
+                                                ProcessFailed(allHosts, multicastWriteTasks, taskHostMap, HostDeployState.Failed);
+                                                ProcessFailedForFile(flatDestinationHosts, multicastWriteTasks, taskHostMap);
                                             }
                                             #region server send to each host
                                             taskHostMap = new Dictionary<int, int>();
-                                            var tasks2 = flatDestinationHosts.Values.Select(host =>
+                                            var receiveTasks = flatDestinationHosts.Values.Select(host =>
                                             {
                                                 var op = hostMcasOp[host.Id];
                                                 var task = MulticastWaitReceiveAsync(op, cancelToken);
@@ -912,7 +912,7 @@ namespace Manager.Modules
                                             });
                                             try
                                             {
-                                                await Task.WhenAll(tasks2);
+                                                await Task.WhenAll(receiveTasks);
                                             }
                                             catch (OperationCanceledException)
                                             {
@@ -920,8 +920,8 @@ namespace Manager.Modules
                                             }
                                             catch
                                             {
-                                                ProcessFailed(allHosts, tasks2, taskHostMap, HostDeployState.Failed);
-                                                ProcessFailedForFile(flatDestinationHosts, tasks2, taskHostMap);
+                                                ProcessFailed(allHosts, receiveTasks, taskHostMap, HostDeployState.Failed);
+                                                ProcessFailedForFile(flatDestinationHosts, receiveTasks, taskHostMap);
                                             }
                                             #endregion
                                             bandWidthCounter.UpdateWritten(blockBuffer.Length);
