@@ -1023,8 +1023,8 @@ namespace Manager.Modules
                 }
                 catch (System.IO.DirectoryNotFoundException ex)
                 {
-                    var end = LocalizationService.Loc("DIRECTORY_NOT_FOUND");
-                    await MessageService.ShowErrorMessageAsync(end + " " + ex.Message);
+                    var message = LocalizationService.Loc("DIRECTORY_NOT_FOUND");
+                    await MessageService.ShowErrorMessageAsync(message + " " + ex.Message);
                 }
                 catch (OperationCanceledException)
                 {
@@ -1096,8 +1096,8 @@ namespace Manager.Modules
                 });
                 participantsIds.ForEach(x =>
                 {
-                    var upd = TryGet(x);
-                    if (upd != null) upd.IsChecked = true;
+                    var host = TryGet(x);
+                    if (host != null) host.IsChecked = true;
                 });
                 ViewModel.StartCommandHeader = Loc("COMPARE");
                 ViewModel.StopCommandHeader = Loc("CANCEL");
@@ -1193,7 +1193,7 @@ namespace Manager.Modules
         private async Task<cyRemoteFileStream> OpenStreamWithRetryAsync(int dispatcherId, string destinationFile, int bufferSize, FileOptions options, CancellationToken token)
         {
             var dispatcher = CurrentService.ProxyDispatcherGet(dispatcherId);
-            var opened = false;
+            var openFailed = false;
             Win32Exception open_ex = null;
             try
             {
@@ -1214,10 +1214,10 @@ namespace Manager.Modules
             }
             catch (Win32Exception ex)
             {
-                opened = true;
+                openFailed = true;
                 open_ex = ex;
             }
-            if (opened)
+            if (openFailed)
             {
                 if (open_ex.NativeErrorCode == 5)
                 {
