@@ -173,8 +173,8 @@ namespace Manager.Modules
                 flyout.Content = ViewModel.View;
                 flyout.DataContext = ViewModel;
 
-                var task = await MessageService.ShowGettingConfigurationAsync();
-                task.SetIndeterminate();
+                var progress = await MessageService.ShowGettingConfigurationAsync();
+                progress.SetIndeterminate();
                 try
                 {
 
@@ -262,11 +262,11 @@ namespace Manager.Modules
                 }
                 catch (Exception ex)
                 {
-                    await task.CloseAsync();
+                    await progress.CloseAsync();
                     await ShowErrorMessageAsync(ex);
                     return;
                 }
-                await task.CloseAsync();
+                await progress.CloseAsync();
                 this.IsInitialized = true;
                     
             }
@@ -276,15 +276,15 @@ namespace Manager.Modules
 
         void Refresh()
         {
-            var obj = this.AppCategoryViewModels.Values.OrderByDescending(x => x.Id).ToList();
-            obj.ForEach(x =>
+            var categories = this.AppCategoryViewModels.Values.OrderByDescending(x => x.Id).ToList();
+            categories.ForEach(x =>
             {
                 x.Refresh();
             });
             ViewModel.Refresh();
              
             
-            obj.Where(x =>x.ChildrenView.Count>0 ).ToList().ForEach(x =>
+            categories.Where(x =>x.ChildrenView.Count>0 ).ToList().ForEach(x =>
             {
                 x.IsExpanded = !String.IsNullOrWhiteSpace(ViewModel.Filter);
             });
@@ -306,9 +306,9 @@ namespace Manager.Modules
                     return true;
                 }
 
-                foreach (var app in categoryModel.Children.Where(x => x is AppCategoryTreeViewItemModel))
+                foreach (var childCategory in categoryModel.Children.Where(x => x is AppCategoryTreeViewItemModel))
                 {
-                    if (!app.ChildrenView.IsEmpty)
+                    if (!childCategory.ChildrenView.IsEmpty)
                     {
                         return true;
                     }
