@@ -325,8 +325,8 @@ namespace Manager.Modules
       if (param is not AssistanceRequestEntryViewModel model)
         return;
 
-      var task = await MessageService.ShowWorkingAsync();
-      task.SetIndeterminate();
+      var progress = await MessageService.ShowWorkingAsync();
+      progress.SetIndeterminate();
 
       try
       {
@@ -338,7 +338,7 @@ namespace Manager.Modules
       }
       finally
       {
-        await task.CloseAsync();
+        await progress.CloseAsync();
       }
     }
 
@@ -359,8 +359,8 @@ namespace Manager.Modules
       if (param is not AssistanceRequestEntryViewModel model)
         return;
 
-      var task = await MessageService.ShowWorkingAsync();
-      task.SetIndeterminate();
+      var progress = await MessageService.ShowWorkingAsync();
+      progress.SetIndeterminate();
 
       try
       {
@@ -372,7 +372,7 @@ namespace Manager.Modules
       }
       finally
       {
-        await task.CloseAsync();
+        await progress.CloseAsync();
       }
     }
     #endregion // Reject Command
