@@ -432,10 +432,10 @@ namespace Manager.Modules
 
                 m.PreferedPaymentMethodId = info.PreferedPaymentMethodId;
 
-                var js = new List<OpenOrderInfoProductViewModel>();
+                var products = new List<OpenOrderInfoProductViewModel>();
                 foreach (var item in info.Products.Where(a => !a.BundleLineId.HasValue))
                 {
-                    js.Add(new OpenOrderInfoProductViewModel
+                    products.Add(new OpenOrderInfoProductViewModel
                     {
                         ProductOrderId = info.ProductOrderId,
                         OrderLineId = item.OrderLineId,
@@ -453,7 +453,7 @@ namespace Manager.Modules
                     });
                     foreach (var sub in info.Products.Where(a => a.BundleLineId.HasValue && a.BundleLineId.Value == item.OrderLineId))
                     {
-                        js.Add(new OpenOrderInfoProductViewModel
+                        products.Add(new OpenOrderInfoProductViewModel
                         {
                             BundleLineId = sub.BundleLineId,
                             ProductOrderId = info.ProductOrderId,
@@ -472,7 +472,7 @@ namespace Manager.Modules
                         });
                     }
                 }
-                m.Products = js;
+                m.Products = products;
                 return m;
             });
             model.InvoiceId = info.InvoiceId;
