@@ -667,10 +667,10 @@ namespace Manager.Modules
 
             if (hosts.Where(a => a.HasReservedGuest).Count() > 0)
             {
-                var multipleLogoutModule = CompositionService.GetExport<MultiLoginReservedGuestsModule>();
+                var reservedGuestsModule = CompositionService.GetExport<MultiLoginReservedGuestsModule>();
                 try
                 {
-                    var module = multipleLogoutModule.Value;
+                    var module = reservedGuestsModule.Value;
 
                     await module.Start(hosts);
                     showLogin = module.Complete;
@@ -682,7 +682,7 @@ namespace Manager.Modules
                 }
                 finally
                 {
-                    CompositionService.ReleaseExport(multipleLogoutModule);
+                    CompositionService.ReleaseExport(reservedGuestsModule);
                 }
             }
 
@@ -704,17 +704,17 @@ namespace Manager.Modules
                         var slotsNotAllowedToGoBelowZero = new List<ReservedGuestViewModel>();
                         var slotsToConfirmToGoBelowZero = new List<ReservedGuestViewModel>();
 
-                        foreach (var user in slotsWithNegativeBalance)
+                        foreach (var slot in slotsWithNegativeBalance)
                         {
-                            var group = UserGroupLocator.TryGetViewModel(user.SelectedUserGroupId.Value);
+                            var group = UserGroupLocator.TryGetViewModel(slot.SelectedUserGroupId.Value);
 
                             if (group.CreditLimitOptions.HasFlag(CreditLimitOptionType.Unlimited) || group.CreditLimitOptions.HasFlag(CreditLimitOptionType.Limited))
                             {
-                                slotsToConfirmToGoBelowZero.Add(user);
+                                slotsToConfirmToGoBelowZero.Add(slot);
                             }
                             else
                             {
-                                slotsNotAllowedToGoBelowZero.Add(user);
+                                slotsNotAllowedToGoBelowZero.Add(slot);
                             }
                         }
 
@@ -1619,9 +1619,9 @@ namespace Manager.Modules
 
                         if (result == true)
                         {
-                            foreach (var user in userIds)
+                            foreach (var userId in userIds)
                             {
-                                await CurrentService.UserDisableAsync(user, true, viewmodel.EnableDate);
+                                await CurrentService.UserDisableAsync(userId, true, viewmodel.EnableDate);
                             }
                         }
                     }
@@ -1649,9 +1649,9 @@ namespace Manager.Modules
                 }
                 else
                 {
-                    foreach (var user in userIds)
+                    foreach (var userId in userIds)
                     {
-                        await CurrentService.UserDisableAsync(user, disable);
+                        await CurrentService.UserDisableAsync(userId, disable);
                     }
                 }
             }
