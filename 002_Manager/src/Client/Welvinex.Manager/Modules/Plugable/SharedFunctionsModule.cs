@@ -1555,7 +1555,7 @@ namespace Manager.Modules
                     var export = CompositionService.GetExport<UserDisableViewModel>();
 
                     var viewmodel = export.Value;
-                    var objectContent = null as Exception;
+                    Exception error = null;
                     try
                     {
                         await messageService.ShowMetroDialogAsync(viewmodel.ViewCore);
@@ -1568,7 +1568,7 @@ namespace Manager.Modules
                     }
                     catch(Exception ex)
                     {
-                        objectContent = ex;
+                        error = ex;
                     }
                     finally
                     {
@@ -1582,9 +1582,9 @@ namespace Manager.Modules
                         }
 
                         CompositionService.ReleaseExport(export);
-                        if(objectContent != null)
+                        if(error != null)
                         {
-                            throw objectContent;
+                            throw error;
                         }
                     }
                 }
@@ -1611,7 +1611,7 @@ namespace Manager.Modules
                     var export = CompositionService.GetExport<UserDisableViewModel>();
 
                     var viewmodel = export.Value;
-                    var objectContent = null as Exception;
+                    Exception error = null;
                     try
                     {
                         await messageService.ShowMetroDialogAsync(viewmodel.ViewCore);
@@ -1627,7 +1627,7 @@ namespace Manager.Modules
                     }
                     catch (Exception ex)
                     {
-                        objectContent = ex;
+                        error = ex;
                     }
                     finally
                     {
@@ -1641,9 +1641,9 @@ namespace Manager.Modules
                         }
 
                         CompositionService.ReleaseExport(export);
-                        if (objectContent != null)
+                        if (error != null)
                         {
-                            throw objectContent;
+                            throw error;
                         }
                     }
                 }
