@@ -697,9 +697,9 @@ namespace Manager.Modules
         {
             return Task.Run(() =>
             {
-                ISyncOperation task = CurrentService.Dispatcher.CreateSyncOperation(CommandType.ManagerToService, parameters);
-                task.StartEx();
-                task.WaitCompleteEx();
+                ISyncOperation operation = CurrentService.Dispatcher.CreateSyncOperation(CommandType.ManagerToService, parameters);
+                operation.StartEx();
+                operation.WaitCompleteEx();
             });
         }
 
@@ -871,17 +871,17 @@ namespace Manager.Modules
         {
             if (param is PowerStates state)
             {
-                bool item = SelectedItems.Any(host => host is HostEndpointViewModel);
+                bool contains_endpoint = SelectedItems.Any(host => host is HostEndpointViewModel);
                 bool contains_computer = SelectedItems.Any(host => host is HostComputerViewModel);
-                if (state != PowerStates.Off && item && !HasClaim(WelvinexClaimTypes.HOST_CONTROL_POWER) && !contains_computer)
+                if (state != PowerStates.Off && contains_endpoint && !HasClaim(WelvinexClaimTypes.HOST_CONTROL_POWER) && !contains_computer)
                 {
                     return false;
                 }
                 if (state == PowerStates.Start)
                 {
-                    return IsDisconnectedSelected || item;
+                    return IsDisconnectedSelected || contains_endpoint;
                 }
-                return IsConnectedSelected || item;
+                return IsConnectedSelected || contains_endpoint;
             }
             return false;
         }
