@@ -979,7 +979,7 @@ namespace Manager.Modules
 
                     // Terminate All Users On Selected Hosts
                     _ = await Task.WhenAll(targetHosts.SelectMany(x => x.Users)
-                        .Where(user => ((SessionState)user.SessionState).HasFlag(SessionState.Active))
+                        .Where(user => user.SessionState.HasFlag(SessionState.Active))
                         .Select(user => CurrentService.UserLogoutAsync(user.Id)).ToArray());
 
                     AsyncExecute(GetConnectedFromSelection(), ManagerToServiceOpType.RestartModule, state);
@@ -1593,7 +1593,7 @@ namespace Manager.Modules
             {
                 return false;
             }
-            if (users.OfType<UserMemberViewModel>().Any(x => ((CreditLimitOptionType)x.CreditLimitOptions).HasFlag(CreditLimitOptionType.Guests) || ((CreditLimitOptionType)x.CreditLimitOptions).HasFlag(CreditLimitOptionType.Members)))
+            if (users.OfType<UserMemberViewModel>().Any(x => x.CreditLimitOptions.HasFlag(CreditLimitOptionType.Guests) || x.CreditLimitOptions.HasFlag(CreditLimitOptionType.Members)))
             {
                 return true;
             }
@@ -1609,7 +1609,7 @@ namespace Manager.Modules
                 IEnumerable<IUserMemberViewModel> targetUsers = null;
                 if (UserHelper.UserSelect("ALLOW_TIME_CREDIT", false, SelectedItem?.Users, out targetUsers))
                 {
-                    foreach (var user in targetUsers.OfType<UserMemberViewModel>().Where(x => ((CreditLimitOptionType)x.CreditLimitOptions).HasFlag(CreditLimitOptionType.Guests) || ((CreditLimitOptionType)x.CreditLimitOptions).HasFlag(CreditLimitOptionType.Members)))
+                    foreach (var user in targetUsers.OfType<UserMemberViewModel>().Where(x => x.CreditLimitOptions.HasFlag(CreditLimitOptionType.Guests) || x.CreditLimitOptions.HasFlag(CreditLimitOptionType.Members)))
                     {
                         _ = await CurrentService.UserNegativeBalanceEnableAsync(user.Id, !user.NegativeBalanceEnabled);
                     }
