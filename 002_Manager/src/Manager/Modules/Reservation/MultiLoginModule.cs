@@ -120,8 +120,8 @@ namespace Manager.Modules
                         UserGroupName = a.SelectedUserGroupName
                     }).ToList();
 
-                    MultiUserSaleViewModel item2 = new MultiUserSaleViewModel(slotString) { HostId = -1, UserGroupName = Model.SelectedGuestGroup.Name };
-                    USERS.Insert(0, item2);
+                    MultiUserSaleViewModel allUsersEntry = new MultiUserSaleViewModel(slotString) { HostId = -1, UserGroupName = Model.SelectedGuestGroup.Name };
+                    USERS.Insert(0, allUsersEntry);
 
                     await UserHelper.MultipleUserSale(HostGroup?.Id, Model.SelectedGuestGroup, USERS);
                 }
