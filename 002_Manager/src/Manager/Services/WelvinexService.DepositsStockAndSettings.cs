@@ -364,14 +364,14 @@ namespace Manager.Services
                 await operation.StartAsync();
                 await operation.WaitCompleteAsync();
                 var items = GetProtoResult<IEnumerable<PaymentMethod>>(operation, 0);
-                var l1 = entitySet.ToList();
-                var l2 = items.ToList();
+                var sentItems = entitySet.ToList();
+                var serverItems = items.ToList();
 
 
                 foreach (var item in entitySet)
                 {
-                    var index = l1.IndexOf(item);
-                    var serverItem = l2[index];
+                    var index = sentItems.IndexOf(item);
+                    var serverItem = serverItems[index];
                     item.Id = serverItem.Id;
                 }
             }
@@ -487,12 +487,12 @@ namespace Manager.Services
             public async Task<(bool IsValueGotten, string Value)> SettingTryGetAsync(string key)
             {
                 var result = SettingGet(new[] { new Filter { PropertyName = "Key", Value = key } });
-                var tso = result.FirstOrDefault();
-                if (tso == null)
+                var setting = result.FirstOrDefault();
+                if (setting == null)
                 {
                     return (false, null);
                 }
-                return (true, tso.Value);
+                return (true, setting.Value);
             }
 
             public IEnumerable<Setting> SettingGet(IEnumerable<Filter> filter)
