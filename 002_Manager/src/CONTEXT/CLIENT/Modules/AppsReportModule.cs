@@ -297,9 +297,7 @@ namespace Manager.Modules
         {
             get
             {
-                var format = $"{(int) TotalSpan.TotalHours}h {TotalSpan.Minutes}m";
-
-                return format;
+                return $"{(int) TotalSpan.TotalHours}h {TotalSpan.Minutes}m";
             }
         }
     }

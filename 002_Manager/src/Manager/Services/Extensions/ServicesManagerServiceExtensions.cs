@@ -45,8 +45,7 @@ namespace Manager.Services.Extensions
                         new Claim(ClaimTypes.Name, user.Username),
                         new Claim(SHIFT_OPTION_CLAIM, user.ShiftOptions.ToString())
                     });
-                var principal = new ClaimsUserPrincipal(new ClaimsUserIdentity(user.Id, claims, nameof(WelvinexService)));
-                return principal;
+                return new ClaimsUserPrincipal(new ClaimsUserIdentity(user.Id, claims, nameof(WelvinexService)));
             }
             catch
             {
