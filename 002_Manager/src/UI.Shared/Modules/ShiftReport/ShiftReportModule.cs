@@ -82,22 +82,21 @@ namespace Manager.Modules
 
 		    filter.Add(new Filter("IsActive", onlyActive, Op.Equal));
 
-            var _shiftFilter = filter;
 		    var _operatorId = OperatorId;
 	        var _registerId = RegisterId;
             if (start != null)
-                _shiftFilter.Add(new Filter("CreatedTime", start.Value, Op.GreaterOrEqual));
+                filter.Add(new Filter("CreatedTime", start.Value, Op.GreaterOrEqual));
             
 		    if(onlyActive == false && end != null)
-		        _shiftFilter.Add(new Filter("EndTime", end.Value, Op.LessOrEqual));
+		        filter.Add(new Filter("EndTime", end.Value, Op.LessOrEqual));
 		
 	        if (_operatorId != null)
-		        _shiftFilter.Add(new Filter("OperatorId", _operatorId.Value, Op.Equal));
+		        filter.Add(new Filter("OperatorId", _operatorId.Value, Op.Equal));
 
 	        if (_registerId != null)
-		        _shiftFilter.Add(new Filter("RegisterId", _registerId.Value, Op.Equal));
+		        filter.Add(new Filter("RegisterId", _registerId.Value, Op.Equal));
 
-            var shiftReports = await service.ShiftReportGetAsync(_shiftFilter);
+            var shiftReports = await service.ShiftReportGetAsync(filter);
             ct.ThrowIfCancellationRequested();
 
             this.Shifts = shiftReports
