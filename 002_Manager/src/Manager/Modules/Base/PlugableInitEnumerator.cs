@@ -12,7 +12,7 @@ namespace Manager.Modules
     public abstract class PlugableInitEnumerator : PlugableModuleBase, IInitEnumerator
     {
         bool hasEnumerated;
-        bool isEumnerating;
+        bool isEnumerating;
 
         public bool HasEnumerated {
             get => this.hasEnumerated;
@@ -20,10 +20,10 @@ namespace Manager.Modules
         }
 
         public bool IsEnumerating {
-            get => this.isEumnerating;
+            get => this.isEnumerating;
             protected set {
-                if (!object.Equals(value, this.isEumnerating)) {
-                    this.isEumnerating = value;
+                if (!object.Equals(value, this.isEnumerating)) {
+                    this.isEnumerating = value;
                     this.OnEnumeratingChanged(value);
                 }
             }

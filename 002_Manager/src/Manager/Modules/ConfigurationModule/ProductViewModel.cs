@@ -945,7 +945,7 @@ namespace Manager.ViewModels
                 ExpireFromOptions = prodTime.ExpireFromOptions;
                 ExpireAtDayTime = TimeSpan.FromMinutes(prodTime.ExpireAtDayTimeMinute);
 
-                var dissalowed = prodTime.DisallowedHostsGroup.ToDictionary(x => x.HostGroupId, y => y);
+                var disallowed = prodTime.DisallowedHostsGroup.ToDictionary(x => x.HostGroupId, y => y);
                 EntityLocator.HostGroups.ToList()
                     .ForEach(hostGroup =>
                     {
@@ -954,8 +954,8 @@ namespace Manager.ViewModels
                             ProductTimeId = source.Id,
                             HostGroupId = hostGroup.Value,
                             HostGroupName = hostGroup.DisplayValue,
-                            Id = dissalowed.ContainsKey(hostGroup.Value) ? dissalowed[hostGroup.Value].Id : 0,
-                            IsDisallowed = dissalowed.ContainsKey(hostGroup.Value) ? dissalowed[hostGroup.Value].IsDisallowed : false
+                            Id = disallowed.ContainsKey(hostGroup.Value) ? disallowed[hostGroup.Value].Id : 0,
+                            IsDisallowed = disallowed.ContainsKey(hostGroup.Value) ? disallowed[hostGroup.Value].IsDisallowed : false
                         };
 
                         DisallowedHostGroups.Add(disallowHost);

@@ -16,7 +16,7 @@ namespace Manager.Modules
     {
 
         private object currentView;
-        private SkinInterfaces.IExecutionChangedAwareCommand caneclCommand;
+        private SkinInterfaces.IExecutionChangedAwareCommand cancelCommand;
 
         [ImportingConstructor]
         public ShiftManagerViewModel(ShiftManagerView view) : base(view)
@@ -24,7 +24,7 @@ namespace Manager.Modules
 
         }
 
-        public SkinInterfaces.IExecutionChangedAwareCommand CancelCommand { get => caneclCommand; set => SetProperty(ref caneclCommand, value); }
+        public SkinInterfaces.IExecutionChangedAwareCommand CancelCommand { get => cancelCommand; set => SetProperty(ref cancelCommand, value); }
         public object CurrentView { get => currentView; set => SetProperty(ref currentView, value); }
     }
 

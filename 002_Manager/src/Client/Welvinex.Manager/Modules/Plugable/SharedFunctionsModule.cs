@@ -293,9 +293,9 @@ namespace Manager.Modules
                 {
                     assetCheckInTasks = new List<Task>();
 
-                    foreach (int assertId in user.UserAssets.Select(a => a.AssetId).ToList())
+                    foreach (int assetId in user.UserAssets.Select(a => a.AssetId).ToList())
                     {
-                        assetCheckInTasks.Add(CurrentService.AssetCheckInAsync(assertId));
+                        assetCheckInTasks.Add(CurrentService.AssetCheckInAsync(assetId));
                     }
                 }
 
