@@ -69,13 +69,13 @@ namespace Manager.Modules
                         }
 
                         //Find transaction
-                        var F = new FilterSet()
+                        var FILTER = new FilterSet()
                         {
                             new Filter("AssetId", asset.Id, Op.Equal),
                             new Filter("IsActive", true, Op.Equal),
                         };
-                        var T = (await CurrentService.AssetTransactionGetAsync(F)).FirstOrDefault();
-                        if (T != null)
+                        var TRANSACTION = (await CurrentService.AssetTransactionGetAsync(FILTER)).FirstOrDefault();
+                        if (TRANSACTION != null)
                         {
                             //Asset already checked out
                             string MESSAGE = Loc("WARNING_ASSET_CHECKED_OUT_BY_ANOTHER_USER");

@@ -635,10 +635,10 @@ namespace Manager.ViewModels
                     byte[] data = null;
                     if (Clipboard.ContainsData("PNG"))
                     {
-                        var obj = Clipboard.GetData("PNG") as MemoryStream;
+                        var pngStream = Clipboard.GetData("PNG") as MemoryStream;
 
-                        var bmp = new Bitmap(obj);
-                        data = obj.ToArray();
+                        var bmp = new Bitmap(pngStream);
+                        data = pngStream.ToArray();
                     }
                     else if (Clipboard.ContainsImage())
                         data = Imaging.GetEncodedImageData(Clipboard.GetImage(), ".jpg");
