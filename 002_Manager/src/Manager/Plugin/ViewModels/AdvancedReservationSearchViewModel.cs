@@ -191,47 +191,41 @@ namespace Manager.ViewModels
             filter.End = this.Filters.DateTo;
             IEnumerable<ReservationInfo> allReservations = await service.ReservationInfoGetAsync(filter);
             this.Reservations =
-                allReservations.Where((Func<ReservationInfo, bool>)(reservationDetails => reservationDetails.Status != ReservationStatus.Completed)).Select<ReservationInfo, ReservationDetailsViewModel>((Func<ReservationInfo, ReservationDetailsViewModel>)(reservationDetails => new ReservationDetailsViewModel()
+                allReservations.Where(reservationDetails => reservationDetails.Status != ReservationStatus.Completed).Select(reservationDetails => new ReservationDetailsViewModel()
                 {
                     Id = reservationDetails.Id,
                     Pin = reservationDetails.Pin,
                     UserId = reservationDetails.UserId,
-                    Username = reservationDetails.UserId.HasValue ? this.UserMemberLocator.EnumerableSource.Where<UserMemberViewModel>((Func<UserMemberViewModel, bool>)(user => user.Id == reservationDetails.UserId.Value)).Select<UserMemberViewModel, string>((Func<UserMemberViewModel, string>)(user => user.UserName)).FirstOrDefault<string>() : string.Empty,
+                    Username = reservationDetails.UserId.HasValue ? this.UserMemberLocator.EnumerableSource.Where(user => user.Id == reservationDetails.UserId.Value).Select(user => user.UserName).FirstOrDefault() : string.Empty,
                     Date = reservationDetails.Date,
                     Duration = reservationDetails.Duration,
                     ContactPhone = reservationDetails.ContactPhone,
                     ContactEmail = reservationDetails.ContactEmail,
                     Note = reservationDetails.Note,
                     Status = reservationDetails.Status,
-                    Hosts = reservationDetails.Hosts.Select<ReservationHostInfo, HostItemViewModel>((Func<ReservationHostInfo, HostItemViewModel>)(a => new HostItemViewModel()
+                    Hosts = reservationDetails.Hosts.Select(a => new HostItemViewModel()
                     {
                         Id = a.HostId
-                    })).ToList<HostItemViewModel>(),
-                    Users = new ObservableCollection<UserItemViewModel>(reservationDetails.Users.Select<ReservationUserInfo, UserItemViewModel>((Func<ReservationUserInfo, UserItemViewModel>)(a => new UserItemViewModel()
+                    }).ToList(),
+                    Users = new ObservableCollection<UserItemViewModel>(reservationDetails.Users.Select(a => new UserItemViewModel()
                     {
                         Id = a.UserId
-                    })).ToList<UserItemViewModel>())
-                })).ToList<ReservationDetailsViewModel>();
+                    }).ToList())
+                }).ToList();
             this.ReservationsView.Refresh();
         }
 
         private bool FilterReservation(object item)
         {
             ReservationDetailsViewModel reservation = item as ReservationDetailsViewModel;
-            int? id;
             if (this.Filters.Id.HasValue)
             {
-                id = new int?(reservation.Id);
-                int? nullable = this.Filters.Id;
-                if (!id.ToString().StartsWith(nullable.ToString()))
+                if (!reservation.Id.ToString().StartsWith(this.Filters.Id.ToString()))
                     return false;
             }
-            int? userId = this.Filters.UserId;
-            if (userId.HasValue)
+            if (this.Filters.UserId.HasValue)
             {
-                int? nullable = this.Filters.UserId;
-                int? nullable2 = reservation.UserId;
-                if ((nullable.GetValueOrDefault() == nullable2.GetValueOrDefault() ? (nullable.HasValue != nullable2.HasValue ? 1 : 0) : 1) != 0)
+                if (this.Filters.UserId != reservation.UserId)
                     return false;
             }
             if (!string.IsNullOrEmpty(this.Filters.ContactEmail) && (string.IsNullOrEmpty(reservation.ContactEmail) || !reservation.ContactEmail.StartsWith(this.Filters.ContactEmail)))
@@ -259,7 +253,7 @@ namespace Manager.ViewModels
             set
             {
                 base.SetProperty<List<ReservationDetailsViewModel>>(ref this._reservations, value, "Reservations");
-                this.ReservationsView = CollectionViewSource.GetDefaultView((object)this._reservations);
+                this.ReservationsView = CollectionViewSource.GetDefaultView(this._reservations);
                 this.ReservationsView.Filter = FilterReservation;
                 this.ReservationsView.Refresh();
             }
