@@ -116,14 +116,11 @@ namespace Manager.ViewModels
       }
       set
       {
-        DateTime? dateTime = value;
-        if (dateTime.HasValue)
+        if (value.HasValue)
         {
-          DateTime valueOrDefault = dateTime.Value;
-          DateTime endOfDay = valueOrDefault.Add(TimeSpan.FromMinutes(1439.0));
+          DateTime endOfDay = value.Value.Add(TimeSpan.FromMinutes(1439.0));
           endOfDay = endOfDay.Add(TimeSpan.FromSeconds(59.0));
-          dateTime = endOfDay;
-          value = dateTime;
+          value = endOfDay;
         }
         SetProperty(ref toDate, value, nameof(ToDate));
       }

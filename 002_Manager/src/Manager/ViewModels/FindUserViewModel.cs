@@ -21,8 +21,8 @@ namespace Manager.ViewModels
         [ImportingConstructor]
         public FindUserViewModel(BaseDialog dialog) : base(dialog)
         {
-            (dialog as BaseDialog).Content = new FindUserView();
-            (dialog as BaseDialog).MinWidth = 350;
+            dialog.Content = new FindUserView();
+            dialog.MinWidth = 350;
             IsSelectingContained = false;
         }
 
@@ -383,7 +383,7 @@ namespace Manager.ViewModels
         [ImportingConstructor]
         public UserBillingOptionsViewModel(BaseDialog dialog, UserBillingOptionsView view) : base(dialog)
         {
-            (dialog as BaseDialog).Content = view;
+            dialog.Content = view;
         }
 
         public bool AllowFixedTime { get; set; }

@@ -201,8 +201,7 @@ namespace Manager.ViewModels
 
         private void Recalculate()
         {
-            var o = Items.Where(iv => iv.IsChecked).Select(iv => iv.Outstanding).Sum();
-            Outstanding = o;
+            Outstanding = Items.Where(iv => iv.IsChecked).Select(iv => iv.Outstanding).Sum();
         }
 
         public async Task LoadRefunds()

@@ -157,12 +157,10 @@ namespace Manager.ViewModels
         {
             base.OnRemoved(item);
 
-            var proxy = item;
-
             //remove all proxies from child view models
             foreach(var childViewModel in ChildModels)
             {
-                childViewModel.Items.Where(x => x.Proxy == proxy).ToList().ForEach(x => childViewModel.Remove(x));
+                childViewModel.Items.Where(x => x.Proxy == item).ToList().ForEach(x => childViewModel.Remove(x));
             }
         }
 

@@ -23,8 +23,7 @@ namespace Manager.ViewModels
                 if (item is IProxyItem proxyItem && proxyItem.Id != 0)
                 {
                     var servicesManagerService = ImportComposer.Container.GetExportedValue<IServicesManagerService>();
-                    var task = await ((WelvinexService)servicesManagerService.Current).DeploymentGetDependentAppAync(proxyItem.Id);
-                    DependentItems = task;
+                    DependentItems = await ((WelvinexService)servicesManagerService.Current).DeploymentGetDependentAppAync(proxyItem.Id);
                 }
                 else
                     DependentItems = null;

@@ -15,7 +15,7 @@ namespace Manager.ViewModels
         [ImportingConstructor]
         public PaymentProviderOptionsEditContext(BaseDialog view, CompositionService compositionService, PaymentProviderOptionsView reportScheduleView) : base(view)
         {
-            ((System.Windows.Controls.ContentControl)this.ViewCore).Content = reportScheduleView;
+            this.ViewCore.Content = reportScheduleView;
         }
 
         public PaymentProviderOptionsViewModel EditContext

@@ -160,8 +160,7 @@ namespace Manager.ViewModels
             }
             catch (SharedLib.Dispatcher.Exceptions.AccessDeniedException aex)
             {
-                var msg = aex.Message;
-                await DetailMessageService.ShowErrorMessageAsync(msg);
+                await DetailMessageService.ShowErrorMessageAsync(aex.Message);
             }
             catch (Exception e)
             {
