@@ -89,7 +89,7 @@ namespace Manager.ViewModels
             {
                 if (IsSingleInvoice)
                 {
-                    if (PaymentsFullMethodViewModel.SelectedItem?.Id == 0)
+                    if (PaymentsFullMethodViewModel.SelectedItem?.Id == (int)PaymentMethodType.Custom)
                     {
                         if (PaymentsViewModel.TotalRequired > 0)
                             return PaymentsViewModel.TotalRequired > PaymentsViewModel.TotalPaid;

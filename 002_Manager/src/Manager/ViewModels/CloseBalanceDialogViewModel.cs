@@ -64,20 +64,20 @@ namespace Manager.ViewModels
         protected override bool OnCanAcceptCommand(object parameter)
         {
             var total = Model.PaymentsViewModel.TotalRequired;
-            if (Model.PaymentsFullMethodViewModel.SelectedItem?.Id == -3 && Model.UserViewModel.SelectedItem?.Deposits < total)
+            if (Model.PaymentsFullMethodViewModel.SelectedItem?.Id == (int)SharedLib.PaymentMethodType.Deposit && Model.UserViewModel.SelectedItem?.Deposits < total)
             {
                 return false;
             }
             if (!Model.IsSingleInvoice)
             {
-                if (Model.PaymentsFullMethodViewModel.SelectedItem?.Id == 0 && Model.PaymentsViewModel.IsFulFielld == false)
+                if (Model.PaymentsFullMethodViewModel.SelectedItem?.Id == (int)SharedLib.PaymentMethodType.Custom && Model.PaymentsViewModel.IsFulFielld == false)
                 {
                     return false;
                 }
             }
             else
             {
-                if (Model.PaymentsFullMethodViewModel.SelectedItem?.Id == 0 && Model.PaymentsViewModel.TotalPaid <= 0)
+                if (Model.PaymentsFullMethodViewModel.SelectedItem?.Id == (int)SharedLib.PaymentMethodType.Custom && Model.PaymentsViewModel.TotalPaid <= 0)
                 {
                     return false;
                 }
