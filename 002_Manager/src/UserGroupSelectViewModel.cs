@@ -12,7 +12,7 @@ namespace Manager.ViewModels
 	[PartCreationPolicy(CreationPolicy.NonShared)]
 	public class UserGroupSelectViewModel : ItemsListViewModelBaseOfType<UserGroupEditViewModelProxy, UserGroupSelectView>, IPartImportsSatisfiedNotification
 	{
-		TaskCompletionSource<bool> ccts = new TaskCompletionSource<bool>();
+		TaskCompletionSource<bool> tcs = new TaskCompletionSource<bool>();
 
 		[ImportingConstructor]
 		public UserGroupSelectViewModel(UserGroupSelectView view) : base(view)
@@ -32,14 +32,14 @@ namespace Manager.ViewModels
 
 		protected override void OnAcceptCommand(object parameter)
 		{
-			ccts.TrySetResult(true);
+			tcs.TrySetResult(true);
 		}
 
 		public async Task<UserGroupEditViewModelProxy> SelectAsync()
 		{
 			await MessageService.ShowMetroDialogAsync(Dialog);
 
-			var result = await Dialog.WaitForCloseAsync(ccts);
+			var result = await Dialog.WaitForCloseAsync(tcs);
 
 			await MessageService.HideMetroDialogAsync(Dialog);
 
@@ -55,7 +55,7 @@ namespace Manager.ViewModels
 
 		public void OnImportsSatisfied()
 		{
-			var closeCommand = new SimpleCommand<object, object>(x => true, y => ccts.TrySetResult(false));
+			var closeCommand = new SimpleCommand<object, object>(x => true, y => tcs.TrySetResult(false));
 
 			Dialog.DialogSettings.AnimateHide = false;
 			Dialog.DialogSettings.AnimateShow = false;

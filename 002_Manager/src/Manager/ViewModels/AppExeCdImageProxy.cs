@@ -86,18 +86,18 @@ namespace Manager.ViewModels
 
         public AppExeCdImage ToSource()
         {
-            AppExeCdImage appExe = new AppExeCdImage();
+            AppExeCdImage cdImage = new AppExeCdImage();
 
-            appExe.Id = this.Id;
-            appExe.AppExeId = this.AppExeId;
+            cdImage.Id = this.Id;
+            cdImage.AppExeId = this.AppExeId;
 
-            appExe.CheckExitCode = this.checkExitCode;
+            cdImage.CheckExitCode = this.checkExitCode;
 
-            appExe.DeviceId = this.deviceId;
-            appExe.MountOptions = this.mountOptions;
-            appExe.Path = this.path;
+            cdImage.DeviceId = this.deviceId;
+            cdImage.MountOptions = this.mountOptions;
+            cdImage.Path = this.path;
 
-            return appExe;
+            return cdImage;
         }
 
         public void FromSource(AppExeCdImage source)

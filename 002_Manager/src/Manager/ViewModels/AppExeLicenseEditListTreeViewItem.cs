@@ -82,14 +82,14 @@ namespace Manager.ViewModels
 
         public AppExeMaxUser ToSource()
         {
-            AppExeMaxUser appExe = new AppExeMaxUser();
+            AppExeMaxUser maxUser = new AppExeMaxUser();
 
-            appExe.Id = this.Id;
-            appExe.AppExeId = this.AppExeId;
-            appExe.Mode = this.Mode;
-            appExe.MaxUsers = this.MaxUsers;
+            maxUser.Id = this.Id;
+            maxUser.AppExeId = this.AppExeId;
+            maxUser.Mode = this.Mode;
+            maxUser.MaxUsers = this.MaxUsers;
 
-            return appExe;
+            return maxUser;
         }
 
         public void FromSource(AppExeMaxUser source)

@@ -13,9 +13,9 @@ namespace Manager.ViewModels
         PaymentProviderOptionsViewModel editContext;
 
         [ImportingConstructor]
-        public PaymentProviderOptionsEditContext(BaseDialog view, CompositionService compositionService, PaymentProviderOptionsView reportScheduleView) : base(view)
+        public PaymentProviderOptionsEditContext(BaseDialog view, CompositionService compositionService, PaymentProviderOptionsView optionsView) : base(view)
         {
-            this.ViewCore.Content = reportScheduleView;
+            this.ViewCore.Content = optionsView;
         }
 
         public PaymentProviderOptionsViewModel EditContext
