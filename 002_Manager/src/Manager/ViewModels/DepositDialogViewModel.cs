@@ -32,7 +32,7 @@ namespace Manager.ViewModels
 
         private bool isOpen;
 
-        private AsyncManualResetEvent mr = new AsyncManualResetEvent();
+        private AsyncManualResetEvent waitEvent = new AsyncManualResetEvent();
 
         public decimal ResultAmount { get; protected set; }
 
@@ -139,6 +139,6 @@ namespace Manager.ViewModels
             set => SetProperty(ref isOpen, value);
         }
 
-        public AsyncManualResetEvent WaitEvent => mr;
+        public AsyncManualResetEvent WaitEvent => waitEvent;
     }
 }

@@ -74,24 +74,24 @@ namespace Manager.ViewModels
 
 		protected override void OnMoveDownCommand(object parameter)
 		{
-			var tmp = SelectedItem.DisplayOrder + 1;
-			var o = currentGroupItems.Where(a => a.DisplayOrder == tmp).FirstOrDefault();
-			if (o is object)
+			var targetOrder = SelectedItem.DisplayOrder + 1;
+			var other = currentGroupItems.Where(a => a.DisplayOrder == targetOrder).FirstOrDefault();
+			if (other is object)
 			{
-				o.DisplayOrder = SelectedItem.DisplayOrder;
-				SelectedItem.DisplayOrder = tmp;
+				other.DisplayOrder = SelectedItem.DisplayOrder;
+				SelectedItem.DisplayOrder = targetOrder;
 				Refresh();
 				ResetCommands();
 			}
 		}
 		protected override void OnMoveUpCommand(object parameter)
 		{
-			var tmp = SelectedItem.DisplayOrder - 1;
-			var o = currentGroupItems.Where(a => a.DisplayOrder == tmp).FirstOrDefault();
-			if (o is object)
+			var targetOrder = SelectedItem.DisplayOrder - 1;
+			var other = currentGroupItems.Where(a => a.DisplayOrder == targetOrder).FirstOrDefault();
+			if (other is object)
 			{
-				o.DisplayOrder = SelectedItem.DisplayOrder;
-				SelectedItem.DisplayOrder = tmp;
+				other.DisplayOrder = SelectedItem.DisplayOrder;
+				SelectedItem.DisplayOrder = targetOrder;
 				Refresh();
 				ResetCommands();
 			}

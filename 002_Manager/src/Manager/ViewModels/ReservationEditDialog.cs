@@ -229,19 +229,19 @@ namespace Manager.ViewModels
         {
             if (e.PropertyName == nameof(AvailableSelectableListItemViewModel.IsSelected))
             {
-                AvailableSelectableListItemViewModel tmp = (AvailableSelectableListItemViewModel)sender;
-                if (tmp.IsSelected)
+                AvailableSelectableListItemViewModel availableHost = (AvailableSelectableListItemViewModel)sender;
+                if (availableHost.IsSelected)
                 {
                     EditContext.Hosts.Add(new HostItemViewModel()
                     {
-                        Id = tmp.Item.Id,
-                        Number = HostLocator.EnumerableSource.Where(host => host.Id == tmp.Item.Id).Select(host => host.Number).FirstOrDefault(),
-                        Name = HostLocator.EnumerableSource.Where(host => host.Id == tmp.Item.Id).Select(host => host.Name).FirstOrDefault()
+                        Id = availableHost.Item.Id,
+                        Number = HostLocator.EnumerableSource.Where(host => host.Id == availableHost.Item.Id).Select(host => host.Number).FirstOrDefault(),
+                        Name = HostLocator.EnumerableSource.Where(host => host.Id == availableHost.Item.Id).Select(host => host.Name).FirstOrDefault()
                     });
                 }
                 else
                 {
-                    HostItemViewModel hostItemViewModel = EditContext.Hosts.Where(a => a.Id == tmp.Item.Id).FirstOrDefault();
+                    HostItemViewModel hostItemViewModel = EditContext.Hosts.Where(a => a.Id == availableHost.Item.Id).FirstOrDefault();
                     if (hostItemViewModel != null)
                         EditContext.Hosts.Remove(hostItemViewModel);
                 }

@@ -172,17 +172,17 @@ namespace Manager.ViewModels
             {
                 Add(i);
             }
-            var li = items.SingleOrDefault(x => x.IsDefault);
-            if (li == null)
+            var defaultBillRate = items.SingleOrDefault(x => x.IsDefault);
+            if (defaultBillRate == null)
             {
-                li = CompositionService.GetExportedValue<BillRateViewModel>();
-                li.IsDefault = true;
-                li.BillProfileId = Id;
-                li.ChargeEvery = 1;
-                li.ChargeAfter = 0;
+                defaultBillRate = CompositionService.GetExportedValue<BillRateViewModel>();
+                defaultBillRate.IsDefault = true;
+                defaultBillRate.BillProfileId = Id;
+                defaultBillRate.ChargeEvery = 1;
+                defaultBillRate.ChargeAfter = 0;
             }
-            DefaultRate = li;
-            Add(li);
+            DefaultRate = defaultBillRate;
+            Add(defaultBillRate);
             Refresh();
 
         }

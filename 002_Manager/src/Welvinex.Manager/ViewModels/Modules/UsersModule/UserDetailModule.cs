@@ -349,9 +349,9 @@ namespace Manager.ViewModels
         {
             try
             {
-                if (CompositionService.GetExportedValue<CameraCaptureViewModel>().CaptureImage(out byte[] a))
+                if (CompositionService.GetExportedValue<CameraCaptureViewModel>().CaptureImage(out byte[] picture))
                 {
-                    await CurrentService.UserPictureSetAsync(User.Id, a);
+                    await CurrentService.UserPictureSetAsync(User.Id, picture);
                 }
             }
             catch (Exception ex) { await DetailMessageService.ShowExceptionMessageAsync(ex); }
