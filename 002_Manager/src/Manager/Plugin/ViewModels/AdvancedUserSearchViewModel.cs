@@ -70,7 +70,7 @@ namespace Manager.ViewModels
                 }
                 else
                 {
-                    x.Value = (string)null;
+                    x.Value = null;
                 }
             });
         }
