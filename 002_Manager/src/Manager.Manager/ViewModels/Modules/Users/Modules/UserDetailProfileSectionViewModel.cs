@@ -254,7 +254,7 @@ namespace Manager.ViewModels
                     Locator.EnumerableSource
                     .Where(x => x.Id != this.UserId)
                     .Where(x => !string.IsNullOrWhiteSpace(x.UserName))
-                    .Where(x => string.Compare(x.UserName, this.UserName, true) == 0).FirstOrDefault() is IUserMemberViewModel same1)
+                    .Where(x => string.Compare(x.UserName, this.UserName, true) == 0).FirstOrDefault() is IUserMemberViewModel userWithSameName)
                 {
                     var msg = LocalizationService.Loc("VE_NAME_USED");
                     this.AddError(propertyName, msg);
@@ -277,10 +277,10 @@ namespace Manager.ViewModels
                     if (this.Locator.EnumerableSource
                         .Where(x => x.Id != this.UserId)
                         .Where(x => !string.IsNullOrWhiteSpace(x.Email))
-                        .Where(x => string.Compare(x.Email, this.Email, true) == 0).FirstOrDefault() is IUserMemberViewModel same2)
+                        .Where(x => string.Compare(x.Email, this.Email, true) == 0).FirstOrDefault() is IUserMemberViewModel userWithSameEmail)
                     {
                         var msg = LocalizationService.Loc("VE_EMAIL_USED_BY");
-                        msg = string.Format(msg, same2.UserName);
+                        msg = string.Format(msg, userWithSameEmail.UserName);
                         this.AddError(propertyName, msg);
                     }
                 }
@@ -293,10 +293,10 @@ namespace Manager.ViewModels
                     if (this.Locator.EnumerableSource
                         .Where(x => x.Id != this.UserId)
                         .Where(x => !string.IsNullOrWhiteSpace(x.Identification))
-                        .Where(x => string.Compare(x.Identification, this.Identification, true) == 0).FirstOrDefault() is IUserMemberViewModel same3)
+                        .Where(x => string.Compare(x.Identification, this.Identification, true) == 0).FirstOrDefault() is IUserMemberViewModel userWithSameIdentification)
                     {
                         var msg = LocalizationService.Loc("VE_IDENTIFICATION_USED_BY");
-                        msg = string.Format(msg, same3.UserName);
+                        msg = string.Format(msg, userWithSameIdentification.UserName);
                         this.AddError(propertyName, msg);
                     }
                 }
