@@ -454,8 +454,8 @@ namespace Manager.Services
 
             try
             {
-                var pbs = await CurrentService.StockGetAsync();
-                stockLevelsStore = pbs.ToDictionary(entity => entity.ProductId, value => new KeyValuePair<StockTransaction, StockTransactionViewModel>(value, new StockTransactionViewModel(value)));
+                var stocks = await CurrentService.StockGetAsync();
+                stockLevelsStore = stocks.ToDictionary(entity => entity.ProductId, value => new KeyValuePair<StockTransaction, StockTransactionViewModel>(value, new StockTransactionViewModel(value)));
                 stockLevelsStore.Values.Select(x => x.Value).ToList().ForEach(m => BindingOperations.AccessCollection(stockLevelsBindable, () => { stockLevelsBindable.Add(m); }, true));
             }
             catch (Exception ex)
@@ -484,8 +484,8 @@ namespace Manager.Services
 
             try
             {
-                var pms = await CurrentService.PresetTimeSaleMoneyGetAsync();
-                presetTimeMoneyStore = pms.ToDictionary(entity => entity.Id, model => new PresetTimeSaleMoneyViewModel(model));
+                var presetTimeMoney = await CurrentService.PresetTimeSaleMoneyGetAsync();
+                presetTimeMoneyStore = presetTimeMoney.ToDictionary(entity => entity.Id, model => new PresetTimeSaleMoneyViewModel(model));
                 presetTimeMoneyStore.Values.ToList().ForEach(m => BindingOperations.AccessCollection(presetTimeMoneyBindable, () => { presetTimeMoneyBindable.Add(m); }, true));
 
             }
@@ -496,8 +496,8 @@ namespace Manager.Services
 
             try
             {
-                var pms = await CurrentService.PresetTimeSaleGetAsync();
-                presetTimeStore = pms.ToDictionary(entity => entity.Id, model => new PresetTimeSaleViewModel(model));
+                var presetTime = await CurrentService.PresetTimeSaleGetAsync();
+                presetTimeStore = presetTime.ToDictionary(entity => entity.Id, model => new PresetTimeSaleViewModel(model));
                 presetTimeStore.Values.ToList().ForEach(m => BindingOperations.AccessCollection(presetTimeBindable, () => { presetTimeBindable.Add(m); }, true));
 
             }
