@@ -73,9 +73,9 @@ namespace Manager.Views
             if (_controlInternalRegion == null)
             {
                 _controlInternalRegion = Manager.VisualTreeHelpers.FindChild<ScrollViewer>(Schedule1, "PART_HorizontalResourceScroller");
-                var dad = Manager.VisualTreeHelpers.FindChild<Syncfusion.UI.Xaml.Schedule.UniformStackPanel>(Schedule1, "resourcePanel");
+                var resourcePanel = Manager.VisualTreeHelpers.FindChild<Syncfusion.UI.Xaml.Schedule.UniformStackPanel>(Schedule1, "resourcePanel");
 
-                dad.SizeChanged += ResourcePanel_SizeChanged;
+                resourcePanel.SizeChanged += ResourcePanel_SizeChanged;
 
                 if (_controlInternalRegion != null)
                 {
