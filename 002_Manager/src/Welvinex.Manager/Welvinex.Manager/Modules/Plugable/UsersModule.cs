@@ -1440,10 +1440,10 @@ namespace Manager.Modules
                 int? userId = null;
                 ManagerConfig config = ConfigurationService.GetConfiguration();
 
-                var makedialog = CompositionService.GetExport<UserEditViewModel>();
+                var dialog = CompositionService.GetExport<UserEditViewModel>();
                 try
                 {
-                    var viewModel = makedialog.Value;
+                    var viewModel = dialog.Value;
                     viewModel.FromSource(new UserMember());
                     lock (USER_GROUP_COLLECTION_LOCK)
                     {
@@ -1480,7 +1480,7 @@ namespace Manager.Modules
                 finally
                 {
                     userEditViewModelIsVisible = false;
-                    CompositionService.ReleaseExport(makedialog);
+                    CompositionService.ReleaseExport(dialog);
                 }
 
                 if (insertSuccess && config != null)
