@@ -945,7 +945,7 @@ namespace Manager.Modules
         void OnCategoryRemoveInternal(int categoryId, int? parentId)
         {
             appCategoryEntities.Remove(categoryId);
-            var defaultViewModel = appCategoryViewModels[categoryId];
+            var categoryModel = appCategoryViewModels[categoryId];
 
             var binder = moveToMenuBinders[categoryId];
             moveToMenuBinders.Remove(categoryId);
@@ -955,11 +955,11 @@ namespace Manager.Modules
             var parentModel = parentId != null ? appCategoryViewModels[parentId.GetValueOrDefault()] : null;
             if (parentModel == null)
             {
-                ViewModel.Remove(defaultViewModel);
+                ViewModel.Remove(categoryModel);
             }
             else
             {
-                parentModel.Children.Remove(defaultViewModel);
+                parentModel.Children.Remove(categoryModel);
             }
 
             // Select
@@ -972,9 +972,9 @@ namespace Manager.Modules
             appEntities.Remove(appId);
 
             var model = appViewModels[appId];
-            var defaultViewModel = appCategoryViewModels[entity.AppCategoryId];
+            var categoryModel = appCategoryViewModels[entity.AppCategoryId];
 
-            defaultViewModel.Children.Remove(model);
+            categoryModel.Children.Remove(model);
         }
 
         void OnCategoryMoveInternal(int categoryId, int? newParentId, int? previousParentId)
