@@ -11,8 +11,8 @@ namespace Manager.ViewModels
         [ImportingConstructor]
         public AssetCheckOutDialogViewModel(Views.BaseDialog dialog, AssetCheckOutViewModel viewModel) : base(dialog)
         {
-            viewModel.AcceptCommand = (SimpleCommand<object, object>)this.AcceptCommand;
-            viewModel.CancelCommand = (SimpleCommand<object, object>)this.CancelCommand;
+            viewModel.AcceptCommand = this.AcceptCommand;
+            viewModel.CancelCommand = this.CancelCommand;
 
             this.Model = viewModel;
             this.Dialog.Content = viewModel.View;

@@ -215,7 +215,7 @@ namespace Manager.Services
 		{
 
 			Dispatcher.ThrowIfInvalidDispatcher();
-			var opParam = Dispatcher.CreateSyncOperation(CommandType.HostBase, ManagerToServiceOpType.AppStatGetEntity, (object)filter);
+			var opParam = Dispatcher.CreateSyncOperation(CommandType.HostBase, ManagerToServiceOpType.AppStatGetEntity, filter);
 			opParam.StartEx();
 			opParam.WaitCompleteEx();
 

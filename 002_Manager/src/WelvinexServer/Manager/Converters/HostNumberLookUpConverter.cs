@@ -17,7 +17,7 @@ namespace Manager.Converters
 				SelectDisplayViewModel<int, string, Welvinex.DAL.Entities.Host> o = Locator.Hosts.Where(x => x.Value == hostId).SingleOrDefault();
 				if (o != null)
 				{
-					return ((SelectDisplayViewModel<int, string, Welvinex.DAL.Entities.Host>)o).Entity.Number;
+					return o.Entity.Number;
 				}
 			}
 			return value;

@@ -18,11 +18,11 @@ namespace Manager.Converters
 					TimeSpan ts = TimeSpan.FromSeconds(seconds);
 					if (ts.TotalSeconds < 0)
 					{
-						return String.Format("-{0}h {1}m", Math.Abs((int)ts.TotalHours), Math.Abs((int)ts.Minutes));
+						return String.Format("-{0}h {1}m", Math.Abs((int)ts.TotalHours), Math.Abs(ts.Minutes));
 					}
 					else
 					{
-						return String.Format("{0}h {1}m", Math.Abs((int)ts.TotalHours), Math.Abs((int)ts.Minutes));
+						return String.Format("{0}h {1}m", Math.Abs((int)ts.TotalHours), Math.Abs(ts.Minutes));
 					}
 				}
 				catch (OverflowException)

@@ -262,7 +262,7 @@ namespace Manager.ViewModels
         {
             foreach (ITreeItemViewModelObservable item in Children)
             {
-                ITreeItemViewModel tree = ((ITreeItemViewModel)item);
+                ITreeItemViewModel tree = item;
 
                 // Ensure parent
                 tree.Parent = this;
