@@ -389,7 +389,7 @@ namespace Manager.Modules
                 throw new System.ArgumentNullException("entity");
             }
 
-            var user = (UserMemberViewModel)null;
+            UserMemberViewModel user = null;
 
             lock (USER_COLLECTION_LOCK)
             {
@@ -442,7 +442,7 @@ namespace Manager.Modules
 
         private void Remove(int itemId)
         {
-            var user = (UserMemberViewModel)null;
+            UserMemberViewModel user = null;
 
             lock (USER_COLLECTION_LOCK)
             {
@@ -523,7 +523,7 @@ namespace Manager.Modules
             user.AvailableTime = balance.AvailableTime;
             user.AvailableCreditedTime = balance.AvailableCreditedTime;
             user.UsageBalance = balance.UsageBalance;
-            user.IsUnpaid = balance.OnInvoices + balance.OnUninvoicedUsage > (decimal)0;
+            user.IsUnpaid = balance.OnInvoices + balance.OnUninvoicedUsage > 0m;
         }
 
         private void ProcessUserCreditState(UserMemberViewModel user)
@@ -543,7 +543,7 @@ namespace Manager.Modules
             var negativeBalanceEnabled = group?.IsNegativeBalanceAllowed == true;
             user.IsUserGroupNegativeBalanceEnabled = negativeBalanceEnabled;
             user.NegativeBalanceEnabled = user.IsNegativeBalanceAllowed ?? negativeBalanceEnabled;
-            user.CreditLimit = group?.CreditLimit ?? (decimal)0;
+            user.CreditLimit = group?.CreditLimit ?? 0m;
             user.CreditLimitOptions = group?.CreditLimitOptions ?? CreditLimitOptionType.None;
         }
 
@@ -977,7 +977,7 @@ namespace Manager.Modules
         {
             try
             {
-                var user = (UserMemberViewModel)null;
+                UserMemberViewModel user = null;
 
                 if (e.Type != UserChangeType.Created)
                 {
@@ -2240,7 +2240,7 @@ namespace Manager.Modules
 
         public UserMemberViewModel TryGetViewModel(int itemId)
         {
-            var user = (UserMemberViewModel)null;
+            UserMemberViewModel user = null;
 
             lock (DEFAULT_OP_LOCK)
             {
