@@ -148,9 +148,7 @@ namespace Manager.Services
              {
                  MessageDialogResult res = await DialogManager.ShowMessageAsync(ShellView, title, message, (MessageDialogStyle)style, settings);
 
-                 ManagerMessageDialogResult result = (ManagerMessageDialogResult)res;
-
-                 return result;
+                 return (ManagerMessageDialogResult)res;
              });
 
             return await invoker.Result;

@@ -28,8 +28,7 @@ namespace Manager.Converters
         {
             try
             {
-                TimeSpan ts = TimeSpan.FromSeconds(double.Parse(value as string));
-                return ts;
+                return TimeSpan.FromSeconds(double.Parse(value as string));
             }
             catch
             {
