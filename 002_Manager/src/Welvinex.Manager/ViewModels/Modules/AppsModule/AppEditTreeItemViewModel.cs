@@ -142,13 +142,13 @@ namespace Manager.ViewModels
                     case AgeRatingType.ESRB:
                         if (!Enum.IsDefined(typeof(ESRB), AgeRating))
                         {
-                            AgeRating = -22;
+                            AgeRating = (int)ESRB.E;
                         }
                         break;
                     case AgeRatingType.PEGI:
                         if (!Enum.IsDefined(typeof(PEGI), AgeRating))
                         {
-                            AgeRating = -1;
+                            AgeRating = (int)PEGI.PEGI3;
                         }
                         break;
                     case AgeRatingType.Manual:
