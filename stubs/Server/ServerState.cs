@@ -37,7 +37,7 @@ namespace Welvinex.Server.StandIn
         private static readonly Regex GENERIC_NAME = new Regex("^(Rep)?(?<entity>[A-Z][A-Za-z]*?)(?<verb>Get|GetAll|GetBasic|GetEntity|Add|AddEntity|Create|Update|UpdateBasic|UpdateEntity|Remove|RemoveEntity|Delete)$");
 
         /// <summary>
-        /// The first-commit adds that return the new id instead of the entity.
+        /// The adds that return the new id instead of the entity.
         /// </summary>
         private static readonly ManagerToServiceOpType[] ADD_RETURNS_ID = { ManagerToServiceOpType.AppCategoryAddEntity, ManagerToServiceOpType.AppEnterpriseAddEntity };
 
