@@ -72,8 +72,8 @@ namespace Manager.Modules
 
             paymentMethods = await service.PaymentMethodGetAsync(default(CancellationToken));
 
-            var ddt = await service.DeviceGetAsync(new DevicesFilter() { DeviceType = DeviceType.HdmiVideoDevice, Pagination = new ModelFilterPagination() { Limit = 1000000 } }, default(CancellationToken));
-            hdmiDevices = ddt.Data.Select(a => new DeviceHdmi()
+            var devices = await service.DeviceGetAsync(new DevicesFilter() { DeviceType = DeviceType.HdmiVideoDevice, Pagination = new ModelFilterPagination() { Limit = 1000000 } }, default(CancellationToken));
+            hdmiDevices = devices.Data.Select(a => new DeviceHdmi()
             {
                 Id = a.Id,
                 Name = a.Name,
@@ -106,17 +106,17 @@ namespace Manager.Modules
                 if (!string.IsNullOrEmpty(smsProvider.OptionsType))
                 {
                     var stov = await service.StoreOptionsReadAsync(smsProvider.OptionsType, default(CancellationToken));
-                    var ppwp = new SmsProviderViewModel();
-                    ppwp.SmsProvider = smsProvider;
-                    var ppoVms = new List<SmsProviderOptionViewModel>();
+                    var smsProviderViewModel = new SmsProviderViewModel();
+                    smsProviderViewModel.SmsProvider = smsProvider;
+                    var optionViewModels = new List<SmsProviderOptionViewModel>();
                     foreach (var item in stov.ValueStore)
                     {
-                        var ppo = new SmsProviderOptionViewModel();
-                        ppo.FromSource(item);
-                        ppoVms.Add(ppo);
+                        var optionViewModel = new SmsProviderOptionViewModel();
+                        optionViewModel.FromSource(item);
+                        optionViewModels.Add(optionViewModel);
                     }
-                    ppwp.InitFrom(ppoVms);
-                    smsProviders.Add(ppwp);
+                    smsProviderViewModel.InitFrom(optionViewModels);
+                    smsProviders.Add(smsProviderViewModel);
                 }
             }
 
