@@ -478,9 +478,6 @@ namespace Manager.Controls
             // desired time interval in minutes
             var minutesPerHour = MinutesPerHour;
 
-            // seconds per hour for desired time interval
-            var secondsPerHour = minutesPerHour * 60;
-
             // hours count
             var hoursMeasures = MINUTES_PER_HOUR / minutesPerHour;
 
