@@ -93,9 +93,9 @@ namespace Manager.ViewModels
             PaymentMethodsViewModel.DisallowMethod(PaymentMethodType.Return);
             PaymentMethodsViewModel.HideDisallowedMethods = true;
 
-            PaymentMethodsViewModel.SelectFirstOrDefault();
-
             PaymentMethodsViewModel.SelectedChanged += OnPaymentMethodsViewModelSelectedChanged;
+
+            PaymentMethodsViewModel.SelectFirstOrDefault();
         }
     }
 }
