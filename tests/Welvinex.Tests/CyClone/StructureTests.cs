@@ -90,5 +90,29 @@ namespace Welvinex.Tests.CyClone
             Assert.Equal(0, sync.EntriesLeft);
             Assert.Equal(100d, progress.Last().TotalProgress);
         }
+
+        [Fact]
+        public void ACanceledCopyTakesBackOnlyTheBytesItCounted()
+        {
+            File.WriteAllBytes(Path.Combine(_source, "large.bin"), new byte[3 * 8192]);
+            var structure = Snapshot();
+            var destination = new cyDirectoryInfo(_destination, true);
+            var update = structure.FromDiffList(structure.Compare(destination));
+            update.Create(_destination, true);
+
+            var sync = new cyFileStructureSync(update) { PreBufferSize = 8192 };
+            var cancel = new CancellationTokenSource();
+            sync.Progress += (sender, e) =>
+            {
+                if (sync.CurrentOffset == 8192 && sync.CurrentFile.RelativePath == "large.bin")
+                {
+                    cancel.Cancel();
+                }
+            };
+            sync.Sync(destination, false, cancel.Token);
+
+            Assert.True(cancel.IsCancellationRequested);
+            Assert.Equal(update.GetFiles().Where(f => f.RelativePath != "large.bin").Sum(f => f.Length), sync.TotalWritten);
+        }
     }
 }

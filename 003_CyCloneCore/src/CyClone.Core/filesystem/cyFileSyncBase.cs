@@ -330,10 +330,10 @@ namespace CyClone.Core
                 // now, read the source stream by buffer and write to the destination stream
                 while ((read = sourceStream.Read(bytes, 0, bufferSize)) > 0)
                 {
-                        written += read;
-                        CurrentOffset = written;
                         cToken.ThrowIfCancellationRequested();
                         destinationStream.Write(bytes, 0, read);
+                        written += read;
+                        CurrentOffset = written;
                         //before we raise a progress event, report the buffer to our main progress counter
                         AddWritten(read);
                         RaiseProgressEvent();
