@@ -15,7 +15,7 @@ namespace NetLib
     public static class NetTool
     {
         public static readonly IPEndPoint RANDOM_PORT_BROADCAST_ENDPOINT = new IPEndPoint(IPAddress.Broadcast, new Random().Next(1024, 65536));
-        public static readonly IPEndPoint FIXED_PORT_BROADCAST_ENDPOINT = new IPEndPoint(IPAddress.Broadcast, 0);
+        public static readonly IPEndPoint FIXED_PORT_BROADCAST_ENDPOINT = new IPEndPoint(IPAddress.Broadcast, 9);
 
         public static readonly IPAddress CLASS_A_IP_ADDRESS = IPAddress.Parse("255.0.0.0");
         public static readonly IPAddress CLASS_B_IP_ADDRESS = IPAddress.Parse("255.255.0.0");
