@@ -794,7 +794,10 @@ namespace CyClone.Operations
                             }
                             byte[] buffer = new byte[bufferSize];
                             Socket.ReceiveTimeout = timeout;
-                            Socket.BeginReceive(buffer, 0, bufferSize, System.Net.Sockets.SocketFlags.None, ReceiveCallBack, new MulticastPacket(buffer, bufferSize));
+                            var receive = Socket.BeginReceive(buffer, 0, bufferSize, System.Net.Sockets.SocketFlags.None, ReceiveCallBack, new MulticastPacket(buffer, bufferSize));
+                            // the receive timeout applies to synchronous receives only: time the asynchronous one out here; the failure ends the operation, so its socket is closed
+                            if (timeout > 0)
+                                System.Threading.ThreadPool.RegisterWaitForSingleObject(receive.AsyncWaitHandle, (state, timedOut) => { if (timedOut) { RaiseFailed(new System.Net.Sockets.SocketException((int)System.Net.Sockets.SocketError.TimedOut)); Socket.Close(); } }, null, timeout, true);
 
                             RaiseOperationStateChange(OperationState.Updated, type);
                         }

@@ -87,6 +87,29 @@ namespace Welvinex.Tests.CyClone
             Assert.False(new cyRemoteFileInfo(Path.Combine(_folder, "missing.bin"), _client, true).Exists);
         }
 
+        [Fact]
+        public void AMulticastReadThatGetsNoDatagramFailsAfterItsTimeoutAndFreesItsPort()
+        {
+            int port;
+            using (var free = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+            {
+                port = ((IPEndPoint)free.Client.LocalEndPoint).Port;
+            }
+
+            for (var i = 0; i < 2; i++)
+            {
+                var operation = _client.CreateSyncOperation(CommandType.DeviceOperation, FileOperations.DestinationAdd, "239.255.42.1", port);
+                operation.Timeout = 5000;
+                operation.StartEx();
+
+                operation.SendUpdate(MulticastOperations.Write, 1024, 200);
+                operation.WaitUpdateEx();
+
+                Assert.Equal(SocketError.TimedOut, Assert.Throws<SocketException>(() => operation.WaitUpdateEx()).SocketErrorCode);
+                operation.Release();
+            }
+        }
+
         private class Dispatcher : MessageDispatcherBase
         {
             public Dispatcher() : base(false, true)
@@ -110,6 +133,7 @@ namespace Welvinex.Tests.CyClone
                     [FileOperations.HashStream] = cmd => new StreamHashOperation(cmd),
                     [FileOperations.GetFileAttributesEx] = cmd => new GetFileInfoOperation(cmd),
                     [FileOperations.CreateDirectory] = cmd => new CreateDirectoryOperation(cmd),
+                    [FileOperations.DestinationAdd] = cmd => new MulticastStreamOperation(cmd),
                 };
 
             public override bool TryParse(IDispatcherCommand cmd)
