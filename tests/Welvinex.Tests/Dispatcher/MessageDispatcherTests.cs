@@ -102,6 +102,19 @@ namespace Welvinex.Tests.Dispatcher
         }
 
         [Fact]
+        public void AMessageHoldingATypeOutsideTheProgramIsNotRead()
+        {
+            var foreign = Create(ManagerToServiceOpType.StockAdd, 1, 1, new Version(1, 0));
+            foreign.Timeout = 500;
+            Assert.Throws<TimeoutException>(() => foreign.StartEx());
+
+            var operation = Create(ManagerToServiceOpType.StockAdd, 1, 1);
+            operation.StartEx();
+            operation.WaitCompleteEx();
+            Assert.Equal(2, ((object[])operation.Data)[0]);
+        }
+
+        [Fact]
         public void OperationNoParserHandlesIsRefused()
         {
             var operation = _client.CreateSyncOperation(CommandType.Retrieve, FileOperations.FileExists, "a");

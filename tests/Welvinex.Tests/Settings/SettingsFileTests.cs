@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using SharedLib;
 using SharedLib.Configuration;
 using Xunit;
@@ -35,6 +37,19 @@ namespace Welvinex.Tests.Settings
             Assert.Equal(30, copy.TurnOffTimeOut);
             Assert.Equal("qZk+NkcGgWq6PiVxeFDCbJzQ2J0=", copy.ManagerPassword);
             Assert.False(copy.FirstRun);
+        }
+
+        [Fact]
+        public void ASettingsFileHoldingATypeOutsideTheProgramIsNotRead()
+        {
+            Directory.CreateDirectory(folder);
+            var fileName = Path.Combine(folder, "Settings.gcf");
+            using (var stream = File.Create(fileName))
+            {
+                new BinaryFormatter().Serialize(stream, new Version(1, 0));
+            }
+
+            Assert.Throws<SerializationException>(() => SharedSettings.FromFile<ClientSettings>(fileName));
         }
 
         [Fact]

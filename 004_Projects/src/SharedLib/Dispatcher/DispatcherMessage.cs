@@ -94,11 +94,11 @@ namespace SharedLib.Dispatcher
                 {
                     using (var deflate = new DeflateStream(stream, CompressionMode.Decompress))
                     {
-                        return (DispatcherMessage)new BinaryFormatter().Deserialize(deflate);
+                        return (DispatcherMessage)new BinaryFormatter { Binder = new AllowedTypesBinder() }.Deserialize(deflate);
                     }
                 }
 
-                return (DispatcherMessage)new BinaryFormatter().Deserialize(stream);
+                return (DispatcherMessage)new BinaryFormatter { Binder = new AllowedTypesBinder() }.Deserialize(stream);
             }
         }
 

@@ -418,7 +418,7 @@ namespace SharedLib.Configuration
             if (!File.Exists(fileName))
                 throw new FileNotFoundException("Settings file not found.", fileName);
 
-            BinaryFormatter formatter = new BinaryFormatter();
+            BinaryFormatter formatter = new BinaryFormatter { Binder = new AllowedTypesBinder() };
             using (FileStream fs = new FileStream(fileName, FileMode.Open, FileAccess.Read))
             {
                 T retVal = (T)formatter.Deserialize(fs);
