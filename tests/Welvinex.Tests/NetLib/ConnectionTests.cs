@@ -63,6 +63,27 @@ namespace Welvinex.Tests.NetLib
         }
 
         [Fact]
+        public void AMessageWhoseSizeArrivesInPartsIsReadWhole()
+        {
+            using (var client = new TcpClient())
+            {
+                client.NoDelay = true;
+                client.Connect(IPAddress.Loopback, Port);
+                var server = new AsyncSocketConnection(_listener.AcceptSocket());
+                var serverPeer = new Peer(server);
+                server.Receive();
+
+                var size = BitConverter.GetBytes(3);
+                client.Client.Send(size, 0, 2, SocketFlags.None);
+                Thread.Sleep(200);
+                client.Client.Send(size.Skip(2).Concat(new byte[] { 7, 8, 9 }).ToArray());
+
+                Assert.Equal(new byte[] { 7, 8, 9 }, serverPeer.Next());
+                server.Close();
+            }
+        }
+
+        [Fact]
         public void ChunkingSendsAMessagePerChunk()
         {
             var client = new SocketConnection();

@@ -107,7 +107,13 @@ namespace NetLib
                         var token = eventArgs.UserToken as AsyncSocketSendReceiveToken;
 
 
-                        if (!token.IsSizeReceived)
+                        if (!token.IsSizeReceived && token.TotalTransferred + eventArgs.BytesTransferred < CONTROL_MESSAGE_SIZE)
+                        {
+                            // only a part of the size arrived: receive the rest of it
+                            token.TotalTransferred += eventArgs.BytesTransferred;
+                            eventArgs.SetBuffer(token.TotalTransferred, CONTROL_MESSAGE_SIZE - token.TotalTransferred);
+                        }
+                        else if (!token.IsSizeReceived)
                         {
                             var buffer = token.Buffer;
 
