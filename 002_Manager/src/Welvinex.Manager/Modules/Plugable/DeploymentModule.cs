@@ -566,7 +566,7 @@ namespace Manager.Modules
                         {
                             throw;
                         }
-                        finally
+                        catch
                         {
                             ProcessFailed(allHosts, registryTaskList, taskHostMap, HostDeployState.Failed);
                         }
