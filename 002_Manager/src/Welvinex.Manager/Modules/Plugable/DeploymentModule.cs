@@ -152,97 +152,104 @@ namespace Manager.Modules
         }
         private async void OnModelPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            switch (e.PropertyName)
+            try
             {
-                case nameof(DeploymentViewModel.App):
-                    if (ViewModel.App != null)
-                    {
-                        var apps = await CurrentService.AppExeGetWithDeploymentAsync(ViewModel.App.Id);
-                        ViewModel.AppExes = apps.ToList();
-                        ViewModel.AppExe = apps.Where(x => x.Deployments.Count > 0).FirstOrDefault();
-                    }
-                    else
-                    {
-                        ViewModel.AppExe = null;
-                        ViewModel.AppExes = null;
-                    }
-                    break;
-                case nameof(DeploymentViewModel.AppExe):
-                    var current_app_exe = ViewModel.AppExe;
-                    if (current_app_exe != null)
-                    {
-                        var deployments = current_app_exe.Deployments.Select(x => x.Deployment).ToList();
-                        Deployment selected_dp = null;
-                        if (current_app_exe.DefaultDeploymentId.HasValue)
-                            selected_dp = deployments.Where(dp => dp.Id == current_app_exe.DefaultDeploymentId).FirstOrDefault();
-                        if (selected_dp == null)
-                            selected_dp = deployments.FirstOrDefault();
-                        ViewModel.Deployments = deployments.ToList();
-                        ViewModel.Deployment = selected_dp;
-                    }
-                    else
-                    {
-                        ViewModel.Deployments = null;
-                        ViewModel.Deployment = null;
-                    }
-                    break;
-                case nameof(DeploymentViewModel.Deployment):
-                    Deployment current_deployment = ViewModel.Deployment;
-                    var current_app = ViewModel.App;
-                    if (current_deployment != null && current_app != null)
-                    {
-                        if (propertyChangeToken == null)
-                            propertyChangeToken = new CancellationTokenSource();
+                switch (e.PropertyName)
+                {
+                    case nameof(DeploymentViewModel.App):
+                        if (ViewModel.App != null)
+                        {
+                            var apps = await CurrentService.AppExeGetWithDeploymentAsync(ViewModel.App.Id);
+                            ViewModel.AppExes = apps.ToList();
+                            ViewModel.AppExe = apps.Where(x => x.Deployments.Count > 0).FirstOrDefault();
+                        }
                         else
                         {
-                            propertyChangeToken.Cancel();
-                            propertyChangeToken = new CancellationTokenSource();
+                            ViewModel.AppExe = null;
+                            ViewModel.AppExes = null;
                         }
-                        try
+                        break;
+                    case nameof(DeploymentViewModel.AppExe):
+                        var current_app_exe = ViewModel.AppExe;
+                        if (current_app_exe != null)
                         {
-                            await Task.Delay(100, propertyChangeToken.Token);
+                            var deployments = current_app_exe.Deployments.Select(x => x.Deployment).ToList();
+                            Deployment selected_dp = null;
+                            if (current_app_exe.DefaultDeploymentId.HasValue)
+                                selected_dp = deployments.Where(dp => dp.Id == current_app_exe.DefaultDeploymentId).FirstOrDefault();
+                            if (selected_dp == null)
+                                selected_dp = deployments.FirstOrDefault();
+                            ViewModel.Deployments = deployments.ToList();
+                            ViewModel.Deployment = selected_dp;
                         }
-                        catch (OperationCanceledException)
+                        else
                         {
-                            return;
+                            ViewModel.Deployments = null;
+                            ViewModel.Deployment = null;
                         }
-                        ViewModel.FileList.ExcludeDirectories = current_deployment.ExcludeDirectories;
-                        ViewModel.FileList.ExcludeFiles = current_deployment.ExcludeFiles;
-                        ViewModel.FileList.IncludeDirectories = current_deployment.IncludeDirectories;
-                        ViewModel.FileList.IncludeFiles = current_deployment.IncludeFiles;
-                        ViewModel.Registry = current_deployment.RegistryString;
-                        if (current_app.Publisher != null)
-                            Environment.SetEnvironmentVariable("ENTRYPUBLISHER", current_app.Publisher.Name);
-                        if (current_app.Developer != null)
-                            Environment.SetEnvironmentVariable("ENTRYDEVELOPER", current_app.Developer.Name);
-                        if (!string.IsNullOrWhiteSpace(current_app.Title))
-                            Environment.SetEnvironmentVariable("ENTRYTITLE", current_app.Title);
-                        var processed_source = current_deployment.Source;
-                        var processed_destination = current_deployment.Destination;
-                        var source_var_list = await CurrentService.VariableGetAsync(ModuleScopes.Source);
-                        processed_source = GetVariableString(processed_source, source_var_list);
-                        var destination_var_list = await CurrentService.VariableGetAsync(ModuleScopes.Destination);
-                        processed_destination = GetVariableString(processed_destination, destination_var_list);
-                        ViewModel.SourcePath = Environment.ExpandEnvironmentVariables(processed_source);
-                        ViewModel.DestinationPath = Environment.ExpandEnvironmentVariables(processed_destination);
-                        ViewModel.ComparisonLevel = current_deployment.ComparisonLevel;
-                        ViewModel.IncludeSubDirectories = current_deployment.Options.HasFlag(DeployOptionType.IncludeSubdirectories);
-                        ViewModel.MirrorDestination = current_deployment.Options.HasFlag(DeployOptionType.MirrorDestination);
-                        Environment.SetEnvironmentVariable("ENTRYPUBLISHER", null);
-                        Environment.SetEnvironmentVariable("ENTRYDEVELOPER", null);
-                        Environment.SetEnvironmentVariable("ENTRYTITLE", null);
-                    }
-                    else
-                    {
-                        ViewModel.SourcePath = null;
-                        ViewModel.DestinationPath = null;
-                        ViewModel.ComparisonLevel = FileInfoLevel.Standard;
-                        ViewModel.IncludeSubDirectories = true;
-                        ViewModel.MirrorDestination = false;
-                        ViewModel.Registry = null;
-                        ViewModel.FileList = null;
-                    }
-                    break;
+                        break;
+                    case nameof(DeploymentViewModel.Deployment):
+                        Deployment current_deployment = ViewModel.Deployment;
+                        var current_app = ViewModel.App;
+                        if (current_deployment != null && current_app != null)
+                        {
+                            if (propertyChangeToken == null)
+                                propertyChangeToken = new CancellationTokenSource();
+                            else
+                            {
+                                propertyChangeToken.Cancel();
+                                propertyChangeToken = new CancellationTokenSource();
+                            }
+                            try
+                            {
+                                await Task.Delay(100, propertyChangeToken.Token);
+                            }
+                            catch (OperationCanceledException)
+                            {
+                                return;
+                            }
+                            ViewModel.FileList.ExcludeDirectories = current_deployment.ExcludeDirectories;
+                            ViewModel.FileList.ExcludeFiles = current_deployment.ExcludeFiles;
+                            ViewModel.FileList.IncludeDirectories = current_deployment.IncludeDirectories;
+                            ViewModel.FileList.IncludeFiles = current_deployment.IncludeFiles;
+                            ViewModel.Registry = current_deployment.RegistryString;
+                            if (current_app.Publisher != null)
+                                Environment.SetEnvironmentVariable("ENTRYPUBLISHER", current_app.Publisher.Name);
+                            if (current_app.Developer != null)
+                                Environment.SetEnvironmentVariable("ENTRYDEVELOPER", current_app.Developer.Name);
+                            if (!string.IsNullOrWhiteSpace(current_app.Title))
+                                Environment.SetEnvironmentVariable("ENTRYTITLE", current_app.Title);
+                            var processed_source = current_deployment.Source;
+                            var processed_destination = current_deployment.Destination;
+                            var source_var_list = await CurrentService.VariableGetAsync(ModuleScopes.Source);
+                            processed_source = GetVariableString(processed_source, source_var_list);
+                            var destination_var_list = await CurrentService.VariableGetAsync(ModuleScopes.Destination);
+                            processed_destination = GetVariableString(processed_destination, destination_var_list);
+                            ViewModel.SourcePath = Environment.ExpandEnvironmentVariables(processed_source);
+                            ViewModel.DestinationPath = Environment.ExpandEnvironmentVariables(processed_destination);
+                            ViewModel.ComparisonLevel = current_deployment.ComparisonLevel;
+                            ViewModel.IncludeSubDirectories = current_deployment.Options.HasFlag(DeployOptionType.IncludeSubdirectories);
+                            ViewModel.MirrorDestination = current_deployment.Options.HasFlag(DeployOptionType.MirrorDestination);
+                            Environment.SetEnvironmentVariable("ENTRYPUBLISHER", null);
+                            Environment.SetEnvironmentVariable("ENTRYDEVELOPER", null);
+                            Environment.SetEnvironmentVariable("ENTRYTITLE", null);
+                        }
+                        else
+                        {
+                            ViewModel.SourcePath = null;
+                            ViewModel.DestinationPath = null;
+                            ViewModel.ComparisonLevel = FileInfoLevel.Standard;
+                            ViewModel.IncludeSubDirectories = true;
+                            ViewModel.MirrorDestination = false;
+                            ViewModel.Registry = null;
+                            ViewModel.FileList = null;
+                        }
+                        break;
+                }
+            }
+            catch (Exception ex)
+            {
+                TraceException(ex);
             }
             ViewModel.ResetCommands();
         }
