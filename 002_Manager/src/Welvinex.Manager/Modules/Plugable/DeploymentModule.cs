@@ -978,7 +978,8 @@ namespace Manager.Modules
                                 {
                                     var hostInfoLevel = hostDiffMap[host.Id][file.Id];
                                     var dispatcher = CurrentService.ProxyDispatcherGet(host.DispatcherId.GetValueOrDefault());
-                                    if (hostInfoLevel.HasFlag(FileInfoLevel.Create) || hostInfoLevel.HasFlag(FileInfoLevel.Attributes))
+                                    // opening a read-only destination for writing clears its read-only attribute: it is set again here
+                                    if (hostInfoLevel.HasFlag(FileInfoLevel.Create) || hostInfoLevel.HasFlag(FileInfoLevel.Attributes) || file.Attributes.HasFlag(FileAttributes.ReadOnly))
                                     {
                                         cyFile.SetFileAttributes(DESTINATION_FILE_PATH, file.Attributes, dispatcher);
                                     }
